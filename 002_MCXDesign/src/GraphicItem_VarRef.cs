@@ -1,0 +1,43 @@
+using System.Windows.Forms;
+using System.Drawing;
+using Utils;
+using System.Xml.Serialization;
+
+namespace MCXDesign
+{
+    /// <summary>
+    /// Item that shows its FriendlyDescription as centred text inside its box.
+    /// </summary>
+    public class GraphicItem_VarRef : GraphicItem
+    {
+        [XmlIgnore]
+        public object v;
+
+        public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
+        {
+            base.DrawItem(Editor, picGraphics, show_hs);
+
+            // Just to draw nothing in case link to library fails
+            if (LinkedComponent == null)
+            {
+                return;
+            }
+
+            string drawtext = this.FriendlyDescription;
+
+            Pen p = new Pen(Color.FromArgb(this.border_color), this.LineThickness);
+            Font font = this.Font;
+
+            // The text is kept 30 px from the left edge and 10 px from the right, so a 100 px wide
+            // item leaves a 60 px band.
+            int MarginLeft = 30;
+            int MarginRight = 10;
+
+            StringFormat format = new StringFormat();
+            format.Alignment = StringAlignment.Center;
+            format.LineAlignment = StringAlignment.Center;
+
+            picGraphics.DrawString(drawtext, font, new SolidBrush(p.Color), new Rectangle(x + MarginLeft, y, width - (MarginLeft + MarginRight), height), format);
+        }
+    }
+}
