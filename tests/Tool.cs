@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>Runs the programs of the common output folder as a user does: mono, a folder of one's own, arguments.</summary>

@@ -24,15 +24,16 @@ namespace Tests
             {
                 try
                 {
+                    const string title = "\"MCXVPortConnector - MyK 0001 - MyK USB-CAN\"";
                     string windows = "";
-                    for (int i = 0; i < 100 && !windows.Contains("MCXVPortConnector"); i++)
+                    for (int i = 0; i < 100 && !windows.Contains(title); i++)
                     {
                         Thread.Sleep(300);
                         var x = Process.Start(new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true });
                         windows = x.StandardOutput.ReadToEnd();
                         x.WaitForExit();
                     }
-                    Assert.Contains("\"MCXVPortConnector - MyK 0001 - MyK USB-CAN\"", windows);
+                    Assert.Contains(title, windows);
                     Assert.False(p.HasExited);
                 }
                 finally { p.Kill(); }
