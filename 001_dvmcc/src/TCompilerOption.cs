@@ -252,7 +252,9 @@ namespace dvmcc
                 else if (!CmdLine[i].StartsWith("-"))
                 {
                     // Only the first plain argument becomes the source. Any further ones are
-                    // consumed and ignored, but they still set LinkMode.
+                    // consumed and ignored, but they still set LinkMode. Stepping back makes
+                    // GetString return this same argument, as for "-I".
+                    i--;
                     if ((CompileSource == null) || (CompileSource.Length == 0))
                         CompileSource = GetString(CmdLine, ref i);
                     else

@@ -1228,6 +1228,8 @@ namespace dvmcc
             e.GroupSingleExpr = GroupSingleExpr;
             //evaluate (compile) expression
             e.EvaluateExpr(tk);
+            for (int i = 0; i < e.ParseErrors.Count; i++)
+                ParseErrors.Add(new TParseError(FileName, e.ParseErrors[i].Line, e.ParseErrors[i].Column, e.ParseErrors[i].Severity, e.ParseErrors[i].Error));
             tk = e.CompiledExpr;
 
             //de-nest

@@ -329,6 +329,9 @@ namespace dvmcc
 	
 	public class TParseError
 	{
+		public const int SEVERITY_WARNING = 1;
+		public const int SEVERITY_ERROR = 2;
+
 		public string File;
 		public int Line;
 		public int Column;

@@ -31,10 +31,10 @@ namespace dvmcc
 			TokenDef[(int)TTokenType.TOKEN_COMMENT] =		"(//[^\\n]*|/\\*(.*?)\\*/)";
 			
 			//Double constants
-			TokenDef[(int)TTokenType.TOKEN_DOUBLE] =		"[-|+]?[0-9]+\\.[0-9]+";
+			TokenDef[(int)TTokenType.TOKEN_DOUBLE] =		"[-+]?[0-9]+\\.[0-9]+";
 			
 			//Integer constants
-			TokenDef[(int)TTokenType.TOKEN_INTEGER] =		"(0x[0-9A-Fa-f]+|0b[01]+|[-|+]?[0-9]+)";
+			TokenDef[(int)TTokenType.TOKEN_INTEGER] =		"(0x[0-9A-Fa-f]+|0b[01]+|[-+]?[0-9]+)";
 			
 			//Strings
 			TokenDef[(int)TTokenType.TOKEN_STRING] =		"\"(\"\"|\\\\\"|[^\"])*\"";

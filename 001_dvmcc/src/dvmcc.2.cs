@@ -290,9 +290,9 @@ namespace dvmcc
                 {
                     // Extends PATH of this process, which the child inherits, so NVMcc.exe can be
                     // found there.
-                    string PathEnv = Environment.GetEnvironmentVariable("path");
-                    PathEnv = PathEnv + ";" + compOpt.AddExternalPath;
-                    Environment.SetEnvironmentVariable("path", PathEnv);
+                    string PathEnv = Environment.GetEnvironmentVariable("PATH");
+                    PathEnv = PathEnv + Path.PathSeparator + compOpt.AddExternalPath;
+                    Environment.SetEnvironmentVariable("PATH", PathEnv);
                 }
 
                 // Edits the caller's args array in place: -D and -I options become empty, and the
@@ -332,7 +332,8 @@ namespace dvmcc
 			catch(System.ComponentModel.Win32Exception ex)
 			{
 				// Win32 error 2 means NVMcc.exe could not be started from the search path; the
-				// function then returns false as if no error occurred.
+				// function then returns true, an error, as no symbol file was made.
+				error = true;
 				if (ex.NativeErrorCode == ERROR_FILE_NOT_FOUND)
 				{
                     TDebugLog.DebugLog(TDebugLog.LOGLEVEL1, startInfo.Arguments);
@@ -556,7 +557,7 @@ namespace dvmcc
             int lastIndexSlash = basePath.LastIndexOf("/");
             string path = basePath.Substring(0, lastIndexSlash);
             if (path.StartsWith("file:///"))
-                path = path.Substring(8, path.Length - 8);
+                path = new Uri(path).LocalPath;
 
             ParseObject(comp, classItems, path);
                 

@@ -251,7 +251,7 @@ namespace dvmcc
                     }
                     else if (i.Params.Count == 1)
                     {
-                        s += " (" + i.Params[0] + ") ";
+                        s += "(" + i.Params[0] + ") ";
                     }
                 }
                 if (i.Value != null)

@@ -1,0 +1,1 @@
+persistent long extra[EXTRA];
