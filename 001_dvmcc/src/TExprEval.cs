@@ -275,7 +275,7 @@ namespace dvmcc
                 l.Add(t);
             }
             if (cClose != null)
-                AddParseError(null, "Expected '" + cClose + "'");
+                AddParseError(src[src.Count - 1], "Expected '" + cClose + "'");
             return l;
         }
 

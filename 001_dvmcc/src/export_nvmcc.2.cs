@@ -34,7 +34,7 @@ namespace dvmcc
                 Write(GetConstText(((TCompiledConstExpr)tk).val));
                 return SemiColonNeedAdded;
             }
-            if (tk.Type == TTokenType.TOKEN_GROUP)//代码块
+            if (tk.Type == TTokenType.TOKEN_GROUP)// a block of statements
             {
                 if (tk.SubTokens.Count == 0)
                 {
