@@ -19,6 +19,8 @@ namespace MCXDesign
         public int Rotation;
         public string PositionRelativeTo;
         public int ResizeMode;
+        // ResizeMode 0: no resize (the others are 1 crop, 2 stretch, 3 keep ratio).
+        public const int RESIZE_MODE_NONE = 0;
         public int LineThickness;
         public string BackgroundImage;
         public string Text;

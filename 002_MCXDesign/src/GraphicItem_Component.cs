@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
-using Utils;
 
 namespace MCXDesign
 {

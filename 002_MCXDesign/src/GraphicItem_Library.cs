@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Utils;
 using System.Windows.Forms;
 
 namespace MCXDesign

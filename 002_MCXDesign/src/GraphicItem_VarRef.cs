@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Drawing;
-using Utils;
 using System.Xml.Serialization;
 
 namespace MCXDesign

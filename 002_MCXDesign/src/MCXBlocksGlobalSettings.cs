@@ -11,7 +11,7 @@ namespace MCXDesign
         public String LastPrj = "";
         public String DefaultPrjPath = "";
         public String LastImportLibPrjPath = "";
-        public Utils.Utils.TWindowPosition EditorWindowPos = new Utils.Utils.TWindowPosition();
+        public Utils.TWindowPosition EditorWindowPos = new Utils.TWindowPosition();
         public int EditHelp;
         public int ProjectType;
     }

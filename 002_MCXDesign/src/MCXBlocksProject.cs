@@ -34,7 +34,7 @@ namespace MCXDesign
         /// </summary>
         public static MCXBlocksProject CreateFromFile(string cFileName)
         {
-            MCXBlocksProject p = (MCXBlocksProject)Utils.Utils.LoadXMLParams(cFileName, new MCXBlocksProject());
+            MCXBlocksProject p = (MCXBlocksProject)Utils.LoadXMLParams(cFileName, new MCXBlocksProject());
             p.LoadPathName = cFileName;
             p.LinkParent();
             return p;

@@ -74,7 +74,7 @@ namespace MCXDesign
 		}
 		
 		// BEGIN LOAD INI DEVICES SETTING
-		private void ReadDevicesIniSettings() {
+		public void ReadDevicesIniSettings() {
 			string GrpName=string.Empty, Var=string.Empty, CurType=string.Empty;
 			MCXShape.DeviceSettings dsItem;
 			

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Utils;
 using System.Security.Cryptography;
 using System.IO;
 using System.Reflection;
@@ -79,7 +78,7 @@ namespace MCXDesign
 		{
 			// Runs off the UI thread; WebVersion is read only after completion, and null counts as
 			// no update.
-			WebVersion = TWebVersionChecker.GetVersionFromWeb(LatestVersionUrl);
+			WebVersion = Utils.TWebVersionChecker.GetVersionFromWeb(LatestVersionUrl);
 		}
 
 		private void backgroundWorker_CheckNewVersion_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -88,7 +87,7 @@ namespace MCXDesign
       if (this.IsDisposed || this.backgroundWorker_CheckNewVersion.CancellationPending) return;
 
       // Check if there is a new version available
-      if (WebVersion != null && WebVersion.Version > TWebVersionChecker.GetApplicationVersion())
+      if (WebVersion != null && WebVersion.Version > Utils.TWebVersionChecker.GetApplicationVersion())
       {
           // See if there is some extra information available about the new version
           if (WebVersion.NewVersionText != null) this.lblNewVersion.Text = WebVersion.NewVersionText;

@@ -26,7 +26,7 @@ namespace MCXDesign
 			{
 				for (int i = 0; i < oldList.Count; i++)
 				{
-					int indexLib = newList.FindIndex(item => item.LibFilePath.ToLower() == oldList[i].LibFilePath.ToLower());
+					int indexLib = newList.FindIndex(item => item.LibraryFile.ToLower() == oldList[i].LibraryFile.ToLower());
 					if (indexLib >= 0)
 					{
 						if (newList[indexLib].LibraryVersion != oldList[i].LibraryVersion)
@@ -65,7 +65,7 @@ namespace MCXDesign
 			{
 				for (int i = 0; i < ViewEditor.Project.Project.ProjectLibraries.Count; i++)
 				{
-					int indexLib = ViewEditor.Project.LibrariesList.FindIndex(item => item.LibFilePath.ToLower() == ViewEditor.Project.Project.ProjectLibraries[i].LibFilePath.ToLower());
+					int indexLib = ViewEditor.Project.LibrariesList.FindIndex(item => item.LibraryFile.ToLower() == ViewEditor.Project.Project.ProjectLibraries[i].LibraryFile.ToLower());
 					if (indexLib >= 0)
 					{
 						if (ViewEditor.Project.LibrariesList[indexLib].LibraryVersion != ViewEditor.Project.Project.ProjectLibraries[i].LibraryVersion)

@@ -555,12 +555,6 @@ namespace MCXDesign
             StopDebuggerProcedure();
         }
 
-        class T_ClassDebugRowNumber
-        {
-            public string Name;
-            public int RowNumber;
-        }
-
         /// <summary>
         /// Builds mainDebugRowNumberList from the generated application source, one entry per
         /// debugger marker line.

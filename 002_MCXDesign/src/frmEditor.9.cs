@@ -525,13 +525,4 @@ namespace MCXDesign
             }
         }
     }
-
-    public class MCXInputOutput
-    {
-        public string MCXName;
-        public string DesignName;
-        public string Type;
-        public bool ActiveAI;
-        public int BiosCode;
-    }
 }

@@ -33,7 +33,7 @@ public partial class frmEditor : global::System.Windows.Forms.Form
 		this.tabSystem = new global::System.Windows.Forms.TabPage();
 		this.tabWire = new global::System.Windows.Forms.TabPage();
 		this.tabViewLogic = new global::System.Windows.Forms.TabPage();
-		this.ViewEditor = new global::MCXBlocksEditor();
+		this.ViewEditor = new global::MCXDesign.MCXBlocksEditor();
 		this.tabUI = new global::System.Windows.Forms.TabPage();
 		this.tabDoc = new global::System.Windows.Forms.TabPage();
 		this.tabAppearance = new global::System.Windows.Forms.TabPage();
@@ -388,17 +388,17 @@ public partial class frmEditor : global::System.Windows.Forms.Form
 		this.ViewEditor.Size = new global::System.Drawing.Size(771, 482);
 		this.ViewEditor.TabIndex = 0;
 		this.ViewEditor.DragDrop += new global::System.Windows.Forms.DragEventHandler(this.ViewEditor_DragDrop);
-		this.ViewEditor.ItemAdded += new global::MCXBlocksEditor.ItemAddedEvent(this.ViewEditor_ItemAdded);
-		this.ViewEditor.SelectedItemChanged += new global::MCXBlocksEditor.SelectedItemEvent(this.ViewEditor_SelectedItemChanged);
+		this.ViewEditor.ItemAdded += new global::MCXDesign.MCXBlocksEditor.ItemAddedEvent(this.ViewEditor_ItemAdded);
+		this.ViewEditor.SelectedItemChanged += new global::MCXDesign.MCXBlocksEditor.SelectedItemEvent(this.ViewEditor_SelectedItemChanged);
 		this.ViewEditor.Enter += new global::System.EventHandler(this.ViewEditor_Enter);
-		this.ViewEditor.LibraryChanged += new global::MCXBlocksEditor.LibraryChangedEvent(this.ViewEditor_LibraryChanged);
+		this.ViewEditor.LibraryChanged += new global::MCXDesign.MCXBlocksEditor.LibraryChangedEvent(this.ViewEditor_LibraryChanged);
 		this.ViewEditor.Leave += new global::System.EventHandler(this.ViewEditor_Leave);
 		this.ViewEditor.MouseMove += new global::System.Windows.Forms.MouseEventHandler(this.ViewEditor_MouseMove);
-		this.ViewEditor.PropertyUpdated += new global::MCXBlocksEditor.PropertyUpdatedEvent(this.ViewEditor_PropertyUpdated);
+		this.ViewEditor.PropertyUpdated += new global::MCXDesign.MCXBlocksEditor.PropertyUpdatedEvent(this.ViewEditor_PropertyUpdated);
 		this.ViewEditor.MouseDown += new global::System.Windows.Forms.MouseEventHandler(this.ViewEditor_MouseDown);
-		this.ViewEditor.Changed += new global::MCXBlocksEditor.ChangedEvent(this.ViewEditor_Changed);
-		this.ViewEditor.FileDrop += new global::MCXBlocksEditor.FileDropEvent(this.ViewEditor_FileDrop);
-		this.ViewEditor.ItemRemoved += new global::MCXBlocksEditor.ItemRemovedEvent(this.ViewEditor_ItemRemoved);
+		this.ViewEditor.Changed += new global::MCXDesign.MCXBlocksEditor.ChangedEvent(this.ViewEditor_Changed);
+		this.ViewEditor.FileDrop += new global::MCXDesign.MCXBlocksEditor.FileDropEvent(this.ViewEditor_FileDrop);
+		this.ViewEditor.ItemRemoved += new global::MCXDesign.MCXBlocksEditor.ItemRemovedEvent(this.ViewEditor_ItemRemoved);
 		// 
 		// tabUI
 		// 

@@ -367,7 +367,7 @@ namespace MCXDesign
 			{
 				for (int i = 0; i < ViewEditor.Project.Project.ProjectLibraries.Count; i++)
 				{
-					int findVersion = ViewEditor.Project.LibrariesList.FindIndex(f => f.LibraryName == ViewEditor.Project.Project.ProjectLibraries[i].LibraryName);
+					int findVersion = ViewEditor.Project.LibrariesList.FindIndex(f => f.Name == ViewEditor.Project.Project.ProjectLibraries[i].Name);
 					if (findVersion >= 0)
 					{
 						if (ViewEditor.Project.LibrariesList[findVersion].LibraryVersion != ViewEditor.Project.Project.ProjectLibraries[i].LibraryVersion)

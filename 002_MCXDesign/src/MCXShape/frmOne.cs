@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Windows.Forms;
+using MCXDesign;
+
+namespace MCXShape
+{
+    /// <summary>
+    /// The shape editor: it loads the .mcxs device data of a project into mcxData, shows it in a
+    /// property grid where the user edits it, and saves it back. The IDE hides its menu and drives
+    /// it through LoadProjectFile, SaveProjectFile and mcxData.
+    /// </summary>
+    public class frmOne : Form
+    {
+        public string[] args = new string[0];
+        public int RetCode;
+
+        /// <summary>Controllers and expansions of Devices.ini.</summary>
+        public List<DeviceSettings> m_DeviceSettingList;
+        public List<DeviceSettings> m_ExpansionSettingList;
+
+        private MCXShapeData m_mcxData;
+        private string m_FileName;
+        // The data as last loaded or saved, to tell whether there are changes to save.
+        private string m_SavedData;
+
+        public frmOne()
+        {
+            InitializeComponent();
+
+            TProjectManager devices = new TProjectManager();
+            devices.ReadDevicesIniSettings();
+            m_DeviceSettingList = devices.DevicesIniSettingList.FindAll(d => !MCXDesign.Utils.IsMcxExpansionElement(d.Code));
+            m_ExpansionSettingList = devices.DevicesIniSettingList.FindAll(d => MCXDesign.Utils.IsMcxExpansionElement(d.Code));
+
+            mcxData = new MCXShapeData();
+            m_SavedData = MCXDesign.Utils.SaveXMLParamsToString(mcxData);
+        }
+
+        public MCXShapeData mcxData
+        {
+            get { return m_mcxData; }
+            set
+            {
+                m_mcxData = value;
+                propertyGridData.SelectedObject = value;
+            }
+        }
+
+        /// <summary>
+        /// Loads a .mcxs file; a missing or unreadable file gives empty data. Returns 1 when the
+        /// file exists, else 0.
+        /// </summary>
+        public virtual int LoadProjectFile(string filename)
+        {
+            mcxData = (MCXShapeData)MCXDesign.Utils.LoadXMLParams(filename, new MCXShapeData());
+            m_SavedData = MCXDesign.Utils.SaveXMLParamsToString(mcxData);
+            SetFileName(filename);
+            return File.Exists(filename) ? 1 : 0;
+        }
+
+        public virtual void SaveProjectFile(string filename)
+        {
+            MCXDesign.Utils.SaveXMLParams(filename, mcxData);
+            m_SavedData = MCXDesign.Utils.SaveXMLParamsToString(mcxData);
+            SetFileName(filename);
+        }
+
+        /// <summary>
+        /// True when mcxData differs from the file as last loaded or saved.
+        /// </summary>
+        protected bool CheckIfYouNeedToSaveMcxs()
+        {
+            return MCXDesign.Utils.SaveXMLParamsToString(mcxData) != m_SavedData;
+        }
+
+        public void GenerateAndCompileProcedure()
+        {
+            throw new NotImplementedException("8. MCXDesign: compile and debug from the IDE");
+        }
+
+        private void SetFileName(string filename)
+        {
+            m_FileName = filename;
+            this.Text = "MCXShape  -  " + filename;
+        }
+
+        private void openToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog openFileDialog = new OpenFileDialog();
+            openFileDialog.Filter = "MCX Shape files (*.mcxs)|*.mcxs|All files (*.*)|*.*";
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            {
+                LoadProjectFile(openFileDialog.FileName);
+            }
+        }
+
+        private void saveToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (m_FileName != null)
+            {
+                SaveProjectFile(m_FileName);
+            }
+        }
+
+        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        #region Designer
+
+        private IContainer components = null;
+        public MenuStrip menuStripMain;
+        public ToolStrip toolStripMainMenu;
+        private ToolStripMenuItem fileToolStripMenuItem;
+        private ToolStripMenuItem openToolStripMenuItem;
+        private ToolStripMenuItem saveToolStripMenuItem;
+        private ToolStripMenuItem exitToolStripMenuItem;
+        private PropertyGrid propertyGridData;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.menuStripMain = new MenuStrip();
+            this.fileToolStripMenuItem = new ToolStripMenuItem();
+            this.openToolStripMenuItem = new ToolStripMenuItem();
+            this.saveToolStripMenuItem = new ToolStripMenuItem();
+            this.exitToolStripMenuItem = new ToolStripMenuItem();
+            this.toolStripMainMenu = new ToolStrip();
+            this.propertyGridData = new PropertyGrid();
+            this.menuStripMain.SuspendLayout();
+            this.SuspendLayout();
+            //
+            // menuStripMain
+            //
+            this.menuStripMain.Items.AddRange(new ToolStripItem[] { this.fileToolStripMenuItem });
+            this.menuStripMain.Name = "menuStripMain";
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.openToolStripMenuItem, this.saveToolStripMenuItem, this.exitToolStripMenuItem });
+            this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
+            this.fileToolStripMenuItem.Text = "&File";
+            this.openToolStripMenuItem.Name = "openToolStripMenuItem";
+            this.openToolStripMenuItem.ShortcutKeys = Keys.Control | Keys.O;
+            this.openToolStripMenuItem.Text = "&Open...";
+            this.openToolStripMenuItem.Click += new EventHandler(this.openToolStripMenuItem_Click);
+            this.saveToolStripMenuItem.Name = "saveToolStripMenuItem";
+            this.saveToolStripMenuItem.ShortcutKeys = Keys.Control | Keys.S;
+            this.saveToolStripMenuItem.Text = "&Save";
+            this.saveToolStripMenuItem.Click += new EventHandler(this.saveToolStripMenuItem_Click);
+            this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
+            this.exitToolStripMenuItem.Text = "E&xit";
+            this.exitToolStripMenuItem.Click += new EventHandler(this.exitToolStripMenuItem_Click);
+            //
+            // toolStripMainMenu
+            //
+            this.toolStripMainMenu.Name = "toolStripMainMenu";
+            //
+            // propertyGridData
+            //
+            this.propertyGridData.Dock = DockStyle.Fill;
+            this.propertyGridData.Name = "propertyGridData";
+            //
+            // frmOne
+            //
+            this.ClientSize = new System.Drawing.Size(800, 600);
+            this.Controls.Add(this.propertyGridData);
+            this.Controls.Add(this.toolStripMainMenu);
+            this.Controls.Add(this.menuStripMain);
+            this.MainMenuStrip = this.menuStripMain;
+            this.Name = "frmOne";
+            this.Text = "MCXShape";
+            this.menuStripMain.ResumeLayout(false);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        #endregion Designer
+    }
+}
