@@ -655,7 +655,7 @@ namespace MCXDesign
                     // unselected item passes 0.
                     if ((show_hs == 1 || (show_hs == 2 && Editor.ShowHotspot)))
                     {
-                        Image hs_image = Image.FromFile(Program.AppBinPath + "Images\\ImgHotspot.png");
+                        Image hs_image = Image.FromFile((Program.AppBinPath + "Images\\ImgHotspot.png").Replace('\\', Path.DirectorySeparatorChar));
                         picGraphics.DrawImage(hs_image, e.x, e.y);
 
                         // No label for Top-level box hotspots

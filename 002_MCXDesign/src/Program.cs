@@ -76,10 +76,10 @@ namespace MCXDesign
 
             //MUST for compatibility and cross compilation
             Program.AppBinPath = Application.StartupPath;
-            // Image and data paths are built by plain concatenation, so the trailing backslash is
-            // required.
-            if (!Program.AppBinPath.EndsWith("\\"))
-                Program.AppBinPath += "\\";
+            // Image and data paths are built by plain concatenation, so the trailing separator is
+            // required (a backslash on Windows).
+            if (!Program.AppBinPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                Program.AppBinPath += Path.DirectorySeparatorChar;
 
             //Getting main version
             System.Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;

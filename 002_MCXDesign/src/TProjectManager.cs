@@ -900,7 +900,7 @@ namespace MCXDesign
 							if (!File.Exists(ImgPath))
 								ImgPath=Program.AppBinPath+"Images\\DefaultComponent.png";
 							if (File.Exists(ImgPath))
-								grp.ComponentImage=Image.FromFile(ImgPath);
+								grp.ComponentImage=Image.FromFile(ImgPath.Replace('\\', Path.DirectorySeparatorChar));
 							
 							// Items with no group are filed under their library's file name.
 							if (grp.Group==null)
