@@ -842,15 +842,15 @@ namespace MCXDesign
                             CurrentHotspot = e.LinkedComponent.SubGraphic[j];
                             if (CurrentHotspot != null)
                             {
-                                GraphicsContainer transform = picGraphics.BeginContainer();
+                                GraphicsState transform = picGraphics.Save();
                                 picGraphics.TranslateTransform(e.x, e.y);
-                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height));
+                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
                                 if (e.ResizeMode != 0 && e.ResizeMode != 1)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
-                                picGraphics.EndContainer(transform);
+                                picGraphics.Restore(transform);
                             }
                         }
                     }
@@ -902,15 +902,15 @@ namespace MCXDesign
                             CurrentHotspot = e.LinkedComponent.SubGraphic[j];
                             if (CurrentHotspot != null)
                             {
-                                GraphicsContainer transform = picGraphics.BeginContainer();
+                                GraphicsState transform = picGraphics.Save();
                                 picGraphics.TranslateTransform(e.x, e.y);
-                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height));
+                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
                                 if (e.ResizeMode != 0 && e.ResizeMode != 1)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
-                                picGraphics.EndContainer(transform);
+                                picGraphics.Restore(transform);
                             }
                         }
                     }
@@ -929,15 +929,15 @@ namespace MCXDesign
                             CurrentHotspot = e.LinkedComponent.SubGraphic[j];
                             if (CurrentHotspot != null)
                             {
-                                GraphicsContainer transform = picGraphics.BeginContainer();
+                                GraphicsState transform = picGraphics.Save();
                                 picGraphics.TranslateTransform(e.x, e.y);
-                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height));
+                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
                                 if (e.ResizeMode != 0 && e.ResizeMode != 1)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
-                                picGraphics.EndContainer(transform);
+                                picGraphics.Restore(transform);
                             }
                         }
                     }
@@ -956,15 +956,15 @@ namespace MCXDesign
                             CurrentHotspot = e.LinkedComponent.SubGraphic[j];
                             if (CurrentHotspot != null)
                             {
-                                GraphicsContainer transform = picGraphics.BeginContainer();
+                                GraphicsState transform = picGraphics.Save();
                                 picGraphics.TranslateTransform(e.x, e.y);
-                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height));
+                                picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
                                 if (e.ResizeMode != 0 && e.ResizeMode != 1)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
-                                picGraphics.EndContainer(transform);
+                                picGraphics.Restore(transform);
                             }
                         }
                     }
@@ -990,14 +990,14 @@ namespace MCXDesign
                                 CurrentComponent = (GraphicItem)e.LinkedComponent.SubGraphic[j];
                                 if (CurrentComponent != null)
                                 {
-                                    GraphicsContainer transform = picGraphics.BeginContainer();
+                                    GraphicsState transform = picGraphics.Save();
                                     picGraphics.TranslateTransform(e.x, e.y);
-                                    picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height));
+                                    picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
                                     if (e.ResizeMode != 0 && e.ResizeMode != 1)
                                         picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentComponent.width), (float)(e.height) / (float)(CurrentComponent.height));
 
                                     CurrentComponent.DrawItem(Editor, picGraphics, 2);
-                                    picGraphics.EndContainer(transform);
+                                    picGraphics.Restore(transform);
                                 }
                             }
                         }
@@ -1049,7 +1049,9 @@ namespace MCXDesign
                         }
                     }
 
-                    GraphicsContainer transform2 = picGraphics.BeginContainer();
+                    // Save and an intersected clip stand for a container, whose nested clips
+                    // Mono's libgdiplus misplaces.
+                    GraphicsState transform2 = picGraphics.Save();
 
                     // resize to component if needed
                     if (e.ResizeMode == 0)
@@ -1067,7 +1069,7 @@ namespace MCXDesign
                     }
 
                     picGraphics.TranslateTransform(e.x, e.y);
-                    picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height));
+                    picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
                     if (e.ResizeMode != 0 && e.ResizeMode != 1)
                         picGraphics.ScaleTransform((float)(e.width) / (float)(MyItemType.width), (float)(e.height) / (float)(MyItemType.height));
 
@@ -1096,7 +1098,7 @@ namespace MCXDesign
                         DrawItemList(Editor, picGraphics, e.SubGraphic, show_hs + 1, e);
                     }
 
-                    picGraphics.EndContainer(transform2);
+                    picGraphics.Restore(transform2);
                 }
             }
         }

@@ -95,9 +95,10 @@ namespace MCXDesign
                 picGraphics.DrawRectangle(p, oThis.x, oThis.y, oThis.width - 1, oThis.height - 1);
             }
 
-            // The container keeps the translate, clip and scale on this item; EndContainer puts
-            // the caller's Graphics state back.
-            GraphicsContainer state = picGraphics.BeginContainer();
+            // The saved state keeps the translate, clip and scale on this item; Restore puts the
+            // caller's Graphics state back. (Save and an intersected clip stand for a container,
+            // whose nested clips Mono's libgdiplus misplaces.)
+            GraphicsState state = picGraphics.Save();
 
             // TypeItem is this same item, so the aspect ratio below works out to 1 and leaves
             // width and height unchanged.
@@ -120,7 +121,7 @@ namespace MCXDesign
             }
 
             picGraphics.TranslateTransform(oThis.x, oThis.y);
-            picGraphics.SetClip(new Rectangle(0, 0, oThis.width, oThis.height));
+            picGraphics.SetClip(new Rectangle(0, 0, oThis.width, oThis.height), CombineMode.Intersect);
 
             if (oThis.ResizeMode != (int)eResizeMode.Original && oThis.ResizeMode != (int)eResizeMode.Crop)
             {
@@ -142,7 +143,7 @@ namespace MCXDesign
                     DrawItemList(Editor, picGraphics, TypeItem.SubGraphic, show_hs + 1, TypeItem);
                 }
             }
-            picGraphics.EndContainer(state);
+            picGraphics.Restore(state);
         }
 
 

@@ -789,6 +789,10 @@ namespace MCXDesign
 						r.Cells[3].Tag = hp.DataType;
 					}
 
+					// Under Mono, setting r.Cells[3] inserts the new cell before the old one
+					// instead of replacing it; the old one is dropped.
+					if (r.Cells.Count > grdProperties.ColumnCount)
+						r.Cells.RemoveAt(4);
 					grdProperties.Rows.Add(r);
 
 
