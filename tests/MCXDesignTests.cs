@@ -155,7 +155,9 @@ namespace Tests
 
                     ide.Ui(() => toShape.PerformClick());
                     Assert.Same(ide.Design.MCXShapePrj, ide.Shape.mcxData);
+                    Assert.Same(ide.Shape, ide.Ui(() => ide.Window.ActiveMdiChild));
                     ide.Ui(() => toDesign.PerformClick());
+                    Assert.Same(ide.Design, ide.Ui(() => ide.Window.ActiveMdiChild));
                     Assert.Equal(written, File.GetLastWriteTimeUtc(data));
 
                     ide.Ui(() => toShape.PerformClick());

@@ -298,7 +298,7 @@ namespace MCXDesign
 
                 Design.MCXShapePrj = Shape.mcxData;
                 Design.RefreshPrjBrowserFromMCXS();
-                Design.Focus();
+                Design.Activate();
             }
             else
             {
@@ -307,7 +307,7 @@ namespace MCXDesign
                     Shape.mcxData = Design.MCXShapePrj;
                 }
 
-                Shape.Focus();
+                Shape.Activate();
             }
 
             // Flipped only after focus has moved, so the flag always names the editor in front.
