@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using MCXDesign;
 using Xunit;
@@ -39,8 +38,7 @@ namespace Tests
                     Assert.NotNull(ide.Shape);
                     TabControl tabs = Ide.Field<TabControl>(ide.Design, "tabView");
                     Assert.Equal("tabWire", ide.Ui(() => tabs.SelectedTab.Name));
-                    MCXBlocksEditor editor = Ide.Field<MCXBlocksEditor>(ide.Design, "ViewEditor");
-                    Assert.Equal("Wire", ide.Ui(() => editor.ProjectView.Name));
+                    Assert.Equal("Wire", ide.Ui(() => ide.Editor.ProjectView.Name));
                     ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
                     Assert.Contains("MCX06C", ide.Ui(() => palette.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray()));
                     Assert.NotNull(ide.Ui(() => ide.Design.toolStrip1.Items["mnuSwitchApp"]));
@@ -65,7 +63,7 @@ namespace Tests
                 return bin;
             });
         }
-    
+
         [Fact]
         public void OpensAProjectThenSavesItsChangesAndOpensThemAgain()
         {
@@ -169,6 +167,30 @@ namespace Tests
                     Assert.Equal("A01 - High temperature", ide.Ui(() => resources.Nodes.Cast<TreeNode>().Single(n => n.Text == "Alarms").Nodes[0].Text));
                 }
             });
+        }
+
+        [Fact]
+        public void AResourceIsInUseWhenItDependsOnNothingOrOnADefinedName()
+        {
+            var defines = new System.Collections.Generic.List<string> { "HAS_FAN" };
+            Assert.True(MCXShape.Classi.UsefulFunctions.IsValidForDependenceOLD(defines, null));
+            Assert.True(MCXShape.Classi.UsefulFunctions.IsValidForDependenceOLD(defines, " HAS_FAN "));
+            Assert.False(MCXShape.Classi.UsefulFunctions.IsValidForDependenceOLD(defines, "HAS_PUMP"));
+        }
+
+        [Fact]
+        public void MenusHideSeparatorsAtTheEndsAndNextToAnother()
+        {
+            var menu = new ContextMenuStrip();
+            foreach (string name in new[] { "-", "Cut", "-", "-", "Group", "-", "Help", "-" })
+                menu.Items.Add(name == "-" ? (ToolStripItem)new ToolStripSeparator() : new ToolStripMenuItem(name));
+            Func<string> shown = () => string.Join(" ", menu.Items.Cast<ToolStripItem>().Where(i => i.Available).Select(i => i.Text == "" ? "-" : i.Text));
+            menu.Items[4].Available = false;
+            LandeTec.Utils.HideMultipleSeparators(menu.Items);
+            Assert.Equal("Cut - Help", shown());
+            menu.Items[4].Available = true;
+            LandeTec.Utils.HideMultipleSeparators(menu.Items);
+            Assert.Equal("Cut - Group - Help", shown());
         }
 
         /// <summary>The items of the page in view: name, type, position and connections.</summary>
