@@ -367,7 +367,7 @@ namespace MCXDesign
 			{
 				for (int i = 0; i < ViewEditor.Project.Project.ProjectLibraries.Count; i++)
 				{
-					int findVersion = ViewEditor.Project.LibrariesList.FindIndex(f => f.LibraryName == ViewEditor.Project.Project.ProjectLibraries[i].LibraryName);
+					int findVersion = ViewEditor.Project.LibrariesList.FindIndex(f => f.Name == ViewEditor.Project.Project.ProjectLibraries[i].Name);
 					if (findVersion >= 0)
 					{
 						if (ViewEditor.Project.LibrariesList[findVersion].LibraryVersion != ViewEditor.Project.Project.ProjectLibraries[i].LibraryVersion)
@@ -789,6 +789,10 @@ namespace MCXDesign
 						r.Cells[3].Tag = hp.DataType;
 					}
 
+					// Under Mono, setting r.Cells[3] inserts the new cell before the old one
+					// instead of replacing it; the old one is dropped.
+					if (r.Cells.Count > grdProperties.ColumnCount)
+						r.Cells.RemoveAt(4);
 					grdProperties.Rows.Add(r);
 
 
