@@ -1,0 +1,184 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using MCXDesign;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// "7. MCXDesign: generate the controller code on save, and import a .mcxs": the IDE's jobs, each
+    /// in a process of its own (see IdeHarness.cs), and the rules of the code generator.
+    /// </summary>
+    public class CodeGenTests
+    {
+        [Fact]
+        public void SavingAnApplicationWritesCodeThatFollowsTheDiagramAndCompiles()
+        {
+            Ide.Run(this, () =>
+            {
+                string project = Ide.NewProject("Plant");
+                string app = Path.Combine(Path.GetDirectoryName(project), "App");
+                using (Ide ide = Ide.Start(project))
+                {
+                    ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
+                    Tab(ide, "tabUI");
+                    ide.Drop(Block(ide, "Screen"), 96, 96);
+                    Tab(ide, "tabViewLogic");
+                    ide.Drop(Block(ide, "AND"), 96, 96);
+                    ide.Drop(Block(ide, "NOT"), 296, 96);
+                    ide.Drop(Block(ide, "Hotspot"), 496, 296);
+                    ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);      // AND_1.OUT to NOT_1.IN
+                    ide.Drag(296 + 59, 96 + 16, 496 + 5, 296 + 5);     // NOT_1.OUT to the hotspot
+                    ide.Click(ide.Design, "btnSave");
+
+                    string code = File.ReadAllText(Path.Combine(app, "mcxblocks_app.c"));
+                    foreach (string s in new[] { "#include \"Libs/Std/Std.c\"", "bool Hotspot_1;", "struct AND AND_1;", "struct NOT NOT_1;",
+                        "    MyApp_Debugger = 0;\r\n    AND_Execute(me->AND_1);\r\n    me->NOT_1.IN = me->AND_1.OUT;\r\n    NOT_Execute(me->NOT_1);\r\n    Hotspot_1 = me->NOT_1.OUT;\r\n" })
+                        Assert.Contains(s, code);
+                    string ui = File.ReadAllText(Path.Combine(app, "mcxblocks_UI.c"));
+                    foreach (string s in new[] { "struct TVIEW_Screen_1 VIEW_Screen_1;", "VIEW_Screen_1_Debugger = 0;", "VIEW_MainForm_Debugger = 0;\r\n    TVIEW_Screen_1_Execute(VIEW_Screen_1);" })
+                        Assert.Contains(s, ui);
+                    Assert.Equal(0, Tool.Run("dvmcc.exe", app, out string o, "-c", "main.c", "-o", "main.o", "-ep", Tool.Bin));
+                    Assert.True(File.Exists(Path.Combine(app, "main.o")), o);
+
+                    // Sending NOT_1 to the back runs it first; dropping its input's link leaves the input alone.
+                    GraphicItem not = ide.Ui(() => ide.Editor.ProjectView.FindItemByName("NOT_1"));
+                    ide.Ui(() => ide.Editor.SelectItem(not));
+                    ide.Ui(() => Ide.Field<ToolStripItem>(ide.Editor, "mnuSendToBack").PerformClick());
+                    ide.Drag(296 + 5, 96 + 16, 700, 600);
+                    ide.Click(ide.Design, "btnSave");
+                    code = File.ReadAllText(Path.Combine(app, "mcxblocks_app.c"));
+                    Assert.Contains("MyApp_Debugger = 0;\r\n    NOT_Execute(me->NOT_1);\r\n    AND_Execute(me->AND_1);", code);
+                    Assert.DoesNotContain("me->NOT_1.IN =", code);
+                }
+            });
+        }
+
+        [Fact]
+        public void SavingALibraryWritesItsCodeTheBrickTemplateOnceAndTheHelp()
+        {
+            Ide.Run(this, () =>
+            {
+                string dir = Path.Combine(Tool.NewDir(), "Logic");
+                Directory.CreateDirectory(dir);
+                string lib = Path.Combine(dir, "Logic.mcxlib");
+                File.Copy(Path.Combine(Tool.Bin, "..", "tests", "data", "mcxdesign", "Logic.mcxlib"), lib);
+                Func<string, string> read = f => File.ReadAllText(Path.Combine(dir, f));
+                using (Ide ide = Ide.Start(lib))
+                {
+                    ide.Wait(() => ide.Design.Text.Contains("Logic.mcxlib"), "the library");
+                    ide.Click(ide.Design, "btnSave");
+                    foreach (string s in new[] { "#include \"Libs/Std/Std.c\"", "struct Limit\r\n{\r\n    int IN;\r\n    int MAX;\r\n    int OUT;\r\n};", "#include \"Logic_Brick.c\"",
+                        "struct Buffer\r\n{\r\n    bool IN;\r\n    bool OUT;\r\n    struct NOT NOT_1;\r\n    struct NOT NOT_2;\r\n};",
+                        "void Buffer_Execute(struct Buffer *me)\r\n{\r\n    Buffer_Debugger = 0;\r\n    me->NOT_1.IN = me->IN;\r\n    NOT_Execute(me->NOT_1);\r\n    me->NOT_2.IN = me->NOT_1.OUT;\r\n    NOT_Execute(me->NOT_2);\r\n    me->OUT = me->NOT_2.OUT;\r\n}" })
+                        Assert.Contains(s, read("Logic.c"));
+                    Assert.Equal(read("Logic_Brick_Template.c"), read("Logic_Brick.c"));
+                    Assert.Contains("void Limit_Execute(struct Limit *me)\r\n{\r\n}", read("Logic_Brick.c"));
+                    Assert.DoesNotContain("Buffer", read("Logic_Brick.c"));
+                    Assert.Contains("<h2>Limit</h2>\r\n<p>OUT follows IN up to MAX.</p>", read("Help.html"));
+
+                    // The user writes the brick's code; the next save keeps it and takes the help from it.
+                    File.WriteAllText(Path.Combine(dir, "Logic_Brick.c"), read("Logic_Brick.c").Replace("OUT follows IN up to MAX.", "OUT is IN, at most MAX.")
+                        .Replace("struct Limit *me)\r\n{\r\n", "struct Limit *me)\r\n{\r\n    me->OUT = me->IN > me->MAX ? me->MAX : me->IN;\r\n"));
+                    ide.Click(ide.Design, "btnSave");
+                    Assert.Contains("me->OUT = me->IN > me->MAX", read("Logic_Brick.c"));
+                    Assert.Contains("OUT follows IN up to MAX.", read("Logic_Brick_Template.c"));
+                    Assert.Contains("<p>OUT is IN, at most MAX.</p>", read("Help.html"));
+                }
+                File.WriteAllText(Path.Combine(dir, "t.c"), "#include \"Logic.c\"\nstruct Buffer b;\nvoid main() { while (1) { Buffer_Execute(b); } }\n");
+                Assert.Equal(0, Tool.Run("dvmcc.exe", dir, out string o, "-c", "t.c", "-o", "t.o", "-ep", Tool.Bin));
+            });
+        }
+
+        [Fact]
+        public void DroppingAnMcxsAddsItsBoardAndAnUnreadableFileNothing()
+        {
+            Ide.Run(this, () =>
+            {
+                string project = Ide.NewProject("Plant");
+                string broken = Path.Combine(Path.GetDirectoryName(project), "Broken.mcxs");
+                File.WriteAllText(broken, "<MCXShapeData><MCXModel>MCX06C");
+                using (Ide ide = Ide.Start(project))
+                {
+                    ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
+                    Func<int> count = () => ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Count);
+                    int before = count();
+                    DropFile(ide, broken);
+                    Assert.Equal(before, count());
+                    DropFile(ide, Path.ChangeExtension(project, ".mcxs"));
+                    GraphicItem board = ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Last());
+                    Assert.Equal(before + 1, count());
+                    Assert.Equal("MCX06C", board.ItemType);
+                    Assert.Equal("Plant.mcxs", board.Description);
+                    Assert.Equal(new[] { 400, 200 }, new[] { board.x, board.y });
+                    Assert.NotNull(board.LinkedComponent);
+                    Assert.False(string.IsNullOrEmpty(board.Name));
+                }
+            });
+        }
+
+        [Fact]
+        public void TheCodeTakesLinksConstantsDefaultsComponentsAndTheMcxsResources()
+        {
+            Ide.Run(this, () =>
+            {
+                typeof(MCXDesignIDE).Assembly.GetType("MCXDesign.Program").GetMethod("InitDesign").Invoke(null, new object[] { new string[0] });
+                string dir = Tool.NewDir(), project = Path.Combine(dir, "Rules.mcxb");
+                File.Copy(Path.Combine(Tool.Bin, "..", "tests", "data", "mcxdesign", "Rules.mcxb"), project);
+                TProjectManager prj = new TProjectManager();
+                prj.LoadProject(project);
+                var data = new MCXShape.MCXShapeData();
+                data.ParamList.Add(new MCXShape.Parameter { VariableName = "SetPoint", VarType = "S32" });
+                data.ParamList.Add(new MCXShape.Parameter { VariableName = "Level", VarType = "S16", StatusVarSelected = true });
+                data.AlarmList.Add(new MCXShape.Alarm { VariableName = "ALM_High" });
+                data.DigitalOutputInstance.AvailableDigitalOutputNumber = 1;
+                data.DigitalOutputInstance.DOFunctionList.Add(new MCXShape.IOFunction { FunctionDefine = "DO_Not_Used" });
+                data.DigitalOutputInstance.DOFunctionList.Add(new MCXShape.IOFunction { FunctionDefine = "DO_Fan" });
+                data.GeneralStringsInstance.AppStringList.Add(new MCXShape.DescriptionStructure { Name = "Hello", VariableName = "STR_Hello" });
+                data.GeneralStringsInstance.AppStringList.Add(new MCXShape.DescriptionStructure { Name = "Bye", VariableName = "STR Bye" });
+                TCodeGenerator generator = new TCodeGenerator();
+                generator.GenerateCode(prj, new FileInfo(project), data);
+                string code = generator.GetOutputCode();
+
+                foreach (string s in new[] { "persistent long SetPoint;\r\nbool ALM_High;\r\nbool DO1;\r\nbool DO_Fan;\r\n#define STR_Hello 0\r\n#define STR_Bye 1\r\n",
+                    "struct TPump\r\n{\r\n    bool IN;\r\n    float SPEED;\r\n    bool OUT;\r\n    struct NOT NOT_1;\r\n};",
+                    "    Pump_Debugger = 0;\r\n    me->NOT_1.IN = me->IN;\r\n    NOT_Execute(me->NOT_1);\r\n    me->OUT = me->NOT_1.OUT;\r\n}",
+                    "    MyApp_Debugger = 0;\r\n    me->AND_1.IN1 = SetPoint;\r\n    me->AND_1.IN2 = 1;\r\n    AND_Execute(me->AND_1);\r\n" +
+                    "    me->Pump.IN = Level;\r\n    me->Pump.SPEED = 2.5;\r\n    TPump_Execute(me->Pump);\r\n    NOT_Execute(me->NOT_2);\r\n    DO_Fan = me->Pump.OUT;\r\n}" })
+                    Assert.Contains(s, code);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(code, "int Level;"));
+                Assert.DoesNotContain("DO_Not_Used", code);
+
+                Directory.CreateDirectory(Path.Combine(dir, "App"));
+                File.WriteAllText(Path.Combine(dir, "App", "mcxblocks_app.c"), code);
+                File.WriteAllText(Path.Combine(dir, "App", "main.c"), "#include \"mcxblocks_app.c\"\nvoid main() { while (1) { TMyApp_Execute(MyApp); } }\n");
+                Assert.Equal(0, Tool.Run("dvmcc.exe", Path.Combine(dir, "App"), out string o, "-c", "main.c", "-o", "main.o", "-ep", Tool.Bin));
+            });
+        }
+
+        /// <summary>Drops a file from the file manager on the canvas at page point 400, 200.</summary>
+        static void DropFile(Ide ide, string file)
+        {
+            PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
+            ide.Ui(() =>
+            {
+                System.Drawing.Point screen = canvas.PointToScreen(new System.Drawing.Point(400, 200));
+                Ide.Call(ide.Editor, "picView_DragDrop", canvas, new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.Copy));
+            });
+        }
+
+        static void Tab(Ide ide, string tab)
+        {
+            TabControl tabs = Ide.Field<TabControl>(ide.Design, "tabView");
+            ide.Ui(() => tabs.SelectedTab = Ide.Field<TabPage>(ide.Design, tab));
+        }
+
+        static ListViewItem Block(Ide ide, string name)
+        {
+            ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
+            return ide.Ui(() => palette.Items.Cast<ListViewItem>().Single(i => i.Text == name));
+        }
+    }
+}
