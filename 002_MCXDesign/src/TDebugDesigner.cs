@@ -177,14 +177,14 @@ namespace MCXDesign
             {
                 // Deletes only the most recently numbered breakpoint, using the count of
                 // breakpoints set so far.
-                writer.WriteLine("delete breakpoints " + this.breakpoint_count.ToString());
+                Send("delete breakpoints " + this.breakpoint_count.ToString());
             }
             else
             {
                 this.breakpoint_count++;
 
                 sFileLine = StripLineBreaks(sFileLine);
-                writer.WriteLine("break " + sFileLine);
+                Send("break " + sFileLine);
                 this.sBreakLine = sFileLine;
                 this.inputvaltest = StripLineBreaks(sStructRead);
             }
@@ -208,13 +208,13 @@ namespace MCXDesign
                  // Check for pointer instead of struct for outputing the value
                 if (outLine.Data.StartsWith(lastbreak))
                 {
-                    writer.WriteLine("output " + this.inputvaltest);
+                    Send("output " + this.inputvaltest);
                 }
                 
                 // Check for stopping at breakpoints
                 if (outLine.Data.StartsWith("(gdb)") == false)
                 {
-                    writer.WriteLine("continue");
+                    Send("continue");
                 }
                 else if (outLine.Data.StartsWith("(gdb) {"))
                 {
@@ -225,7 +225,7 @@ namespace MCXDesign
                 {
                     FillList(outLine.Data);
                 }
-                sortOutput.Append(outLine.Data);
+                sortOutput.AppendLine(outLine.Data);
 
                 System.Console.WriteLine(outLine.Data);
             }
@@ -272,7 +272,7 @@ namespace MCXDesign
                 process.EnableRaisingEvents = true;
                 process.Exited += new EventHandler(this.process_Exited);
 
-                writer.WriteLine("run");
+                Send("run");
             }
             catch (System.ComponentModel.Win32Exception e)
             {
@@ -299,7 +299,7 @@ namespace MCXDesign
         {
             if (process != null && !process.HasExited)
             {
-                writer.WriteLine("quit");
+                Send("quit");
 
                 // Close releases the process handle without waiting for it to exit.
                 if (process != null)
@@ -313,5 +313,28 @@ namespace MCXDesign
         }
 
         private int breakpoint_count;
+
+        /// <summary>
+        /// Writes a command to the debugger; a debugger that is not running (it did not start, or
+        /// it ended) takes none.
+        /// </summary>
+        private void Send(string command)
+        {
+            try
+            {
+                if (writer != null && process != null && !process.HasExited)
+                    writer.WriteLine(command);
+            }
+            catch (IOException)
+            {
+                // It ended while the command was written.
+            }
+        }
+
+        /// <summary>What the debugger printed since it was started, a line each.</summary>
+        public string GetOutput()
+        {
+            return sortOutput == null ? "" : sortOutput.ToString();
+        }
     }
 }

@@ -162,7 +162,12 @@ namespace MCXDesign
 
 		private void designDebugger_Exited(object sender, EventArgs e)
 		{
+			// A debugger that ends while the grid is shown ended by itself: the user is told what
+			// it said, for example that there is no package to debug.
+			bool running = grdDebugger.Visible;
 			StopDebuggerProcedure();
+			if (running)
+				MessageBox.Show(designDebugger.GetOutput(), "Debugger", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 		}
 
 

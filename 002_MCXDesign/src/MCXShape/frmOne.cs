@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 using System.Windows.Forms;
 using MCXDesign;
 
@@ -76,9 +80,87 @@ namespace MCXShape
             return MCXDesign.Utils.SaveXMLParamsToString(mcxData) != m_SavedData;
         }
 
+        /// <summary>
+        /// Builds the application of the open project in its App folder with the tools beside the
+        /// program: writes the string table of each language (text_&lt;code&gt;.rc) and lists them in
+        /// the package of App/resources.xml, pre-compiles main.c with dvmcc (it takes in the
+        /// sources the block editor writes on save; -pl marks the source lines for the debugger),
+        /// then packs App/app.pk with nvmresc, checked
+        /// against the project's controller. The tools' messages are shown; the first tool that
+        /// fails stops the build, and the message names it.
+        /// </summary>
         public void GenerateAndCompileProcedure()
         {
-            throw new NotImplementedException("8. MCXDesign: compile and debug from the IDE");
+            if (m_FileName == null)
+            {
+                MessageBox.Show("No project is open.", "Save And Compile", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            string app = Path.Combine(Path.GetDirectoryName(m_FileName), "App");
+            string bin = MCXDesign.Program.AppBinPath;
+            StringBuilder log = new StringBuilder();
+            bool ok;
+            try
+            {
+                WriteStringTables(app);
+                ok = RunTool(log, bin, "dvmcc", app, "-c", "main.c", "-o", "main.o", "-pl", "-ep", bin)
+                    && RunTool(log, bin, "nvmresc", app, "-pk", "-c", "resources.xml", "-o", "app.pk", "-march=" + mcxData.MCXModel.ToLower());
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is XmlException || e is Win32Exception)
+            {
+                log.AppendLine(e.Message);
+                ok = false;
+            }
+            MessageBox.Show(log.ToString(), ok ? "Save And Compile" : "Save And Compile failed", MessageBoxButtons.OK, ok ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+        }
+
+        /// <summary>
+        /// One table per language, its lines "id, text" from the application strings; the
+        /// package's text entries of resources.xml are made anew from them, each with its
+        /// language's font (font_WE.bin when none) and that font's .def.
+        /// </summary>
+        private void WriteStringTables(string app)
+        {
+            string resources = Path.Combine(app, "resources.xml");
+            XDocument doc = XDocument.Load(resources);
+            XElement package = doc.Root.Element("package");
+            package.Elements("text").Remove();
+            for (int i = 0; i < mcxData.LanguageList.Count; i++)
+            {
+                Language language = mcxData.LanguageList[i];
+                StringBuilder table = new StringBuilder();
+                for (int s = 0; s < mcxData.GeneralStringsInstance.AppStringList.Count; s++)
+                    table.AppendLine(s + ", \"" + (mcxData.GeneralStringsInstance.AppStringList[s].Name ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+                string rc = "text_" + language.Code + ".rc";
+                File.WriteAllText(Path.Combine(app, rc), table.ToString());
+                string font = String.IsNullOrEmpty(language.FontFileName) ? "font_WE.bin" : language.FontFileName;
+                string def = String.IsNullOrEmpty(language.DefFileName) ? font.Replace(".bin", ".def") : language.DefFileName;
+                package.Add(new XElement("text", new XAttribute("lang", i + 1), new XAttribute("src", rc), new XAttribute("font", font), new XAttribute("chars_file", def)));
+            }
+            doc.Save(resources);
+        }
+
+        /// <summary>Runs a tool of the program's folder in dir, adds what it printed to log; false when it failed.</summary>
+        private static bool RunTool(StringBuilder log, string bin, string tool, string dir, params string[] args)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo(bin + tool + ".exe", "\"" + String.Join("\" \"", args) + "\"");
+            psi.UseShellExecute = false;
+            psi.CreateNoWindow = true;
+            psi.WorkingDirectory = dir;
+            psi.RedirectStandardOutput = true;
+            psi.RedirectStandardError = true;
+            log.AppendLine("> " + tool + " " + String.Join(" ", args));
+            using (Process process = Process.Start(psi))
+            {
+                var errors = process.StandardError.ReadToEndAsync();
+                log.Append(process.StandardOutput.ReadToEnd());
+                log.Append(errors.Result);
+                process.WaitForExit();
+                if (process.ExitCode == 0)
+                    return true;
+                log.AppendLine(tool + " stopped the build (exit code " + process.ExitCode + ").");
+                return false;
+            }
         }
 
         private void SetFileName(string filename)
