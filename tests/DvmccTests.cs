@@ -115,5 +115,14 @@ namespace Tests
             foreach (string s in new[] { "signed_short ok;", "ok = 6;", "ok = (((ok + 1) * 2) - 3);", "ok = dvmcc_CAST(byte, ok);", "ok = ((++ok) ? f() : (-ok));" })
                 Assert.Contains(s, c);
         }
+
+        [Fact]
+        public void LinksABlockOfOneCall()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "one.c"), "int b;\nvoid f(int x) { b = x; }\nvoid main() { f(b); }\n");
+            Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", "one.c", "-o", "one.o", "-ep", Tool.Bin));
+            Assert.Contains("f(b);", Read(d, "main_nvmcc.c"));
+        }
     }
 }

@@ -217,7 +217,8 @@ namespace dvmcc
                 TToken t = tCode.SubTokens[i];
 
                 ret = ParseSubToken(ref t);
-                if (ret == false)
+                // A block of one call is that call itself, whose receiver slot may be empty.
+                if (ret == false && t != null)
                 {
                     // Keywords and names starting with "asm_" are allowed to stay unresolved; any
                     // other unresolved name is reported as undefined.
