@@ -493,7 +493,7 @@ namespace MCXDesign
 
                 if (File.Exists(filename))
                 {
-                    Image Bmp = Image.FromFile(filename);
+                    Image Bmp = Image.FromFile(filename.Replace('\\', Path.DirectorySeparatorChar));
 
                     if (this.ResizeMode == 0) // no resize
                     {

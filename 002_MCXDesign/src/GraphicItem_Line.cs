@@ -48,6 +48,8 @@ namespace MCXDesign
             {
                 LineBreakpoints.Add(new LineBreak(this, this.X1, this.Y1));
             }
+            // A loaded line's break points come back without their line.
+            foreach (LineBreak lb in LineBreakpoints) lb.Line = this;
         }
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)

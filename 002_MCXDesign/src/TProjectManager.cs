@@ -311,8 +311,9 @@ namespace MCXDesign
 		public string Path2ProjectPath(string cFileName) {
 			// The prefix match is case-sensitive, so a path differing only in case is returned
 			// unchanged.
-			if (ProjectBasePath.Length>0 && cFileName.StartsWith(ProjectBasePath))
-				return cFileName.Substring(ProjectBasePath.Length);
+			string basePath=ProjectBasePath.Replace('\\', Path.DirectorySeparatorChar);
+			if (basePath.Length>0 && cFileName.StartsWith(basePath))
+				return cFileName.Substring(basePath.Length);
 			return cFileName;
 		}
 

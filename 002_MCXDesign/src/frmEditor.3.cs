@@ -1085,7 +1085,7 @@ namespace MCXDesign
 				//a @@itemToMove.ID@@
 				int posMoveInParent = 0;
 				int newID = localList[ind].ParentID;
-				while (newID != 0)
+				while (newID != 0 && posMoveInParent >= 0)
 				{
 					posMoveInParent = localList.FindIndex(mItem => mItem.MenuID == newID);
 					if (posMoveInParent >= 0)
