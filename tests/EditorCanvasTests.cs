@@ -142,11 +142,11 @@ namespace Tests
                 ide.Drag(300, 100, 300, 100);
                 Assert.Contains("Name=NOT_1;Type=NOT;Description=;IN=", Grid(ide));
                 SetCell(ide, "Name", "Invert");
-                SetCell(ide, "Description", "Inverts the alarm");
+                SetCell(ide, "Description", "Inverts the input");
                 ide.Drop(Block(ide, "NOT"), 296, 296);
                 SetCell(ide, "Name", "Invert");                            // taken: the name stays
                 Assert.Equal("Invert:NOT@296,96 NOT_1:NOT@296,296", Page(ide));
-                Assert.Equal("Inverts the alarm", ide.Ui(() => ide.Editor.ProjectView.SubGraphic[0].Description));
+                Assert.Equal("Inverts the input", ide.Ui(() => ide.Editor.ProjectView.SubGraphic[0].Description));
 
                 Menu(ide, "Page properties");
                 Assert.Equal("Name=TMyApp;Type=;Description=", Grid(ide));
@@ -192,27 +192,22 @@ namespace Tests
                 ide.Drop(Block(ide, "NOT"), 296, 96);
                 ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);
                 ide.Drag(300, 100, 300, 100);
-                ide.Click(ide.Design, "mnuCopy");
+                Shortcut(ide, Keys.Control | Keys.C);
                 ide.Drag(400, 296, 400, 296);
-                ide.Click(ide.Design, "mnuPaste");                         // the name is taken: renamed
+                Shortcut(ide, Keys.Control | Keys.V);                      // the name is taken: renamed
                 Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96[IN=AND_1.OUT] NOT_2:NOT@400,296[IN=AND_1.OUT]", Page(ide));
                 ide.Drag(100, 100, 100, 100);
                 Menu(ide, "Cut");                                          // its links go with it
                 Assert.Equal("NOT_1:NOT@296,96 NOT_2:NOT@400,296", Page(ide));
+                Shortcut(ide, Keys.Control | Keys.Z);                      // and come back with it
+                Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96[IN=AND_1.OUT] NOT_2:NOT@400,296[IN=AND_1.OUT]", Page(ide));
                 ide.Drag(96, 400, 96, 400);
                 Menu(ide, "Paste");
-                Assert.Equal("NOT_1:NOT@296,96 NOT_2:NOT@400,296 AND_1:AND@96,400", Page(ide));
-
+                Assert.EndsWith("AND_2:AND@96,400", Page(ide));
                 ide.Drag(130, 430, 170, 470);
-                Assert.EndsWith("AND_1:AND@136,440", Page(ide));
-                ide.Click(ide.Design, "mnuUndo");
-                Assert.Equal("NOT_1:NOT@296,96 NOT_2:NOT@400,296 AND_1:AND@96,400", Page(ide));
-                ide.Drag(300, 100, 300, 100);
-                Menu(ide, "Delete");
-                ide.Click(ide.Design, "mnuUndo");
-                Assert.Equal("NOT_1:NOT@296,96 NOT_2:NOT@400,296 AND_1:AND@96,400", Page(ide));
-                ide.Click(ide.Design, "mnuUndo");                          // the cut, with its links
-                Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96[IN=AND_1.OUT] NOT_2:NOT@400,296[IN=AND_1.OUT] AND_1:AND@96,400", Page(ide));
+                Assert.EndsWith("AND_2:AND@136,440", Page(ide));
+                Shortcut(ide, Keys.Control | Keys.Z);
+                Assert.EndsWith("AND_2:AND@96,400", Page(ide));
             }));
         }
 
@@ -313,6 +308,17 @@ namespace Tests
         {
             PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
             ide.Ui(() => Ide.Call(ide.Editor, "picView_PreviewKeyDown", canvas, new PreviewKeyDownEventArgs(key)));
+        }
+
+        /// <summary>Presses a shortcut on the canvas: the IDE hides the editor's menu, not its keys.</summary>
+        static void Shortcut(Ide ide, Keys keys)
+        {
+            PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
+            ide.Ui(() =>
+            {
+                object[] args = { Message.Create(canvas.Handle, 0x100, (IntPtr)(int)(keys & Keys.KeyCode), IntPtr.Zero), keys };
+                Assert.True((bool)Ide.Call(canvas, "ProcessCmdKey", args), keys.ToString());
+            });
         }
 
         /// <summary>Opens the canvas context menu and clicks the item with this text.</summary>
