@@ -219,6 +219,8 @@ namespace Tests
                 Tab(ide, "tabViewLogic");
                 ide.Drop(Block(ide, "AND"), 96, 96);
                 ide.Drop(Block(ide, "Box"), 296, 96);
+                File.Copy(Path.Combine(Ide.Bin, "Images", "DefaultComponent.png"), Path.Combine(Path.GetDirectoryName(ide.Design.CurrentFile.FullName), "pump.png"));
+                SetCell(ide, "AutoShapeImage", "pump.png");                // the picture on its symbol
                 DoubleClick(ide, 300, 100);
                 Assert.Equal("Box_1", ide.Ui(() => ide.Editor.ProjectView.Name));
                 Assert.Equal("tabViewLogic", ide.Ui(() => string.Join(",", Ide.Field<TabControl>(ide.Design, "tabView").TabPages.Cast<TabPage>().Select(t => t.Name))));
@@ -232,9 +234,10 @@ namespace Tests
                 Assert.Equal("tabWire,tabViewLogic,tabUI", ide.Ui(() => string.Join(",", Ide.Field<TabControl>(ide.Design, "tabView").TabPages.Cast<TabPage>().Select(t => t.Name))));
                 Assert.Equal("AND_1:AND@96,96 Box_1:Box@296,96", Page(ide));
                 GraphicItem box = ide.Ui(() => ide.Editor.ProjectView.SubGraphic[1]);
-                Assert.Equal("Text_AppName=Box 1 Text_Hotspot_1=Hotspot 1 Hotspot_1@0,37", ide.Ui(() => string.Join(" ", box.SubGraphic.Where(g => g.Text != null || g is Hotspot)
-                    .Select(g => g is Hotspot ? g.Name + "@" + g.x + "," + g.y : g.Name + "=" + g.Text))));
-                ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 42);              // AND.OUT to the new pin
+                Assert.Equal("Text_AppName=Box 1 MainImage:32x32 Text_Hotspot_1=Hotspot 1 Hotspot_1@0,48", ide.Ui(() => string.Join(" ", box.SubGraphic
+                    .Where(g => g.Text != null || g is Hotspot || g.Name == "MainImage")
+                    .Select(g => g is Hotspot ? g.Name + "@" + g.x + "," + g.y : g.Text == null ? g.Name + ":" + g.CurrentImage.Width + "x" + g.CurrentImage.Height : g.Name + "=" + g.Text))));
+                ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 53);              // AND.OUT to the new pin
                 Assert.Equal("AND_1:AND@96,96 Box_1:Box@296,96[Hotspot_1=AND_1.OUT]", Page(ide));
                 DoubleClick(ide, 300, 100);
                 Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96", Page(ide));

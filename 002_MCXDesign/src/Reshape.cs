@@ -170,7 +170,7 @@ namespace MCXDesign
                     {
                         // GDI+ keeps the file open for as long as this Image lives. The image is
                         // handed to the MainImage graphic below.
-                        img = Image.FromFile(full_image_path);
+                        img = Image.FromFile(full_image_path.Replace('\\', Path.DirectorySeparatorChar));
 
                         image_h = img.Height;
                         image_w = img.Width;
