@@ -32,9 +32,7 @@ namespace Tests
                 Assert.Contains("into this context", DropRefused(ide, setPoint, 300, 200));
 
                 Tab(ide, "tabWire");
-                string logo = Path.Combine(Path.GetDirectoryName(ide.Design.CurrentFile.FullName), "logo.png");
-                File.Copy(Path.Combine(Ide.Bin, "Images", "DefaultComponent.png"), logo);
-                DropFiles(ide, 96, 496, logo);
+                DropFiles(ide, 96, 496, Picture(ide, "logo.png"));
                 GraphicItem image = ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Last());
                 Assert.Equal("Image:logo.png:32", ide.Ui(() => image.ItemType + ":" + image.BackgroundImage + ":" + image.CurrentImage.Width));
             }));
@@ -72,11 +70,8 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "AND"), 96, 96);
-                ide.Drop(Block(ide, "NOT"), 296, 96);
+                AndIntoNot(ide);                                           // AND.OUT to NOT_1.IN
                 ide.Drop(Block(ide, "NOT"), 296, 200);
-                ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);              // AND.OUT to NOT_1.IN
                 ide.Drag(96 + 59, 96 + 24, 296 + 59, 200 + 16);            // AND.OUT to NOT_2.OUT: two outputs
                 ide.Drag(296 + 5, 200 + 16, 296 + 59, 96 + 16);            // NOT_2.IN to NOT_1.OUT, from the input end
                 Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96[IN=AND_1.OUT] NOT_2:NOT@296,200[IN=NOT_1.OUT]", Page(ide));
@@ -108,10 +103,7 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "AND"), 96, 96);
-                ide.Drop(Block(ide, "NOT"), 296, 96);
-                ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);
+                AndIntoNot(ide);
                 ide.Drag(120, 120, 160, 160);                              // moves AND_1 by 40,40
                 Key(ide, Keys.Right);
                 Key(ide, Keys.Down);
@@ -160,9 +152,7 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                string logo = Path.Combine(Path.GetDirectoryName(ide.Design.CurrentFile.FullName), "logo.png");
-                File.Copy(Path.Combine(Ide.Bin, "Images", "DefaultComponent.png"), logo);
-                DropFiles(ide, 96, 496, logo);
+                DropFiles(ide, 96, 496, Picture(ide, "logo.png"));
                 ide.Drag(96 + 32, 496 + 32, 96 + 64, 496 + 48);            // no resize yet: moves it
                 Assert.EndsWith("Image_1:Image@128,512", Page(ide));
                 SetCell(ide, "ResizeMode", "Stretch");
@@ -187,10 +177,7 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "AND"), 96, 96);
-                ide.Drop(Block(ide, "NOT"), 296, 96);
-                ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);
+                AndIntoNot(ide);
                 ide.Drag(300, 100, 300, 100);
                 Shortcut(ide, Keys.Control | Keys.C);
                 ide.Drag(400, 296, 400, 296);
@@ -219,7 +206,7 @@ namespace Tests
                 Tab(ide, "tabViewLogic");
                 ide.Drop(Block(ide, "AND"), 96, 96);
                 ide.Drop(Block(ide, "Box"), 296, 96);
-                File.Copy(Path.Combine(Ide.Bin, "Images", "DefaultComponent.png"), Path.Combine(Path.GetDirectoryName(ide.Design.CurrentFile.FullName), "pump.png"));
+                Picture(ide, "pump.png");
                 SetCell(ide, "AutoShapeImage", "pump.png");                // the picture on its symbol
                 DoubleClick(ide, 300, 100);
                 Assert.Equal("Box_1", ide.Ui(() => ide.Editor.ProjectView.Name));
@@ -263,6 +250,23 @@ namespace Tests
                 edit(ide);
                 ide.Ui(() => ide.Editor.Modified = false);
             }
+        }
+
+        /// <summary>On the logic page: AND_1 at 96,96 with its output wired to NOT_1 at 296,96.</summary>
+        static void AndIntoNot(Ide ide)
+        {
+            Tab(ide, "tabViewLogic");
+            ide.Drop(Block(ide, "AND"), 96, 96);
+            ide.Drop(Block(ide, "NOT"), 296, 96);
+            ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);
+        }
+
+        /// <summary>A 32 by 32 picture in the project's folder: returns its path.</summary>
+        static string Picture(Ide ide, string name)
+        {
+            string file = Path.Combine(Path.GetDirectoryName(ide.Design.CurrentFile.FullName), name);
+            File.Copy(Path.Combine(Ide.Bin, "Images", "DefaultComponent.png"), file);
+            return file;
         }
 
         static void Tab(Ide ide, string tab)
