@@ -240,6 +240,8 @@ namespace MCXDesign
             mnuSwitchApp = Design.toolStrip1.Items.Add("MCXShape", MCXDesign.Properties.Resources.icoShift, mnuSwitchApp_Click);
             mnuSwitchApp.Name = "mnuSwitchApp";
             Design.menuStrip1.Visible = false;
+            // Mono's tool strip panel keeps the hidden menu's row, below which the tool bar is cut off.
+            Design.toolStrip1.Location = new Point(3, 0);
 
             MainForm.Icon = Design.Icon; // Replace system default icon with Design Icon.
 

@@ -867,7 +867,7 @@ namespace MCXDesign
 			// a "../" prefix.
 			string RelLibPath=Path.GetDirectoryName(cLibraryFile)+"/"+Path.GetFileNameWithoutExtension(cLibraryFile);
 			RelLibPath=RelLibPath.Replace(Program.AppBinPath,string.Empty);
-			RelLibPath=RelLibPath.Replace(ProjectBasePath, "../");
+			RelLibPath=RelLibPath.Replace(ProjectBasePath.Replace('\\', Path.DirectorySeparatorChar), "../");
 			RelLibPath=RelLibPath.Replace("\\", "/");
 			
 			// A library name is listed only once even when several files share it.

@@ -11,7 +11,8 @@ namespace MCXDesign
 {
     public class frmAbout : System.Windows.Forms.Form
     {
-        public const string LatestVersionUrl = "http://updates.vendor.example/MCXDesignLastVer.webver";
+        // A setting, so that a try or a test points the update check at this machine.
+        public static string LatestVersionUrl = "http://updates.vendor.example/MCXDesignLastVer.webver";
         private Utils.TWebVersionChecker WebVersion;
 
     #region Designer Code

@@ -292,6 +292,11 @@ namespace MCXDesign
 				{
 					mnuSave_Click(null, null);
 				}
+				// Discarded: an exit raises the closing twice (the MDI parent's, then its own).
+				if (res == DialogResult.No)
+				{
+					ViewEditor.Modified = false;
+				}
 			}
 			return false;
 		}
