@@ -219,7 +219,7 @@ namespace Tests
 
                     ide.Click(ide.Design, "mnuOpenLastPrj");
                     Tab(ide, "tabViewLogic");
-                    Assert.Equal("AND Hotspot NOT PUMP", ide.Ui(() => string.Join(" ", Ide.Field<ListView>(ide.Design, "lvComponents").Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n))));
+                    Assert.Equal("AND Hotspot NOT PUMP VALVE", ide.Ui(() => string.Join(" ", Ide.Field<ListView>(ide.Design, "lvComponents").Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n))));
                     ide.Click(ide.Design, "btnSave");
                     Assert.Contains("<LibraryFile>../Libs/Pumps/Pumps</LibraryFile>", File.ReadAllText(project));
 
@@ -263,6 +263,13 @@ namespace Tests
                 Form help = ide.WaitForm(f => f is frmHelp && f.Visible);
                 Assert.Equal("PUMP\nRuns the pump while RUN is true.", ide.Ui(() => Ide.Field<RichTextBox>(help, "txtPage").Text));
                 ide.Ui(() => help.Close());
+                ListViewItem valve = Block(ide, "VALVE");
+                ide.Ui(() => valve.Selected = true);
+                ide.Click(ide.Design, "toolStripMenuComponentHelp");
+                help = ide.WaitForm(f => f is frmHelp && f.Visible);
+                RichTextBox page = Ide.Field<RichTextBox>(help, "txtPage");
+                Assert.Equal("Pump blocks\nBlocks that run pumps and valves.\nVALVE\nOpens the valve while OPEN is true.", ide.Ui(() => page.Text));
+                Assert.Equal(ide.Ui(() => page.Text.IndexOf("VALVE")), ide.Ui(() => page.SelectionStart));
 
                 frmAbout.LatestVersionUrl = new Uri(Path.Combine(Pumps, "..", "MCXDesignLastVer.webver")).AbsoluteUri;
                 Form about = About(ide);

@@ -1100,6 +1100,7 @@ namespace MCXDesign
 						}
 
 					}
+					else break;	// a parent that is not in the list ends the genealogy
 				}
 
 			}
