@@ -1637,16 +1637,17 @@ namespace MCXDesign
     }
 
     /// <summary>
-    /// Index of the requested paper size, else A4, else the first size the printer reports.
+    /// Index of the requested paper size, else A4, else the first size the printer reports. Mono
+    /// reports a printer's sizes as Custom: their names tell A3 and A4.
     /// </summary>
     private int GetPaperSizeKindIndex(PrintDocument printDoc, PaperKind pk)
     {
         for (int n = 0; n < printDoc.PrinterSettings.PaperSizes.Count; n++)
-            if (printDoc.PrinterSettings.PaperSizes[n].Kind == pk)
+            if (printDoc.PrinterSettings.PaperSizes[n].Kind == pk || printDoc.PrinterSettings.PaperSizes[n].PaperName == pk.ToString())
                 return n;
 
         for (int n = 0; n < printDoc.PrinterSettings.PaperSizes.Count; n++)
-            if (printDoc.PrinterSettings.PaperSizes[n].Kind == PaperKind.A4)
+            if (printDoc.PrinterSettings.PaperSizes[n].Kind == PaperKind.A4 || printDoc.PrinterSettings.PaperSizes[n].PaperName == "A4")
                 return n;
 
         return 0;
