@@ -26,21 +26,21 @@ namespace Tests
                 {
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "toolStripMenuAddResource").PerformClick());
                     Function(ide, 2, "F1", "DI_Pump", "Pump running");
-                    Assert.Contains("<FunctionDefine>DI_Pump</FunctionDefine>", File.ReadAllText(data));
+                    Written(ide, data, "<FunctionDefine>DI_Pump</FunctionDefine>");
                     Assert.Equal("Pump running", ide.Ui(() => Resource(ide, "DI_Pump").Text));
 
                     Select(ide, "DI_Pump", "toolStripInsertResource");
                     Function(ide, null, "F0", "DI_Fan", "Fan running");
-                    Assert.Matches("DI_Not_Used.*DI_Fan.*DI_Pump", File.ReadAllText(data).Replace("\n", ""));
+                    Written(ide, data, "DI_Not_Used.*DI_Fan.*DI_Pump");
 
                     Select(ide, "DI_Pump", "toolStripEditResource");
                     Function(ide, null, "F2", null, "Pump on");
-                    Assert.Matches("<FunctionID>1</FunctionID>\\s*<FunctionCode>F2</FunctionCode>\\s*<FunctionDefine>DI_Pump</FunctionDefine>\\s*<FunctionDescription>Pump on</FunctionDescription>", File.ReadAllText(data));
+                    Written(ide, data, "<FunctionID>1</FunctionID>\\s*<FunctionCode>F2</FunctionCode>\\s*<FunctionDefine>DI_Pump</FunctionDefine>\\s*<FunctionDescription>Pump on</FunctionDescription>");
 
                     Select(ide, "DI_Fan", "toolStripMenuRemoveResource");
                     Assert.Equal("Do you want to remove the selected Virtual Function?", ide.Answer("Yes"));
-                    ide.Wait(() => Resource(ide, "DI_Fan") == null, "the removal");
-                    Assert.DoesNotContain("DI_Fan", File.ReadAllText(data));
+                    Written(ide, data, "^(?!.*DI_Fan)");
+                    Assert.Null(ide.Ui(() => Resource(ide, "DI_Fan")));
                 }
             });
         }
@@ -180,7 +180,7 @@ namespace Tests
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "toolStripMenuAddResource").PerformClick());
                     Function(ide, 2, "F1", "DI_Pump", "Pump running");
                     Tab(ide, "tabViewLogic");
-                    ide.Drop(ide.Ui(() => Resource(ide, "DI_Pump")), 96, 96);
+                    ide.Drop(ide.Wait(() => Resource(ide, "DI_Pump"), "DI_Pump in the tree"), 96, 96);
                     Assert.Equal("MCXVirtualDI", ide.Ui(() => ide.Editor.ProjectView.FindItemByName("DI_Pump").ItemType));
                     Select(ide, "DI_Pump", "toolStripMenuRemoveResource");
                     Assert.Equal("You can not remove the selected function: it is in use: \r\n\r\nUSED IN LOGIC SHEET\r\n", ide.Answer("OK"));
@@ -383,6 +383,12 @@ namespace Tests
                 ((Button)dialog.Controls["btnOK"]).PerformClick();
             });
             Closed(ide, dialog);
+        }
+
+        /// <summary>Waits until the command that writes the file has written what matches the pattern.</summary>
+        static void Written(Ide ide, string file, string pattern)
+        {
+            ide.Wait(() => System.Text.RegularExpressions.Regex.IsMatch(File.ReadAllText(file), pattern, System.Text.RegularExpressions.RegexOptions.Singleline), pattern);
         }
 
         /// <summary>Waits until a dialog has closed and the command that opened it has ended.</summary>
