@@ -274,7 +274,10 @@ namespace Tests
                 frmAbout.LatestVersionUrl = new Uri(Path.Combine(Pumps, "..", "MCXDesignLastVer.webver")).AbsoluteUri;
                 Form about = About(ide);
                 Assert.Equal("There is a new version available!", ide.Answer("OK"));
-                Assert.Equal("Version 1.00.0000 Version 9.99 is out", ide.Ui(() => Ide.Field<Label>(about, "labelVer").Text + " " + Ide.Field<LinkLabel>(about, "lblNewVersion").Text));
+                LinkLabel download = Ide.Field<LinkLabel>(about, "lblNewVersion");
+                Assert.Equal("Version 1.00.0000 Version 9.99 is out", ide.Ui(() => Ide.Field<Label>(about, "labelVer").Text + " " + download.Text));
+                ide.Ui(() => Ide.Call(about, "lblNewVersion_LinkClicked", download, new LinkLabelLinkClickedEventArgs(download.Links[0])));
+                ide.Wait(() => File.ReadAllText(opened + ".txt").Trim() == "http://localhost/MCXDesign.zip", "the download page");
                 ide.Ui(() => Ide.Field<Button>(about, "btnOK").PerformClick());
                 frmAbout.LatestVersionUrl = new Uri(Path.Combine(Pumps, "None.webver")).AbsoluteUri;
                 about = About(ide);

@@ -783,6 +783,21 @@ namespace MCXDesign
 
         #region Tools
         /// <summary>
+        /// Mono opens no document through the shell ("Access denied"): there the desktop's
+        /// xdg-open opens it (or the address).
+        /// </summary>
+        public static void StartDocument(System.Diagnostics.Process pr)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                pr.StartInfo.Arguments = "\"" + pr.StartInfo.FileName.Replace('\\', Path.DirectorySeparatorChar) + "\"";
+                pr.StartInfo.FileName = "xdg-open";
+                pr.StartInfo.UseShellExecute = false;
+            }
+            pr.Start();
+        }
+
+        /// <summary>
         /// Example: "a.txt" with ".xml" gives "a.xml". A name without an extension just gets
         /// cNewExt appended, so cNewExt must include its dot.
         /// </summary>

@@ -107,7 +107,9 @@ namespace MCXDesign
 				&& Uri.TryCreate(WebVersion.DownloadUrl, UriKind.Absolute, out downloadUri)
 				&& (downloadUri.Scheme == Uri.UriSchemeHttp || downloadUri.Scheme == Uri.UriSchemeHttps))
 			{
-				System.Diagnostics.Process.Start(downloadUri.AbsoluteUri);
+				System.Diagnostics.Process pr = new System.Diagnostics.Process();
+				pr.StartInfo.FileName = downloadUri.AbsoluteUri;
+				Utils.StartDocument(pr);
 			}
 		}
 

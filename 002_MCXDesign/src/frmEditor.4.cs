@@ -519,7 +519,7 @@ namespace MCXDesign
                             pr.EnableRaisingEvents = false;
                             pr.StartInfo.FileName = ResPath + Component.Name + ".pdf";
                             pr.StartInfo.Arguments = "";
-                            StartDocument(pr);
+                            Utils.StartDocument(pr);
 
                             return;
                         }
@@ -537,23 +537,8 @@ namespace MCXDesign
                 pr.EnableRaisingEvents = false;
                 pr.StartInfo.FileName = Program.AppBinPath + "Help\\MCXDesign_Help.pdf";
                 pr.StartInfo.Arguments = "";
-                StartDocument(pr);
+                Utils.StartDocument(pr);
             }
-        }
-
-        /// <summary>
-        /// Mono opens no document through the shell ("Access denied"): there the desktop's
-        /// xdg-open opens it.
-        /// </summary>
-        private static void StartDocument(Process pr)
-        {
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
-            {
-                pr.StartInfo.Arguments = "\"" + pr.StartInfo.FileName.Replace('\\', Path.DirectorySeparatorChar) + "\"";
-                pr.StartInfo.FileName = "xdg-open";
-                pr.StartInfo.UseShellExecute = false;
-            }
-            pr.Start();
         }
 
         /// <summary>
