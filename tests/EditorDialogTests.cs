@@ -300,7 +300,10 @@ namespace Tests
             return ide;
         }
 
-        /// <summary>The library of tests/data/mcxdesign: a PUMP component and its help page.</summary>
+        /// <summary>
+        /// The library of tests/data/mcxdesign: PUMP with its own help page, VALVE with a part of
+        /// the library's help.html.
+        /// </summary>
         static string Pumps => Path.Combine(Tool.Bin, "..", "tests", "data", "mcxdesign", "Pumps");
 
         static MCXBlocksGlobalSettings Settings()
@@ -394,11 +397,10 @@ namespace Tests
             ide.Wait(() => System.Text.RegularExpressions.Regex.IsMatch(File.ReadAllText(file), pattern, System.Text.RegularExpressions.RegexOptions.Singleline), pattern);
         }
 
-        /// <summary>Waits until a dialog has closed and the command that opened it has ended.</summary>
+        /// <summary>Waits until a dialog has closed; the command that opened it goes on after.</summary>
         static void Closed(Ide ide, Form dialog)
         {
             ide.Wait(() => !dialog.Visible, "the dialog to close");
-            ide.Ui(() => { });
         }
     }
 }
