@@ -519,7 +519,7 @@ namespace MCXDesign
                             pr.EnableRaisingEvents = false;
                             pr.StartInfo.FileName = ResPath + Component.Name + ".pdf";
                             pr.StartInfo.Arguments = "";
-                            pr.Start();
+                            Utils.StartDocument(pr);
 
                             return;
                         }
@@ -537,10 +537,9 @@ namespace MCXDesign
                 pr.EnableRaisingEvents = false;
                 pr.StartInfo.FileName = Program.AppBinPath + "Help\\MCXDesign_Help.pdf";
                 pr.StartInfo.Arguments = "";
-                pr.Start();
+                Utils.StartDocument(pr);
             }
         }
-
 
         /// <summary>
         /// Rewrites Description on the direct children of grp. Physical I/O gets
