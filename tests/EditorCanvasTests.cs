@@ -25,7 +25,9 @@ namespace Tests
                 TreeNode setPoint = ide.Ui(() => resources.Nodes.Find("SetPoint", true).Single());
                 ide.Drop(setPoint, 96, 200);
                 ide.Drop(ide.Ui(() => resources.Nodes.Find("DI_Reset", true).Single()), 96, 296);
-                Assert.Equal("AND_1:AND@96,96 SetPoint:MCXParameter@96,200 DI_Reset:MCXVirtualDI@96,296", Page(ide));
+                ide.Drop(ide.Ui(() => resources.Nodes.Find("AL_High", true).Single()), 96, 392);
+                ide.Drop(ide.Ui(() => resources.Nodes.Find("STR_Hello", true).Single()), 96, 488);
+                Assert.Equal("AND_1:AND@96,96 SetPoint:MCXParameter@96,200 DI_Reset:MCXVirtualDI@96,296 AL_High:MCXAlarm@96,392 STR_Hello:MCXString@96,488", Page(ide));
                 Assert.Equal("SP - Set point", ide.Ui(() => ide.Editor.ProjectView.SubGraphic[1].Description));
                 Assert.Contains("already present", DropRefused(ide, setPoint, 300, 200));
                 Tab(ide, "tabUI");
@@ -232,8 +234,8 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts the IDE on a new project whose .mcxs holds a parameter and a virtual digital
-        /// input, runs edit on it, and closes it without the save prompt.
+        /// Starts the IDE on a new project whose .mcxs holds a parameter, a virtual digital
+        /// input, an alarm and a string, runs edit on it, and closes it without the save prompt.
         /// </summary>
         static void Edit(Action<Ide> edit)
         {
@@ -241,7 +243,9 @@ namespace Tests
             string data = Path.ChangeExtension(project, ".mcxs");
             File.WriteAllText(data, File.ReadAllText(data)
                 .Replace("</MCXShapeData>", "<ParamList><Parameter><ParentID>2</ParentID><Label>SP</Label><VariableName>SetPoint</VariableName>"
-                    + "<Description>Set point</Description></Parameter></ParamList></MCXShapeData>")
+                    + "<Description>Set point</Description></Parameter></ParamList><AlarmList><Alarm><VariableName>AL_High</VariableName></Alarm></AlarmList>"
+                    + "<GeneralStringsInstance><AppStringList><DescriptionStructure><Name>Hello</Name><VariableName>STR_Hello</VariableName>"
+                    + "</DescriptionStructure></AppStringList></GeneralStringsInstance></MCXShapeData>")
                 .Replace("</DIFunctionList>", "<IOFunction><FunctionID>1</FunctionID><FunctionDefine>DI_Reset</FunctionDefine>"
                     + "<FunctionDescription>Reset</FunctionDescription></IOFunction></DIFunctionList>"));
             using (Ide ide = Ide.Start(project))
