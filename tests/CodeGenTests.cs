@@ -23,12 +23,12 @@ namespace Tests
                 using (Ide ide = Ide.Start(project))
                 {
                     ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
-                    Tab(ide, "tabUI");
-                    ide.Drop(Block(ide, "Screen"), 96, 96);
-                    Tab(ide, "tabViewLogic");
-                    ide.Drop(Block(ide, "AND"), 96, 96);
-                    ide.Drop(Block(ide, "NOT"), 296, 96);
-                    ide.Drop(Block(ide, "Hotspot"), 496, 296);
+                    ide.Tab("tabUI");
+                    ide.Drop(ide.Block("Screen"), 96, 96);
+                    ide.Tab("tabViewLogic");
+                    ide.Drop(ide.Block("AND"), 96, 96);
+                    ide.Drop(ide.Block("NOT"), 296, 96);
+                    ide.Drop(ide.Block("Hotspot"), 496, 296);
                     ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);      // AND_1.OUT to NOT_1.IN
                     ide.Drag(296 + 59, 96 + 16, 496 + 5, 296 + 5);     // NOT_1.OUT to the hotspot
                     ide.Click(ide.Design, "btnSave");
@@ -105,9 +105,9 @@ namespace Tests
                     ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
                     Func<int> count = () => ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Count);
                     int before = count();
-                    DropFile(ide, broken);
+                    ide.DropFiles(400, 200, broken);
                     Assert.Equal(before, count());
-                    DropFile(ide, Path.ChangeExtension(project, ".mcxs"));
+                    ide.DropFiles(400, 200, Path.ChangeExtension(project, ".mcxs"));
                     GraphicItem board = ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Last());
                     Assert.Equal(before + 1, count());
                     Assert.Equal("MCX06C", board.ItemType);
@@ -156,29 +156,6 @@ namespace Tests
                 File.WriteAllText(Path.Combine(dir, "App", "main.c"), "#include \"mcxblocks_app.c\"\nvoid main() { while (1) { TMyApp_Execute(MyApp); } }\n");
                 Assert.Equal(0, Tool.Run("dvmcc.exe", Path.Combine(dir, "App"), out string o, "-c", "main.c", "-o", "main.o", "-ep", Tool.Bin));
             });
-        }
-
-        /// <summary>Drops a file from the file manager on the canvas at page point 400, 200.</summary>
-        static void DropFile(Ide ide, string file)
-        {
-            PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
-            ide.Ui(() =>
-            {
-                System.Drawing.Point screen = canvas.PointToScreen(new System.Drawing.Point(400, 200));
-                Ide.Call(ide.Editor, "picView_DragDrop", canvas, new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.Copy));
-            });
-        }
-
-        static void Tab(Ide ide, string tab)
-        {
-            TabControl tabs = Ide.Field<TabControl>(ide.Design, "tabView");
-            ide.Ui(() => tabs.SelectedTab = Ide.Field<TabPage>(ide.Design, tab));
-        }
-
-        static ListViewItem Block(Ide ide, string name)
-        {
-            ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
-            return ide.Ui(() => palette.Items.Cast<ListViewItem>().Single(i => i.Text == name));
         }
     }
 }

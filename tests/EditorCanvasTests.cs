@@ -19,8 +19,8 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "AND"), 96, 96);
+                ide.Tab("tabViewLogic");
+                ide.Drop(ide.Block("AND"), 96, 96);
                 TreeView resources = Ide.Field<TreeView>(ide.Design, "tvResourceBrowser");
                 TreeNode setPoint = ide.Ui(() => resources.Nodes.Find("SetPoint", true).Single());
                 ide.Drop(setPoint, 96, 200);
@@ -30,11 +30,11 @@ namespace Tests
                 Assert.Equal("AND_1:AND@96,96 SetPoint:MCXParameter@96,200 DI_Reset:MCXVirtualDI@96,296 AL_High:MCXAlarm@96,392 STR_Hello:MCXString@96,488", Page(ide));
                 Assert.Equal("SP - Set point", ide.Ui(() => ide.Editor.ProjectView.SubGraphic[1].Description));
                 Assert.Contains("already present", DropRefused(ide, setPoint, 300, 200));
-                Tab(ide, "tabUI");
+                ide.Tab("tabUI");
                 Assert.Contains("into this context", DropRefused(ide, setPoint, 300, 200));
 
-                Tab(ide, "tabWire");
-                DropFiles(ide, 96, 496, Picture(ide, "logo.png"));
+                ide.Tab("tabWire");
+                ide.DropFiles(96, 496, Picture(ide, "logo.png"));
                 GraphicItem image = ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Last());
                 Assert.Equal("Image:logo.png:32", ide.Ui(() => image.ItemType + ":" + image.BackgroundImage + ":" + image.CurrentImage.Width));
             }));
@@ -45,24 +45,24 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                Assert.Contains("a MCX BOARD is already present", DropRefused(ide, Block(ide, "MCX06C"), 96, 96));
-                ide.Drop(Block(ide, "EXC06D"), 96, 96);
-                Assert.Contains("a MCX EXPANSION is already present", DropRefused(ide, Block(ide, "EXC06D"), 96, 296));
+                Assert.Contains("a MCX BOARD is already present", DropRefused(ide, ide.Block("MCX06C"), 96, 96));
+                ide.Drop(ide.Block("EXC06D"), 96, 96);
+                Assert.Contains("a MCX EXPANSION is already present", DropRefused(ide, ide.Block("EXC06D"), 96, 296));
                 Assert.Equal("MCX06C_BOARD:MCX06C@688,240 EXC06D_1:EXC06D@96,96", Page(ide));
 
-                Tab(ide, "tabUI");
-                ide.Drop(Block(ide, "Screen"), 96, 96);
+                ide.Tab("tabUI");
+                ide.Drop(ide.Block("Screen"), 96, 96);
                 DoubleClick(ide, 100, 100);
-                ide.Drop(Block(ide, "DisplayMCX06C"), 96, 96);
-                Assert.Contains("already present", DropRefused(ide, Block(ide, "DisplayMCX06C"), 96, 296));
+                ide.Drop(ide.Block("DisplayMCX06C"), 96, 96);
+                Assert.Contains("already present", DropRefused(ide, ide.Block("DisplayMCX06C"), 96, 296));
                 Assert.Equal("DisplayMCX06C_1:DisplayMCX06C@96,96", Page(ide));
                 ide.Click(ide.Design, "btnExitGroup");
 
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "Box"), 96, 96);
+                ide.Tab("tabViewLogic");
+                ide.Drop(ide.Block("Box"), 96, 96);
                 DoubleClick(ide, 100, 100);
-                ide.Drop(Block(ide, "SkipBox"), 96, 96);
-                Assert.Contains("a SkipBox Brick is already present", DropRefused(ide, Block(ide, "SkipBox"), 96, 296));
+                ide.Drop(ide.Block("SkipBox"), 96, 96);
+                Assert.Contains("a SkipBox Brick is already present", DropRefused(ide, ide.Block("SkipBox"), 96, 296));
                 Assert.Equal("SkipBox_1:SkipBox@96,96", Page(ide));
             }));
         }
@@ -73,16 +73,16 @@ namespace Tests
             Ide.Run(this, () => Edit(ide =>
             {
                 AndIntoNot(ide);                                           // AND.OUT to NOT_1.IN
-                ide.Drop(Block(ide, "NOT"), 296, 200);
+                ide.Drop(ide.Block("NOT"), 296, 200);
                 ide.Drag(96 + 59, 96 + 24, 296 + 59, 200 + 16);            // AND.OUT to NOT_2.OUT: two outputs
                 ide.Drag(296 + 5, 200 + 16, 296 + 59, 96 + 16);            // NOT_2.IN to NOT_1.OUT, from the input end
                 Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96[IN=AND_1.OUT] NOT_2:NOT@296,200[IN=NOT_1.OUT]", Page(ide));
                 ide.Drag(296 + 5, 96 + 16, 200, 400);                      // NOT_1.IN dropped on nothing
                 Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96 NOT_2:NOT@296,200[IN=NOT_1.OUT]", Page(ide));
 
-                Tab(ide, "tabWire");                                       // the board MCX06C_BOARD stands at 688,240
-                ide.Drop(Block(ide, "AI_NTC-10K"), 96, 96);
-                ide.Drop(Block(ide, "DI_NO"), 96, 400);
+                ide.Tab("tabWire");                                       // the board MCX06C_BOARD stands at 688,240
+                ide.Drop(ide.Block("AI_NTC-10K"), 96, 96);
+                ide.Drop(ide.Block("DI_NO"), 96, 400);
                 ide.Drag(96 + 216, 96 + 18, 688 + 5, 240 + 155);           // AI to DI_1: another type
                 ide.Drag(96 + 216, 96 + 18, 688 + 5, 240 + 95);            // NTC to AI_4, which takes only active signals
                 Assert.DoesNotContain("=AI_NTC-10K_1", Page(ide));
@@ -137,7 +137,7 @@ namespace Tests
                 Assert.Contains("Name=NOT_1;Type=NOT;Description=;IN=", Grid(ide));
                 SetCell(ide, "Name", "Invert");
                 SetCell(ide, "Description", "Inverts the input");
-                ide.Drop(Block(ide, "NOT"), 296, 296);
+                ide.Drop(ide.Block("NOT"), 296, 296);
                 SetCell(ide, "Name", "Invert");                            // taken: the name stays
                 Assert.Equal("Invert:NOT@296,96 NOT_1:NOT@296,296", Page(ide));
                 Assert.Equal("Inverts the input", ide.Ui(() => ide.Editor.ProjectView.SubGraphic[0].Description));
@@ -154,14 +154,14 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                DropFiles(ide, 96, 496, Picture(ide, "logo.png"));
+                ide.DropFiles(96, 496, Picture(ide, "logo.png"));
                 ide.Drag(96 + 32, 496 + 32, 96 + 64, 496 + 48);            // no resize yet: moves it
                 Assert.EndsWith("Image_1:Image@128,512", Page(ide));
                 SetCell(ide, "ResizeMode", "Stretch");
                 ide.Drag(128 + 32, 512 + 32, 128 + 64, 512 + 48);
                 Assert.Equal("64x48", ide.Ui(() => ide.Editor.SelectedItem.width + "x" + ide.Editor.SelectedItem.height));
 
-                ide.Drop(Block(ide, "Line"), 96, 304);                     // from 96,304 to 196,304
+                ide.Drop(ide.Block("Line"), 96, 304);                     // from 96,304 to 196,304
                 ide.Drag(150, 304, 150, 304);
                 Menu(ide, "Split line");
                 Assert.Equal("152,304 192,304", Points(ide));
@@ -205,16 +205,16 @@ namespace Tests
         {
             Ide.Run(this, () => Edit(ide =>
             {
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "AND"), 96, 96);
-                ide.Drop(Block(ide, "Box"), 296, 96);
+                ide.Tab("tabViewLogic");
+                ide.Drop(ide.Block("AND"), 96, 96);
+                ide.Drop(ide.Block("Box"), 296, 96);
                 Picture(ide, "pump.png");
                 SetCell(ide, "AutoShapeImage", "pump.png");                // the picture on its symbol
                 DoubleClick(ide, 300, 100);
                 Assert.Equal("Box_1", ide.Ui(() => ide.Editor.ProjectView.Name));
                 Assert.Equal("tabViewLogic", ide.Ui(() => string.Join(",", Ide.Field<TabControl>(ide.Design, "tabView").TabPages.Cast<TabPage>().Select(t => t.Name))));
-                ide.Drop(Block(ide, "NOT"), 200, 96);
-                ide.Drop(Block(ide, "Hotspot"), 48, 96);
+                ide.Drop(ide.Block("NOT"), 200, 96);
+                ide.Drop(ide.Block("Hotspot"), 48, 96);
                 SetCell(ide, "Input", true);
                 ide.Drag(200 + 5, 96 + 16, 48 + 5, 96 + 5);                // NOT.IN to the box's input
                 Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96", Page(ide));
@@ -259,9 +259,9 @@ namespace Tests
         /// <summary>On the logic page: AND_1 at 96,96 with its output wired to NOT_1 at 296,96.</summary>
         static void AndIntoNot(Ide ide)
         {
-            Tab(ide, "tabViewLogic");
-            ide.Drop(Block(ide, "AND"), 96, 96);
-            ide.Drop(Block(ide, "NOT"), 296, 96);
+            ide.Tab("tabViewLogic");
+            ide.Drop(ide.Block("AND"), 96, 96);
+            ide.Drop(ide.Block("NOT"), 296, 96);
             ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);
         }
 
@@ -273,36 +273,11 @@ namespace Tests
             return file;
         }
 
-        static void Tab(Ide ide, string tab)
-        {
-            TabControl tabs = Ide.Field<TabControl>(ide.Design, "tabView");
-            ide.Ui(() => tabs.SelectedTab = Ide.Field<TabPage>(ide.Design, tab));
-        }
-
-        static ListViewItem Block(Ide ide, string name)
-        {
-            ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
-            return ide.Ui(() => palette.Items.Cast<ListViewItem>().Single(i => i.Text == name));
-        }
-
         /// <summary>Drops data where it is refused: returns the message shown.</summary>
         static string DropRefused(Ide ide, object data, int x, int y)
         {
-            PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
-            ide.Post(() => Ide.Call(ide.Editor, "picView_DragDrop", canvas, DropAt(canvas, new DataObject(data), x, y)));
+            ide.Post(() => Ide.Call(ide.Editor, "picView_DragDrop", ide.Canvas, ide.DropAt(data, x, y)));
             return ide.Answer("OK");
-        }
-
-        static void DropFiles(Ide ide, int x, int y, params string[] files)
-        {
-            PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
-            ide.Ui(() => Ide.Call(ide.Editor, "picView_DragDrop", canvas, DropAt(canvas, new DataObject(DataFormats.FileDrop, files), x, y)));
-        }
-
-        static DragEventArgs DropAt(Control canvas, IDataObject data, int x, int y)
-        {
-            System.Drawing.Point screen = canvas.PointToScreen(new System.Drawing.Point(x, y));
-            return new DragEventArgs(data, 0, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.Move);
         }
 
         static void DoubleClick(Ide ide, int x, int y)

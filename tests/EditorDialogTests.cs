@@ -54,14 +54,14 @@ namespace Tests
                 {
                     ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
                     Func<string> page = () => ide.Ui(() => ide.Editor.ProjectView.Name + ": " + string.Join(" ", palette.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n)));
-                    Tab(ide, "tabUI");
+                    ide.Tab("tabUI");
                     Assert.Equal("UI: Frame Screen", page());
-                    Tab(ide, "tabWire");
+                    ide.Tab("tabWire");
                     Assert.StartsWith("Wire: ", page());
                     Assert.Contains(" MCX06C", page());
-                    Tab(ide, "tabViewLogic");
+                    ide.Tab("tabViewLogic");
                     Assert.Equal("TMyApp: AND Box Hotspot NOT", page());
-                    ide.Drop(Block(ide, "AND"), 96, 96);
+                    ide.Drop(ide.Block("AND"), 96, 96);
 
                     string plain = Drawing(ide);
                     ide.Click(ide.Design, "btnZoomIn");
@@ -100,8 +100,8 @@ namespace Tests
                     "<ParamList><Parameter><ParentID>2</ParentID><Label>P01</Label><VariableName>PAR_SetPoint</VariableName><Description>Set point</Description></Parameter></ParamList><LanguageList>"));
                 using (Ide ide = Open(project))
                 {
-                    Tab(ide, "tabViewLogic");
-                    ide.Drop(Block(ide, "NOT"), 296, 96);
+                    ide.Tab("tabViewLogic");
+                    ide.Drop(ide.Block("NOT"), 296, 96);
                     ide.Drop(ide.Ui(() => Resource(ide, "PAR_SetPoint")), 96, 96);
                     ide.Drag(300, 100, 300, 100);
 
@@ -140,10 +140,10 @@ namespace Tests
                 string project = Ide.NewProject("Plant");
                 using (Ide ide = Open(project))
                 {
-                    Tab(ide, "tabViewLogic");
-                    ide.Drop(Block(ide, "AND"), 96, 96);
-                    ide.Drop(Block(ide, "NOT"), 296, 96);
-                    ide.Drop(Block(ide, "Hotspot"), 96, 296);
+                    ide.Tab("tabViewLogic");
+                    ide.Drop(ide.Block("AND"), 96, 96);
+                    ide.Drop(ide.Block("NOT"), 296, 96);
+                    ide.Drop(ide.Block("Hotspot"), 96, 296);
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Editor, "mnuExecutionOrder").PerformClick());
                     Form order = ide.WaitForm(f => f is frmExecutionOrder && f.Visible);
                     ListView rows = Ide.Field<ListView>(order, "lvOrder");
@@ -163,7 +163,7 @@ namespace Tests
                     ide.Click(ide.Design, "btnSave");
                     ide.Click(ide.Design, "mnuOpenLastPrj");
                     Assert.True(ide.Ui(() => order.IsDisposed));
-                    Tab(ide, "tabViewLogic");
+                    ide.Tab("tabViewLogic");
                     Assert.Equal("Hotspot_1 AND_1 NOT_1", Names(ide));
                 }
             });
@@ -179,7 +179,7 @@ namespace Tests
                 {
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "toolStripMenuAddResource").PerformClick());
                     Function(ide, 2, "F1", "DI_Pump", "Pump running");
-                    Tab(ide, "tabViewLogic");
+                    ide.Tab("tabViewLogic");
                     ide.Drop(ide.Wait(() => Resource(ide, "DI_Pump"), "DI_Pump in the tree"), 96, 96);
                     Assert.Equal("MCXVirtualDI", ide.Ui(() => ide.Editor.ProjectView.FindItemByName("DI_Pump").ItemType));
                     Select(ide, "DI_Pump", "toolStripMenuRemoveResource");
@@ -194,7 +194,7 @@ namespace Tests
                     Press(ide, dialog, "btnOK");
                     Assert.Equal("Resource DI_Fan not found!", ide.Answer("OK"));
 
-                    Tab(ide, "tabUI");
+                    ide.Tab("tabUI");
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Editor, "mnuExecutionOrder").PerformClick());
                     Assert.Equal("Execution Order is not available in this context!", ide.Answer("OK"));
                 }
@@ -218,7 +218,7 @@ namespace Tests
                     Assert.True(File.Exists(library));
 
                     ide.Click(ide.Design, "mnuOpenLastPrj");
-                    Tab(ide, "tabViewLogic");
+                    ide.Tab("tabViewLogic");
                     Assert.Equal("AND Box Hotspot NOT PUMP VALVE", ide.Ui(() => string.Join(" ", Ide.Field<ListView>(ide.Design, "lvComponents").Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n))));
                     ide.Click(ide.Design, "btnSave");
                     Assert.Contains("<LibraryFile>../Libs/Pumps/Pumps</LibraryFile>", File.ReadAllText(project));
@@ -256,14 +256,14 @@ namespace Tests
                 ide.Click(ide.Design, "btnHelp");
                 Assert.Equal(Path.Combine(Ide.Bin, "Help", "MCXDesign_Help.pdf"), ide.Wait(() => File.Exists(opened + ".txt") ? File.ReadAllText(opened + ".txt").Trim() : null, "the manual"));
 
-                Tab(ide, "tabViewLogic");
-                ide.Drop(Block(ide, "PUMP"), 96, 96);
+                ide.Tab("tabViewLogic");
+                ide.Drop(ide.Block("PUMP"), 96, 96);
                 ide.Drag(100, 100, 100, 100);
                 ide.Ui(() => ide.Editor.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Help").PerformClick());
                 Form help = ide.WaitForm(f => f is frmHelp && f.Visible);
                 Assert.Equal("PUMP\nRuns the pump while RUN is true.", ide.Ui(() => Ide.Field<RichTextBox>(help, "txtPage").Text));
                 ide.Ui(() => help.Close());
-                ListViewItem valve = Block(ide, "VALVE");
+                ListViewItem valve = ide.Block("VALVE");
                 ide.Ui(() => valve.Selected = true);
                 ide.Click(ide.Design, "toolStripMenuComponentHelp");
                 help = ide.WaitForm(f => f is frmHelp && f.Visible);
@@ -331,16 +331,6 @@ namespace Tests
         static void Press(Ide ide, Form form, string button)
         {
             ide.Ui(() => ((Button)form.Controls[button]).PerformClick());
-        }
-
-        static void Tab(Ide ide, string tab)
-        {
-            ide.Ui(() => Ide.Field<TabControl>(ide.Design, "tabView").SelectedTab = Ide.Field<TabPage>(ide.Design, tab));
-        }
-
-        static ListViewItem Block(Ide ide, string name)
-        {
-            return ide.Ui(() => Ide.Field<ListView>(ide.Design, "lvComponents").Items.Cast<ListViewItem>().Single(i => i.Text == name));
         }
 
         /// <summary>The names of the items of the page in view, in their order.</summary>
