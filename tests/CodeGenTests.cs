@@ -20,9 +20,8 @@ namespace Tests
             {
                 string project = Ide.NewProject("Plant");
                 string app = Path.Combine(Path.GetDirectoryName(project), "App");
-                using (Ide ide = Ide.Start(project))
+                using (Ide ide = Ide.Open(project))
                 {
-                    ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
                     ide.Tab("tabUI");
                     ide.Drop(ide.Block("Screen"), 96, 96);
                     ide.Tab("tabViewLogic");
@@ -66,9 +65,8 @@ namespace Tests
                 string lib = Path.Combine(dir, "Logic.mcxlib");
                 File.Copy(Path.Combine(Tool.Bin, "..", "tests", "data", "mcxdesign", "Logic.mcxlib"), lib);
                 Func<string, string> read = f => File.ReadAllText(Path.Combine(dir, f));
-                using (Ide ide = Ide.Start(lib))
+                using (Ide ide = Ide.Open(lib))
                 {
-                    ide.Wait(() => ide.Design.Text.Contains("Logic.mcxlib"), "the library");
                     ide.Click(ide.Design, "btnSave");
                     foreach (string s in new[] { "#include \"Libs/Std/Std.c\"", "struct Limit\r\n{\r\n    int IN;\r\n    int MAX;\r\n    int OUT;\r\n};", "#include \"Logic_Brick.c\"",
                         "struct Buffer\r\n{\r\n    bool IN;\r\n    bool OUT;\r\n    struct NOT NOT_1;\r\n    struct NOT NOT_2;\r\n};",
@@ -100,9 +98,8 @@ namespace Tests
                 string project = Ide.NewProject("Plant");
                 string broken = Path.Combine(Path.GetDirectoryName(project), "Broken.mcxs");
                 File.WriteAllText(broken, "<MCXShapeData><MCXModel>MCX06C");
-                using (Ide ide = Ide.Start(project))
+                using (Ide ide = Ide.Open(project))
                 {
-                    ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
                     Func<int> count = () => ide.Ui(() => ide.Editor.ProjectView.SubGraphic.Count);
                     int before = count();
                     ide.DropFiles(400, 200, broken);

@@ -102,13 +102,10 @@ namespace Tests
         static Ide Design(string project)
         {
             Environment.SetEnvironmentVariable("PATH", Tool.Bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-            Ide ide = Ide.Start(project);
-            ide.Wait(() => ide.Design.Text.Contains(Path.GetFileName(project)), "the project");
-            TabControl tabs = Ide.Field<TabControl>(ide.Design, "tabView");
-            ide.Ui(() => tabs.SelectedTab = Ide.Field<TabPage>(ide.Design, "tabViewLogic"));
-            ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
-            foreach (var block in new[] { Tuple.Create("AND", 96), Tuple.Create("NOT", 296) })
-                ide.Drop(ide.Ui(() => palette.Items.Cast<ListViewItem>().Single(i => i.Text == block.Item1)), block.Item2, 96);
+            Ide ide = Ide.Open(project);
+            ide.Tab("tabViewLogic");
+            ide.Drop(ide.Block("AND"), 96, 96);
+            ide.Drop(ide.Block("NOT"), 296, 96);
             ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 16);
             return ide;
         }

@@ -248,9 +248,8 @@ namespace Tests
                     + "</DescriptionStructure></AppStringList></GeneralStringsInstance></MCXShapeData>")
                 .Replace("</DIFunctionList>", "<IOFunction><FunctionID>1</FunctionID><FunctionDefine>DI_Reset</FunctionDefine>"
                     + "<FunctionDescription>Reset</FunctionDescription></IOFunction></DIFunctionList>"));
-            using (Ide ide = Ide.Start(project))
+            using (Ide ide = Ide.Open(project))
             {
-                ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
                 edit(ide);
                 ide.Ui(() => ide.Editor.Modified = false);
             }

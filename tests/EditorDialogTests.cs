@@ -22,7 +22,7 @@ namespace Tests
             {
                 string project = Ide.NewProject("Plant");
                 string data = Path.ChangeExtension(project, ".mcxs");
-                using (Ide ide = Open(project))
+                using (Ide ide = Ide.Open(project))
                 {
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "toolStripMenuAddResource").PerformClick());
                     Function(ide, 2, "F1", "DI_Pump", "Pump running");
@@ -50,7 +50,7 @@ namespace Tests
         {
             Ide.Run(this, () =>
             {
-                using (Ide ide = Open(Ide.NewProject("Plant")))
+                using (Ide ide = Ide.Open(Ide.NewProject("Plant")))
                 {
                     ListView palette = Ide.Field<ListView>(ide.Design, "lvComponents");
                     Func<string> page = () => ide.Ui(() => ide.Editor.ProjectView.Name + ": " + string.Join(" ", palette.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n)));
@@ -98,7 +98,7 @@ namespace Tests
                 string data = Path.ChangeExtension(project, ".mcxs");
                 File.WriteAllText(data, File.ReadAllText(data).Replace("<LanguageList>",
                     "<ParamList><Parameter><ParentID>2</ParentID><Label>P01</Label><VariableName>PAR_SetPoint</VariableName><Description>Set point</Description></Parameter></ParamList><LanguageList>"));
-                using (Ide ide = Open(project))
+                using (Ide ide = Ide.Open(project))
                 {
                     ide.Tab("tabViewLogic");
                     ide.Drop(ide.Block("NOT"), 296, 96);
@@ -138,7 +138,7 @@ namespace Tests
             Ide.Run(this, () =>
             {
                 string project = Ide.NewProject("Plant");
-                using (Ide ide = Open(project))
+                using (Ide ide = Ide.Open(project))
                 {
                     ide.Tab("tabViewLogic");
                     ide.Drop(ide.Block("AND"), 96, 96);
@@ -175,7 +175,7 @@ namespace Tests
             Ide.Run(this, () =>
             {
                 string project = Ide.NewProject("Plant");
-                using (Ide ide = Open(project))
+                using (Ide ide = Ide.Open(project))
                 {
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "toolStripMenuAddResource").PerformClick());
                     Function(ide, 2, "F1", "DI_Pump", "Pump running");
@@ -208,7 +208,7 @@ namespace Tests
             {
                 string project = Ide.NewProject("Plant");
                 string library = Path.Combine(Path.GetDirectoryName(project), "Libs", "Pumps", "Pumps.mcxlib");
-                using (Ide ide = Open(project))
+                using (Ide ide = Ide.Open(project))
                 {
                     Settings().LastImportLibPrjPath = Pumps;
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "mnuAddLibrary").PerformClick());
@@ -252,7 +252,7 @@ namespace Tests
                 File.WriteAllText(opened, "#!/bin/sh\necho \"$@\" > \"$0.txt\"\n");
                 System.Diagnostics.Process.Start("chmod", "+x " + opened).WaitForExit();
                 Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(opened) + ":" + Environment.GetEnvironmentVariable("PATH"));
-                Ide ide = Open(project);
+                Ide ide = Ide.Open(project);
                 ide.Click(ide.Design, "btnHelp");
                 Assert.Equal(Path.Combine(Ide.Bin, "Help", "MCXDesign_Help.pdf"), ide.Wait(() => File.Exists(opened + ".txt") ? File.ReadAllText(opened + ".txt").Trim() : null, "the manual"));
 
@@ -291,13 +291,6 @@ namespace Tests
                 Assert.True(ide.Ended(20000));
                 Assert.Equal(saved, File.ReadAllText(project));
             });
-        }
-
-        static Ide Open(string project)
-        {
-            Ide ide = Ide.Start(project);
-            ide.Wait(() => ide.Design.Text.Contains(Path.GetFileName(project)), "the project");
-            return ide;
         }
 
         /// <summary>

@@ -70,10 +70,9 @@ namespace Tests
             Ide.Run(this, () =>
             {
                 string project = Ide.NewProject("Plant");
-                using (Ide ide = Ide.Start(project))
+                using (Ide ide = Ide.Open(project))
                 {
                     MCXBlocksEditor editor = ide.Editor;
-                    ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
                     TreeView resources = Ide.Field<TreeView>(ide.Design, "tvResourceBrowser");
                     Assert.Contains("Inputs/Outputs", ide.Ui(() => resources.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
                     Assert.Equal(6, ide.Ui(() => editor.ProjectActiveFont.GetStringBitmap("A", 0).GetLength(0)));
@@ -143,9 +142,8 @@ namespace Tests
             {
                 string project = Ide.NewProject("Plant");
                 string data = Path.ChangeExtension(project, ".mcxs");
-                using (Ide ide = Ide.Start(project))
+                using (Ide ide = Ide.Open(project))
                 {
-                    ide.Wait(() => ide.Design.Text.Contains("Plant.mcxb"), "the project");
                     ToolStripItem toShape = ide.Ui(() => ide.Design.toolStrip1.Items["mnuSwitchApp"]);
                     ToolStripItem toDesign = ide.Ui(() => ide.Shape.toolStripMainMenu.Items.Cast<ToolStripItem>().Single(i => i.Text == "MCXDesign"));
                     Assert.True(ide.Ui(() => toShape.Enabled));
