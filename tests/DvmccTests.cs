@@ -28,7 +28,7 @@ namespace Tests
             foreach (string s in new[] { "#define STOP 6", "#define byte unsigned_char", "signed_short Sum()", "byte cnt_main = 0;",
                 "persistent signed_long total;", "signed_short buf[4];", "return v * 2;", "return p->a;", "i += 1",
                 "buf[i] = ((Twice(i) + 6) - 1);", "if (total > 100)", "total += pr.Sum();", "while (cnt_main < 3)",
-                "while (1)  /* do/while */", "dvmcc_swexpr == STOP", "pr.b = (s | 2);", "#define NAME(n)  cnt_ ## n" })
+                "while (1)  /* do/while */", "if (!(cnt_main > 0))", "dvmcc_swexpr == STOP", "pr.b = (s | 2);", "#define NAME(n)  cnt_ ## n" })
                 Assert.Contains(s, c);
 
             byte[] obj = File.ReadAllBytes(Path.Combine(d, "prog.o"));

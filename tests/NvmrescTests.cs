@@ -62,11 +62,19 @@ namespace Tests
                     for (int x = 0; x < 12; x++)
                         for (int y = 0; y < 16; y++)
                         {
-                            Assert.Equal(bmp.GetPixel(c * 12 + x, y).GetBrightness() < 0.5f ? 1 : 0, glyph[x, y]);
+                            Assert.Equal(bmp.GetPixel(c * 12 + x, y).GetBrightness() < 0.8f ? 1 : 0, glyph[x, y]);
                             ink += glyph[x, y];
                         }
                 }
             Assert.True(ink > 500);
+
+            // At 6x8 the anti-aliased strokes stay: both stems of H, a bar of - three pixels wide.
+            File.WriteAllText(Path.Combine(d, "small.def"), "H-|");
+            Run(d, 0, "-font", "-c", "small.def", "-f", Mono, "-s", "6", "-w", "6", "-h", "8", "-o", "s.bin");
+            Assert.Equal(1, font.LoadFont(Path.Combine(d, "s.bin"), Path.Combine(d, "small.def")));
+            Func<char, int, int> column = (ch, x) => Enumerable.Range(0, 8).Sum(y => font.GetCharBitmap(ch, 0)[x, y]);
+            Assert.True(Enumerable.Range(0, 3).Any(x => column('H', x) >= 5) && Enumerable.Range(3, 3).Any(x => column('H', x) >= 5));
+            Assert.True(Enumerable.Range(0, 6).Count(x => column('-', x) > 0) >= 3);
         }
 
         [Fact]

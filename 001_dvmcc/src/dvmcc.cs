@@ -177,8 +177,8 @@ namespace dvmcc
 
                 int Total = cc.GetNumCompOutMsg();
 
-                // The symbol file is rewritten only when the back-end reported no error lines,
-                // since ParseOSym loads the .o.sym it produced.
+                // The symbol file is rewritten only when the back-end reported no error lines and
+                // could be started at all, since ParseOSym loads the .o.sym it produced.
                 if (!res)
                 {
                     cc.ParseOSym(comp, cFile, fi);

@@ -714,15 +714,15 @@ namespace dvmcc
                     return SemiColonNeedAdded;
                 }
                 // do/while is written as an endless loop whose body runs first and then breaks
-                // when the condition is true.
+                // when the condition is false.
                 Write("while (1)  /* do/while */");
                 WriteLine("  {");
                 IndentLevel++;
                 SaveSingleInstruction(tk.SubTokens[0]);
                 WriteLine(";");
-                Write("if (");
+                Write("if (!(");
                 SaveCode(tk.SubTokens[1], 0);
-                WriteLine(")");
+                WriteLine("))");
                 IndentLevel++;
                 WriteLine("break;");
                 IndentLevel--;

@@ -112,19 +112,22 @@ namespace nvmfontc
                 }
                 var sub = new List<byte> { (byte)Width, (byte)Height, 0x20, (byte)(0x20 + def.Length - 1) };
                 for (int c = 0; c < def.Length; c++)
-                    sub.AddRange(Glyph(cells, c * Width, Width, Height));
+                    sub.AddRange(Glyph(cells, c * Width, Width, Height, GlyphCut));
                 return sub.ToArray();
             }
         }
 
-        internal static byte[] Glyph(Bitmap bmp, int left, int width, int height)
+        // libgdiplus draws text anti-aliased whatever the hint, so a glyph keeps every pixel darker than light grey.
+        internal const float GlyphCut = 0.8f;
+
+        internal static byte[] Glyph(Bitmap bmp, int left, int width, int height, float cut = 0.5f)
         {
             byte[] glyph = new byte[width * ((height + 7) / 8)];
             for (int x = 0; x < width; x++)
                 for (int y = 0; y < height; y++)
                 {
                     Color c = bmp.GetPixel(left + x, y);
-                    if (c.A > 127 && c.GetBrightness() < 0.5f)
+                    if (c.A > 127 && c.GetBrightness() < cut)
                         glyph[x + (y / 8) * width] |= (byte)(1 << (y % 8));
                 }
             return glyph;
