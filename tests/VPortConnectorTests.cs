@@ -134,11 +134,16 @@ namespace Tests
             {
                 Settings(d =>
                 {
+                    Assert.False(Get<CheckBox>(d, "chkForceNetSpeed").Enabled);
+                    Get<ComboBox>(d, "txtSpeed").SelectedIndex = 4;
+                    Get<Button>(d, "btnOK").PerformClick();
+                });
+                Settings(d =>
+                {
                     var force = Get<CheckBox>(d, "chkForceNetSpeed");
-                    Assert.False(force.Enabled);
                     Get<ComboBox>(d, "txtSpeed").SelectedIndex = 9;
                     Assert.False(force.Enabled);
-                    Get<ComboBox>(d, "txtSpeed").SelectedIndex = 3;
+                    Get<ComboBox>(d, "txtSpeed").SelectedIndex = 2;
                     Assert.True(force.Enabled);
                     force.Checked = true;
                     Get<CheckBox>(d, "chkAuto").Checked = true;
@@ -147,9 +152,15 @@ namespace Tests
                     force.Checked = true;
                     Get<Button>(d, "btnOK").PerformClick();
                 });
-                Assert.Equal(3, Program.mcx.MyK.Speed);
-                Assert.Equal(3, Program.mcx.MyK_CurrSpeed);
-                Assert.Equal(-1, Program.mcx.MyK_CANSpeed);
+                // The forced 500 kbps stays over the stored 125 kbps.
+                Assert.Equal(2, Program.mcx.MyK.Speed);
+                Assert.Equal(2, Program.mcx.MyK_CurrSpeed);
+                Assert.Equal(4, Program.mcx.MyK_CANSpeed);
+                Settings(d =>
+                {
+                    Assert.Equal(2, Get<ComboBox>(d, "txtSpeed").SelectedIndex);
+                    Get<Button>(d, "btnCancel").PerformClick();
+                });
             });
         }
 

@@ -26,8 +26,11 @@ namespace MCXVPortConnector
             MainMenuStrip = new MenuStrip();
             MainMenuStrip.Items.Add(new ToolStripMenuItem("CAN settings...", null, (s, e) =>
             {
+                // The adapter is reopened only for a new choice or stored speed, so a forced speed stays.
+                string id = Program.mcx.MyK_ID;
+                int speed = Program.mcx.MyK_CANSpeed;
                 using (CanConfig dlg = new CanConfig())
-                    if (dlg.ShowDialog(this) == DialogResult.OK) OpenMyK();
+                    if (dlg.ShowDialog(this) == DialogResult.OK && (id != Program.mcx.MyK_ID || speed != Program.mcx.MyK_CANSpeed || !Program.mcx.MyK.IsOpen())) OpenMyK();
             }));
             Controls.Add(MainMenuStrip);
             OpenMyK();
