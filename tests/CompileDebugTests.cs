@@ -9,9 +9,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// "8. MCXDesign: compile and debug from the IDE": Save And Compile runs dvmcc and nvmresc, the
-    /// Debugger button the NVMDebugger stand-in, which the IDE finds on PATH, as a user's start
-    /// puts bin/ there. Each test in a process of its own (see IdeHarness.cs).
+    /// "8. MCXDesign: compile and debug from the IDE": Save And Compile saves, then runs dvmcc and
+    /// nvmresc, the Debugger button the NVMDebugger stand-in beside the program, from another
+    /// current folder. Each test in a process of its own (see IdeHarness.cs).
     /// </summary>
     public class CompileDebugTests
     {
@@ -24,9 +24,11 @@ namespace Tests
                 string app = Path.Combine(Path.GetDirectoryName(project), "App");
                 using (Ide ide = Design(project))
                 {
+                    // Never saved: Save And Compile saves the drawing and its code first.
                     ide.Ui(() => ide.Design.MCXShapePrj.GeneralStringsInstance.AppStringList.Add(new MCXShape.DescriptionStructure { Name = "Pump \"on\"", VariableName = "STR_PumpOn" }));
-                    ide.Click(ide.Design, "btnSave");
                     string shown = Compile(ide);
+                    Assert.DoesNotContain("*", ide.Ui(() => ide.Design.Text));
+                    Assert.Contains("me->NOT_1.IN = me->AND_1.OUT;", File.ReadAllText(Path.Combine(app, "mcxblocks_app.c")));
                     Assert.Contains("app.pk:0: note: MAIN: e2p=0, ram=", shown);
                     Assert.Equal("0, \"Pump \\\"on\\\"\"" + Environment.NewLine, File.ReadAllText(Path.Combine(app, "text_EN.rc")));
                     Assert.Contains("<text lang=\"1\" src=\"text_EN.rc\" font=\"font_WE.bin\" chars_file=\"font_WE.def\" />", File.ReadAllText(Path.Combine(app, "resources.xml")));
@@ -66,7 +68,6 @@ namespace Tests
                 string project = Ide.NewProject("Plant");
                 using (Ide ide = Design(project))
                 {
-                    ide.Click(ide.Design, "btnSave");
                     Compile(ide);
                     DataGridView grid = Ide.Field<DataGridView>(ide.Design, "grdDebugger");
                     TDebugDesigner debugger = Ide.Field<TDebugDesigner>(ide.Design, "designDebugger");
@@ -96,12 +97,10 @@ namespace Tests
         }
 
         /// <summary>
-        /// The IDE on a project whose logic page holds AND_1 feeding NOT_1, with bin/ on PATH as the
-        /// README's start puts it.
+        /// The IDE on a project whose logic page holds AND_1 feeding NOT_1.
         /// </summary>
         static Ide Design(string project)
         {
-            Environment.SetEnvironmentVariable("PATH", Tool.Bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Ide ide = Ide.Open(project);
             ide.Tab("tabViewLogic");
             ide.Drop(ide.Block("AND"), 96, 96);

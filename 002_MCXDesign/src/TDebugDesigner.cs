@@ -244,7 +244,7 @@ namespace MCXDesign
             try
             {
 
-                psi = new ProcessStartInfo("NVMDebugger.exe");
+                psi = new ProcessStartInfo(Program.AppBinPath + "NVMDebugger.exe");
                 psi.UseShellExecute = false;
                 psi.ErrorDialog = false;
                 psi.RedirectStandardInput = true;

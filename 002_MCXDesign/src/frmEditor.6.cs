@@ -483,12 +483,12 @@ namespace MCXDesign
 		}
 
 		/// <summary>
-		/// Empty in this class, so the compile button does nothing unless a derived form overrides
-		/// this.
+		/// Saves the project as Save does, which generates its code; a derived form compiles it
+		/// after this.
 		/// </summary>
 		public virtual void GenerateAndCompileApplication()
 		{
-			return;
+			mnuSave_Click(this, EventArgs.Empty);
 		}
 
 		void btnGenerateAndCompile_Click(object sender, EventArgs e)
