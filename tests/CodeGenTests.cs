@@ -56,37 +56,76 @@ namespace Tests
         }
 
         [Fact]
-        public void SavingALibraryWritesItsCodeTheBrickTemplateOnceAndTheHelp()
+        public void ALibraryFilledFromThePaletteWritesItsCodeTheBrickTemplateOnceAndTheHelp()
         {
             Ide.Run(this, () =>
             {
-                string dir = Path.Combine(Tool.NewDir(), "Logic");
+                string dir = Path.Combine(Tool.NewDir(), "Valves");
                 Directory.CreateDirectory(dir);
-                string lib = Path.Combine(dir, "Logic.mcxlib");
-                File.Copy(Path.Combine(Tool.Bin, "..", "tests", "data", "mcxdesign", "Logic.mcxlib"), lib);
+                string lib = Path.Combine(dir, "Valves.mcxlib");
+                File.Copy(Path.Combine(Ide.Bin, "Templates", "Library", "Template", "EmptyLibrary.mcxlib"), lib);
                 Func<string, string> read = f => File.ReadAllText(Path.Combine(dir, f));
                 using (Ide ide = Ide.Open(lib))
                 {
+                    ide.Tab("tabViewLogic");
+                    ide.Drop(ide.Block("Brick"), 96, 96);
+                    ide.Drop(ide.Block("Component"), 296, 96);
+                    GraphicItem_Component brick = ide.Ui(() => (GraphicItem_Component)ide.Editor.ProjectView.FindItemByName("Brick_1"));
+                    GraphicItem_Component component = ide.Ui(() => (GraphicItem_Component)ide.Editor.ProjectView.FindItemByName("Component_1"));
+                    ide.Ui(() => ide.Editor.SelectItem(brick));
+                    Grid(ide, "Description", "OUT follows IN.");
+
+                    // The brick's pins: a click on a check box of the property grid, as a user's, sets each one's direction.
+                    ide.Ui(() => ide.Design.EnterEditGroup(brick));
+                    ide.Drop(ide.Block("Hotspot"), 96, 96);
+                    Grid(ide, "Input", null);
+                    ide.Drop(ide.Block("Hotspot"), 296, 96);
+                    Grid(ide, "Output", null);
+                    ide.Click(ide.Design, "btnExitGroup");
+
+                    // The component's pins take their directions from the wires to its NOT.
+                    ide.Ui(() => ide.Design.EnterEditGroup(component));
+                    ide.Drop(ide.Block("Hotspot"), 96, 96);
+                    ide.Drop(ide.Block("NOT"), 296, 96);
+                    ide.Drop(ide.Block("Hotspot"), 496, 96);
+                    ide.Drag(296 + 5, 96 + 16, 96 + 5, 96 + 5);
+                    ide.Drag(296 + 59, 96 + 16, 496 + 5, 96 + 5);
+                    ide.Click(ide.Design, "btnExitGroup");
                     ide.Click(ide.Design, "btnSave");
-                    foreach (string s in new[] { "#include \"Libs/Std/Std.c\"", "struct Limit\r\n{\r\n    int IN;\r\n    int MAX;\r\n    int OUT;\r\n};", "#include \"Logic_Brick.c\"",
-                        "struct Buffer\r\n{\r\n    bool IN;\r\n    bool OUT;\r\n    struct NOT NOT_1;\r\n    struct NOT NOT_2;\r\n};",
-                        "void Buffer_Execute(struct Buffer *me)\r\n{\r\n    Buffer_Debugger = 0;\r\n    me->NOT_1.IN = me->IN;\r\n    NOT_Execute(me->NOT_1);\r\n    me->NOT_2.IN = me->NOT_1.OUT;\r\n    NOT_Execute(me->NOT_2);\r\n    me->OUT = me->NOT_2.OUT;\r\n}" })
-                        Assert.Contains(s, read("Logic.c"));
-                    Assert.Equal(read("Logic_Brick_Template.c"), read("Logic_Brick.c"));
-                    Assert.Contains("void Limit_Execute(struct Limit *me)\r\n{\r\n}", read("Logic_Brick.c"));
-                    Assert.DoesNotContain("Buffer", read("Logic_Brick.c"));
-                    Assert.Contains("<h2>Limit</h2>\r\n<p>OUT follows IN up to MAX.</p>", read("Help.html"));
+
+                    foreach (string s in new[] { "#include \"Libs/Std/Std.c\"", "struct Brick_1\r\n{\r\n    int Hotspot_1;\r\n    int Hotspot_2;\r\n};", "#include \"Valves_Brick.c\"",
+                        "struct Component_1\r\n{\r\n    bool Hotspot_1;\r\n    bool Hotspot_2;\r\n    struct NOT NOT_1;\r\n};",
+                        "void Component_1_Execute(struct Component_1 *me)\r\n{\r\n    Component_1_Debugger = 0;\r\n    me->NOT_1.IN = me->Hotspot_1;\r\n    NOT_Execute(me->NOT_1);\r\n    me->Hotspot_2 = me->NOT_1.OUT;\r\n}" })
+                        Assert.Contains(s, read("Valves.c"));
+                    Assert.Equal(read("Valves_Brick_Template.c"), read("Valves_Brick.c"));
+                    Assert.Contains("void Brick_1_Execute(struct Brick_1 *me)\r\n{\r\n}", read("Valves_Brick.c"));
+                    Assert.DoesNotContain("Component_1", read("Valves_Brick.c"));
+                    Assert.Contains("<h2>Brick_1</h2>\r\n<p>OUT follows IN.</p>\r\n<ul>\r\n<li>input Hotspot_1 (INT)</li>\r\n<li>output Hotspot_2 (INT)</li>", read("Help.html"));
 
                     // The user writes the brick's code; the next save keeps it and takes the help from it.
-                    File.WriteAllText(Path.Combine(dir, "Logic_Brick.c"), read("Logic_Brick.c").Replace("OUT follows IN up to MAX.", "OUT is IN, at most MAX.")
-                        .Replace("struct Limit *me)\r\n{\r\n", "struct Limit *me)\r\n{\r\n    me->OUT = me->IN > me->MAX ? me->MAX : me->IN;\r\n"));
+                    File.WriteAllText(Path.Combine(dir, "Valves_Brick.c"), read("Valves_Brick.c").Replace("OUT follows IN.", "OUT is IN.")
+                        .Replace("struct Brick_1 *me)\r\n{\r\n", "struct Brick_1 *me)\r\n{\r\n    me->Hotspot_2 = me->Hotspot_1;\r\n"));
                     ide.Click(ide.Design, "btnSave");
-                    Assert.Contains("me->OUT = me->IN > me->MAX", read("Logic_Brick.c"));
-                    Assert.Contains("OUT follows IN up to MAX.", read("Logic_Brick_Template.c"));
-                    Assert.Contains("<p>OUT is IN, at most MAX.</p>", read("Help.html"));
+                    Assert.Contains("me->Hotspot_2 = me->Hotspot_1;", read("Valves_Brick.c"));
+                    Assert.Contains("OUT follows IN.", read("Valves_Brick_Template.c"));
+                    Assert.Contains("<p>OUT is IN.</p>", read("Help.html"));
                 }
-                File.WriteAllText(Path.Combine(dir, "t.c"), "#include \"Logic.c\"\nstruct Buffer b;\nvoid main() { while (1) { Buffer_Execute(b); } }\n");
-                Assert.Equal(0, Tool.Run("dvmcc.exe", dir, out string o, "-c", "t.c", "-o", "t.o", "-ep", Tool.Bin));
+                Assert.Equal(0, Tool.Run("dvmcc.exe", dir, out string o, "-c", "Valves.c", "-o", "Valves.o", "-ep", Tool.Bin));
+            });
+        }
+
+        /// <summary>Sets the property grid's row of this name to value, or clicks its check box when value is null.</summary>
+        static void Grid(Ide ide, string name, object value)
+        {
+            DataGridView grid = Ide.Field<DataGridView>(ide.Design, "grdProperties");
+            ide.Ui(() =>
+            {
+                DataGridViewCell cell = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == name).Cells[3];
+                grid.CurrentCell = cell;
+                if (value != null)
+                    cell.Value = value;
+                else
+                    Ide.Call(ide.Design, "grdProperties_CellClick", grid, new DataGridViewCellEventArgs(3, cell.RowIndex));
             });
         }
 

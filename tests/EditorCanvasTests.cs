@@ -217,19 +217,21 @@ namespace Tests
                 ide.Drop(ide.Block("Hotspot"), 48, 96);
                 SetCell(ide, "Input", true);
                 ide.Drag(200 + 5, 96 + 16, 48 + 5, 96 + 5);                // NOT.IN to the box's input
-                Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96", Page(ide));
+                ide.Drop(ide.Block("Hotspot"), 400, 96);
+                ide.Drag(200 + 59, 96 + 16, 400 + 5, 96 + 5);              // NOT.OUT makes the new pin an output
+                Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96 Hotspot_2:Hotspot@400,96[Hotspot_2=NOT_1.OUT]", Page(ide));
                 ide.Click(ide.Design, "btnExitGroup");
 
                 Assert.Equal("tabWire,tabViewLogic,tabUI", ide.Ui(() => string.Join(",", Ide.Field<TabControl>(ide.Design, "tabView").TabPages.Cast<TabPage>().Select(t => t.Name))));
                 Assert.Equal("AND_1:AND@96,96 Box_1:Box@296,96", Page(ide));
                 GraphicItem box = ide.Ui(() => ide.Editor.ProjectView.SubGraphic[1]);
-                Assert.Equal("Text_AppName=Box 1 MainImage:32x32 Text_Hotspot_1=Hotspot 1 Hotspot_1@0,48", ide.Ui(() => string.Join(" ", box.SubGraphic
+                Assert.Equal("Text_AppName=Box 1 MainImage:32x32 Text_Hotspot_1=Hotspot 1 Hotspot_1@0,48 Text_Hotspot_2=Hotspot 2 Hotspot_2@163,48", ide.Ui(() => string.Join(" ", box.SubGraphic
                     .Where(g => g.Text != null || g is Hotspot || g.Name == "MainImage")
                     .Select(g => g is Hotspot ? g.Name + "@" + g.x + "," + g.y : g.Text == null ? g.Name + ":" + g.CurrentImage.Width + "x" + g.CurrentImage.Height : g.Name + "=" + g.Text))));
                 ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 53);              // AND.OUT to the new pin
                 Assert.Equal("AND_1:AND@96,96 Box_1:Box@296,96[Hotspot_1=AND_1.OUT]", Page(ide));
                 DoubleClick(ide, 300, 100);
-                Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96", Page(ide));
+                Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96 Hotspot_2:Hotspot@400,96[Hotspot_2=NOT_1.OUT]", Page(ide));
             }));
         }
 

@@ -928,7 +928,7 @@ namespace MCXDesign
 					ImgPath=cImagePath+g.BackgroundImage;
 
 				if (File.Exists(ImgPath)) {
-					Image img=Image.FromFile(ImgPath);
+					Image img=Image.FromFile(ImgPath.Replace('\\', Path.DirectorySeparatorChar));
 					// A found image sets the item's size to the image size.
 					g.width=img.Width;
 					g.height=img.Height;

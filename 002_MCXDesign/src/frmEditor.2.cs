@@ -334,7 +334,8 @@ namespace MCXDesign
 			Hotspot innerItem;
 			Hotspot outerItem;
 			// Hotspots are kept in step across the component boundary on exit: each inner hotspot
-			// whose name has no match on the component's outer graphic gets a new outer copy.
+			// whose name has no match on the component's outer graphic gets a new outer copy, and
+			// a matched copy takes the inner direction and type, which a wire may have set.
 			foreach (GraphicItem item in ViewEditorComponent.InnerLogic.SubGraphic) {
 				it = item;
 				if (it is Hotspot) {
@@ -342,6 +343,11 @@ namespace MCXDesign
 					if (ViewEditorComponent.FindItemByName(innerItem.Name) == null) {
 						outerItem = new Hotspot(innerItem);
 						ViewEditorComponent.AddItem(outerItem);
+					} else if (ViewEditorComponent.FindItemByName(innerItem.Name) is Hotspot) {
+						outerItem = (Hotspot) ViewEditorComponent.FindItemByName(innerItem.Name);
+						outerItem.Input = innerItem.Input;
+						outerItem.Output = innerItem.Output;
+						outerItem.DataType = innerItem.DataType;
 					}
 				}
 			}
@@ -504,7 +510,7 @@ namespace MCXDesign
 		}
 		private void grdProperties_CellValueChanged(object sender, DataGridViewCellEventArgs e)
 		{
-			if (e.RowIndex < 0) {
+			if (e.RowIndex < 0 || ClearingGrids) {
 				return;
 			}
 
@@ -613,9 +619,9 @@ namespace MCXDesign
 			DataGridViewRow row = grdProperties.Rows[e.RowIndex];
 				
 			if (row.Cells[3].Value is bool) {
-				// The checkbox is toggled by hand from the edited value and then pushed through
-				// the same change handler.
-				row.Cells[3].Value = !((bool) row.Cells[3].EditedFormattedValue);
+				// The checkbox is toggled by hand from its value, as Mono's grid keeps no edited
+				// value for it, and then pushed through the same change handler.
+				row.Cells[3].Value = !((bool) row.Cells[3].Value);
 				grdProperties_CellValueChanged(sender, e);
 			} else if ("color" == (string) row.Cells[3].Tag) {
 				ColorDialog colorDialog = new ColorDialog();

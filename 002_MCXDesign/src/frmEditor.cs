@@ -492,6 +492,8 @@ namespace MCXDesign
 			ViewEditor_SelectedItemChanged();
 		}
 
+		bool ClearingGrids;
+
 		private void ViewEditor_SelectedItemChanged()
 		{
 			if (ViewEditor.SelectedItem != null)
@@ -505,14 +507,20 @@ namespace MCXDesign
 			}
 
 			// If clearing either grid throws, the method returns and the grids are not refilled.
+			// The flag marks the value that Mono's grid commits from the cleared rows' edit.
 			try
 			{
+				ClearingGrids = true;
 				grdProperties.Rows.Clear();
 				grdDebugger.Rows.Clear();
 			}
 			catch
 			{
 				return;
+			}
+			finally
+			{
+				ClearingGrids = false;
 			}
 
 			if (ViewEditor.SelectedItem != null)

@@ -232,11 +232,9 @@ namespace MCXShape
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Text = "&File";
             this.openToolStripMenuItem.Name = "openToolStripMenuItem";
-            this.openToolStripMenuItem.ShortcutKeys = Keys.Control | Keys.O;
             this.openToolStripMenuItem.Text = "&Open...";
             this.openToolStripMenuItem.Click += new EventHandler(this.openToolStripMenuItem_Click);
             this.saveToolStripMenuItem.Name = "saveToolStripMenuItem";
-            this.saveToolStripMenuItem.ShortcutKeys = Keys.Control | Keys.S;
             this.saveToolStripMenuItem.Text = "&Save";
             this.saveToolStripMenuItem.Click += new EventHandler(this.saveToolStripMenuItem_Click);
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
