@@ -150,6 +150,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AClickOnABlockGivesTheCanvasTheKeyboardWhoseArrowsNudgeItAndDeleteDeletesIt()
+        {
+            Ide.Run(this, () => Edit(ide =>
+            {
+                AndIntoNot(ide);
+                ide.Ui(() => Ide.Field<TabControl>(ide.Design, "tabView").Focus());   // a click on a tab header
+                ide.Drag(100, 100, 100, 100);                                        // then on AND_1
+                foreach (Keys key in new[] { Keys.Right, Keys.Right, Keys.Down, Keys.Down })
+                    Key(ide, key);
+                Assert.Equal("AND_1:AND@98,98 NOT_1:NOT@296,96[IN=AND_1.OUT]", Page(ide));
+                Key(ide, Keys.Delete);
+                Assert.Equal("NOT_1:NOT@296,96", Page(ide));
+            }));
+        }
+
+        [Fact]
         public void ResizesAnImageSetToStretchAndSplitsALineAlsoAfterReopening()
         {
             Ide.Run(this, () => Edit(ide =>
@@ -289,11 +305,17 @@ namespace Tests
             });
         }
 
+        /// <summary>Presses a key on the canvas as the message loop does; the canvas must have the keyboard.</summary>
         static void Key(Ide ide, Keys key)
         {
-            PictureBox canvas = Ide.Field<PictureBox>(ide.Editor, "picView");
-            ide.Ui(() => Ide.Call(ide.Editor, "picView_PreviewKeyDown", canvas, new PreviewKeyDownEventArgs(key)));
+            ide.Ui(() =>
+            {
+                Assert.True(ide.Canvas.Focused, key + ": the canvas has the keyboard");
+                Message down = Message.Create(ide.Canvas.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+                ide.Canvas.PreProcessControlMessage(ref down);
+            });
         }
+
 
         /// <summary>Presses a shortcut on the canvas: the IDE hides the editor's menu, not its keys.</summary>
         static void Shortcut(Ide ide, Keys keys)

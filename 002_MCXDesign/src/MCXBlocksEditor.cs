@@ -1258,6 +1258,8 @@ namespace MCXDesign
 
     private void picView_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs ee)
     {
+      // A click gives the canvas the keyboard, which a picture box does not take by itself.
+      picView.Focus();
       OnMouseDown(ee);
 
       var e = ee;
@@ -1346,10 +1348,16 @@ namespace MCXDesign
 
     /// <summary>
     /// Escape aborts the drag and restores the state. Arrow keys move by one page unit, not by the
-    /// move grid.
+    /// move grid; they are input keys, so they do not move the focus on to a scroll bar.
     /// </summary>
     private void picView_PreviewKeyDown(System.Object sender, System.Windows.Forms.PreviewKeyDownEventArgs e)
     {
+      e.IsInputKey = e.KeyCode == Keys.Left || e.KeyCode == Keys.Right || e.KeyCode == Keys.Up || e.KeyCode == Keys.Down;
+
+      // Mono runs no shortcut key of a context menu: there the menu's Delete is run here.
+      if (e.KeyData == mnuDeleteItem.ShortcutKeys && Environment.OSVersion.Platform == PlatformID.Unix)
+        mnuDeleteItem.PerformClick();
+
       if (e.KeyCode == Keys.Escape && e.Modifiers == 0)
       {
         EndAction(true);
