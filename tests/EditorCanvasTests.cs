@@ -217,6 +217,22 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoAfterAPasteTakesThePasteBack()
+        {
+            Ide.Run(this, () => Edit(ide =>
+            {
+                AndIntoNot(ide);
+                ide.Drag(100, 100, 100, 100);
+                Shortcut(ide, Keys.Control | Keys.C);
+                ide.Drag(96, 400, 96, 400);
+                Shortcut(ide, Keys.Control | Keys.V);
+                Assert.EndsWith("AND_2:AND@96,400", Page(ide));
+                Shortcut(ide, Keys.Control | Keys.Z);
+                Assert.Equal("AND_1:AND@96,96 NOT_1:NOT@296,96[IN=AND_1.OUT]", Page(ide));
+            }));
+        }
+
+        [Fact]
         public void EntersABoxEditsItAndLeavesWithItsSymbolRedrawn()
         {
             Ide.Run(this, () => Edit(ide =>

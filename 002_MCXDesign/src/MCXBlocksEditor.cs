@@ -1481,6 +1481,7 @@ namespace MCXDesign
       dx = dx - minX;
       dy = dy - minY;
 
+      UndoManager.BeginGroup("Pasted item");
       foreach (GraphicItem item in items)
       {
         item.x = item.x + dx;
@@ -1489,11 +1490,13 @@ namespace MCXDesign
           item.Name = CreateUniqueName(item.ItemType);
 
         Project.AddItem(item);
+        UndoManager.AddOperation("AddItem", "Added item", item);
         if (item is GraphicItem_Library)
           LibrariesUpdated();
 
         if (ItemAdded != null) ItemAdded(item);
       }
+      UndoManager.EndGroup();
 
       SelectItems(items);
       Modified = true;
