@@ -112,8 +112,9 @@ namespace Tests
                     Assert.Equal("The resource NOT_1 is in use: \r\n\r\nUSED IN LOGIC SHEET\r\n", ide.Answer("OK"));
                     ide.Wait(() => ide.Editor.SelectedItem?.Name == "NOT_1", "NOT_1 to be selected");
 
-                    ide.Drag(600, 400, 600, 400);
-                    Assert.NotEqual("NOT_1", ide.Ui(() => ide.Editor.SelectedItem?.Name));
+                    ide.Drag(100, 100, 100, 100);                                  // PAR_SetPoint
+                    ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "btnSearch").PerformClick());
+                    Press(ide, ide.WaitForm(f => f is frmSearchElement && f.Visible), "btnCancel");
                     ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "btnSearchNext").PerformClick());
                     Assert.StartsWith("The resource NOT_1 is in use", ide.Answer("OK"));
                     ide.Wait(() => ide.Editor.SelectedItem?.Name == "NOT_1", "NOT_1 to be selected again");

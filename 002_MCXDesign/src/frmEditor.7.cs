@@ -472,12 +472,9 @@ namespace MCXDesign
                     }
                 }
             }
-            p_VarToSearch = searchElement;
-            p_LabelToSearch = string.Empty;
             // A new search always starts as a variable search (type 0) with no label. The dialog
-            // may change both.
-            p_TypeToSearch = 0;
-            SearchResourceProcedure(p_VarToSearch, p_LabelToSearch, p_TypeToSearch, false);
+            // may change both; the stored search changes only on its OK.
+            SearchResourceProcedure(searchElement, string.Empty, 0, false);
         }
 
         private void btnSearchNext_Click(object sender, EventArgs e)
