@@ -10,7 +10,7 @@ namespace Tests
 {
     /// <summary>
     /// The block editor's views and the jobs behind its dialogs (virtual functions, search,
-    /// execution order, libraries, help, about, exit), each in a process of its own (see
+    /// execution order, libraries, help, about, the crash report, exit), each in a process of its own (see
     /// IdeHarness.cs), behind the licence lock.
     /// </summary>
     public class EditorDialogTests
@@ -240,7 +240,7 @@ namespace Tests
         }
 
         [Fact]
-        public void HelpShowsTheManualAndAComponentsPageAboutChecksForUpdatesAndExitAsksToSave()
+        public void HelpShowsTheManualAndAComponentsPageAboutChecksForUpdatesAndACrashReportOpensItsFolderAndEnds()
         {
             Ide.Run(this, () =>
             {
@@ -286,10 +286,19 @@ namespace Tests
                 Assert.False(ide.Ui(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm") || Ide.Field<LinkLabel>(about, "lblNewVersion").Visible));
                 ide.Ui(() => Ide.Field<Button>(about, "btnOK").PerformClick());
 
+                // Print preview without a printer fails; as in Program.Main, the crash handler takes the
+                // exception, opens the report's folder and ends the IDE, which asks to save.
                 string saved = File.ReadAllText(project);
-                ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "mnuQuit").PerformClick());
+                ide.Post(() =>
+                {
+                    try { Ide.Field<ToolStripItem>(ide.Design, "mnuPrintPreview").PerformClick(); }
+                    catch (Exception e) { typeof(MCXDesignIDE).Assembly.GetType("MCXDesign.Program").GetMethod("GlobalExceptionHandler").Invoke(null, new object[] { null, new System.Threading.ThreadExceptionEventArgs(e) }); }
+                });
+                Assert.StartsWith("A crash report have been generated into ", ide.Answer("OK"));
                 Assert.Equal("Save changes?", ide.Answer("No"));
                 Assert.True(ide.Ended(20000));
+                string folder = File.ReadAllText(opened + ".txt").Trim();
+                Assert.Contains("No printers are installed", File.ReadAllText(Path.Combine(folder, "crash_report.log")));
                 Assert.Equal(saved, File.ReadAllText(project));
             });
         }

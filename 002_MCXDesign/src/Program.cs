@@ -150,7 +150,7 @@ namespace MCXDesign
             // Only the latest crash is kept, because each report overwrites the previous file.
             System.IO.File.WriteAllText(path, interPath + ex.ToString());
             MessageBox.Show("A crash report have been generated into " + path + "\n\nPlease send this file to support@vendor.example.", "Application crash!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-            System.Diagnostics.Process.Start(Program.AppDataPath);
+            Utils.StartDocument(new System.Diagnostics.Process { StartInfo = { FileName = Program.AppDataPath } });
             // The program ends after every report, including when the handler is called from
             // Main's catch.
             Application.Exit();
