@@ -1693,6 +1693,10 @@ namespace MCXDesign
         printDoc.DefaultPageSettings.Landscape = true;
         // Taking the A3 paper type for printing.
         printDoc.DefaultPageSettings.PaperSize = printDoc.PrinterSettings.PaperSizes[GetPaperSizeKindIndex(printDoc, PaperKind.A3)];
+        // Mono's preview sizes its page from PaperSize, not from Landscape: there the sheet's sides
+        // are swapped (its preview's Print button prints nothing).
+        if (Environment.OSVersion.Platform == PlatformID.Unix)
+            printDoc.DefaultPageSettings.PaperSize = new PaperSize(printDoc.DefaultPageSettings.PaperSize.PaperName, printDoc.DefaultPageSettings.PaperSize.Height, printDoc.DefaultPageSettings.PaperSize.Width);
         printDoc.PrintPage += new PrintPageEventHandler(pd_PrintPage);
         PrintPreviewDialog pd = new PrintPreviewDialog();
 
