@@ -1258,6 +1258,8 @@ namespace MCXDesign
 
     private void picView_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs ee)
     {
+      // A click gives the canvas the keyboard, which a picture box does not take by itself.
+      picView.Focus();
       OnMouseDown(ee);
 
       var e = ee;
@@ -1346,10 +1348,16 @@ namespace MCXDesign
 
     /// <summary>
     /// Escape aborts the drag and restores the state. Arrow keys move by one page unit, not by the
-    /// move grid.
+    /// move grid; they are input keys, so they do not move the focus on to a scroll bar.
     /// </summary>
     private void picView_PreviewKeyDown(System.Object sender, System.Windows.Forms.PreviewKeyDownEventArgs e)
     {
+      e.IsInputKey = e.KeyCode == Keys.Left || e.KeyCode == Keys.Right || e.KeyCode == Keys.Up || e.KeyCode == Keys.Down;
+
+      // Mono runs no shortcut key of a context menu: there the menu's Delete is run here.
+      if (e.KeyData == mnuDeleteItem.ShortcutKeys && Environment.OSVersion.Platform == PlatformID.Unix)
+        mnuDeleteItem.PerformClick();
+
       if (e.KeyCode == Keys.Escape && e.Modifiers == 0)
       {
         EndAction(true);
@@ -1473,6 +1481,7 @@ namespace MCXDesign
       dx = dx - minX;
       dy = dy - minY;
 
+      UndoManager.BeginGroup("Pasted item");
       foreach (GraphicItem item in items)
       {
         item.x = item.x + dx;
@@ -1481,11 +1490,13 @@ namespace MCXDesign
           item.Name = CreateUniqueName(item.ItemType);
 
         Project.AddItem(item);
+        UndoManager.AddOperation("AddItem", "Added item", item);
         if (item is GraphicItem_Library)
           LibrariesUpdated();
 
         if (ItemAdded != null) ItemAdded(item);
       }
+      UndoManager.EndGroup();
 
       SelectItems(items);
       Modified = true;
@@ -1682,6 +1693,10 @@ namespace MCXDesign
         printDoc.DefaultPageSettings.Landscape = true;
         // Taking the A3 paper type for printing.
         printDoc.DefaultPageSettings.PaperSize = printDoc.PrinterSettings.PaperSizes[GetPaperSizeKindIndex(printDoc, PaperKind.A3)];
+        // Mono's preview sizes its page from PaperSize, not from Landscape: there the sheet's sides
+        // are swapped (its preview's Print button prints nothing).
+        if (Environment.OSVersion.Platform == PlatformID.Unix)
+            printDoc.DefaultPageSettings.PaperSize = new PaperSize(printDoc.DefaultPageSettings.PaperSize.PaperName, printDoc.DefaultPageSettings.PaperSize.Height, printDoc.DefaultPageSettings.PaperSize.Width);
         printDoc.PrintPage += new PrintPageEventHandler(pd_PrintPage);
         PrintPreviewDialog pd = new PrintPreviewDialog();
 
