@@ -334,7 +334,6 @@ namespace Tests
             });
         }
 
-
         /// <summary>Presses a shortcut on the canvas: the IDE hides the editor's menu, not its keys.</summary>
         static void Shortcut(Ide ide, Keys keys)
         {
