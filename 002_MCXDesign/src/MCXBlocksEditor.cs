@@ -1695,8 +1695,9 @@ namespace MCXDesign
         printDoc.DefaultPageSettings.PaperSize = printDoc.PrinterSettings.PaperSizes[GetPaperSizeKindIndex(printDoc, PaperKind.A3)];
         // Mono's preview sizes its page from PaperSize, not from Landscape: there the sheet's sides
         // are swapped (its preview's Print button prints nothing).
+        PaperSize a3 = printDoc.DefaultPageSettings.PaperSize;
         if (Environment.OSVersion.Platform == PlatformID.Unix)
-            printDoc.DefaultPageSettings.PaperSize = new PaperSize(printDoc.DefaultPageSettings.PaperSize.PaperName, printDoc.DefaultPageSettings.PaperSize.Height, printDoc.DefaultPageSettings.PaperSize.Width);
+            printDoc.DefaultPageSettings.PaperSize = new PaperSize(a3.PaperName, a3.Height, a3.Width);
         printDoc.PrintPage += new PrintPageEventHandler(pd_PrintPage);
         PrintPreviewDialog pd = new PrintPreviewDialog();
 

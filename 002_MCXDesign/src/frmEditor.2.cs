@@ -343,11 +343,10 @@ namespace MCXDesign
 					if (ViewEditorComponent.FindItemByName(innerItem.Name) == null) {
 						outerItem = new Hotspot(innerItem);
 						ViewEditorComponent.AddItem(outerItem);
-					} else if (ViewEditorComponent.FindItemByName(innerItem.Name) is Hotspot) {
-						outerItem = (Hotspot) ViewEditorComponent.FindItemByName(innerItem.Name);
-						outerItem.Input = innerItem.Input;
-						outerItem.Output = innerItem.Output;
-						outerItem.DataType = innerItem.DataType;
+					} else if (ViewEditorComponent.FindItemByName(innerItem.Name) is Hotspot matched) {
+						matched.Input = innerItem.Input;
+						matched.Output = innerItem.Output;
+						matched.DataType = innerItem.DataType;
 					}
 				}
 			}
