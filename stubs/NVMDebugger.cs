@@ -122,9 +122,9 @@ static class NVMDebugger
         bool vm = false;
         for (int k = 0, p = 8; k < Get(b, 4); k++, p += 8 + Get(b, p + 4))
         {
-            if (p + 8 > b.Length || p + 8 + Get(b, p + 4) > b.Length)
-                return pk + ": the package is cut short.";
             int length = Get(b, p + 4);
+            if (p + 8 > b.Length || p + 8 + length > b.Length)
+                return pk + ": the package is cut short.";
             if (length >= 12 && b[p + 8] == 0 && b[p + 9] == 0 && b[p + 10] == 0 && b[p + 11] == 9)
             {
                 vm = true;

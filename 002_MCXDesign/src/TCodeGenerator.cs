@@ -55,8 +55,9 @@ namespace MCXDesign
             // A string is known by its place in the string table.
             for (int i = 0; i < ShapeData.GeneralStringsInstance.AppStringList.Count; i++)
             {
-                if (declared.Add(Id(ShapeData.GeneralStringsInstance.AppStringList[i].VariableName)))
-                    code.Append("#define " + Id(ShapeData.GeneralStringsInstance.AppStringList[i].VariableName) + " " + i + "\r\n");
+                string name = Id(ShapeData.GeneralStringsInstance.AppStringList[i].VariableName);
+                if (declared.Add(name))
+                    code.Append("#define " + name + " " + i + "\r\n");
             }
             code.Append("\r\n");
 

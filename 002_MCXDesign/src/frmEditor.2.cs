@@ -340,10 +340,11 @@ namespace MCXDesign
 				it = item;
 				if (it is Hotspot) {
 					innerItem = (Hotspot) it;
-					if (ViewEditorComponent.FindItemByName(innerItem.Name) == null) {
+					GraphicItem found = ViewEditorComponent.FindItemByName(innerItem.Name);
+					if (found == null) {
 						outerItem = new Hotspot(innerItem);
 						ViewEditorComponent.AddItem(outerItem);
-					} else if (ViewEditorComponent.FindItemByName(innerItem.Name) is Hotspot matched) {
+					} else if (found is Hotspot matched) {
 						matched.Input = innerItem.Input;
 						matched.Output = innerItem.Output;
 						matched.DataType = innerItem.DataType;
