@@ -303,6 +303,30 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void ExitAsksToSaveAndCancelKeepsTheIdeOpen()
+        {
+            Ide.Run(this, () =>
+            {
+                string project = Ide.NewProject("Plant");
+                Ide ide = Ide.Open(project);
+                ide.Tab("tabViewLogic");
+                ide.Drop(ide.Block("AND"), 96, 96);
+                string saved = File.ReadAllText(project);
+                foreach (var exit in new[] { Tuple.Create<Form, string>(ide.Shape, "exitToolStripMenuItem"), Tuple.Create<Form, string>(ide.Design, "mnuQuit") })
+                {
+                    ide.Post(() => Ide.Field<ToolStripItem>(exit.Item1, exit.Item2).PerformClick());
+                    Assert.Equal("Save changes?", ide.Answer("Cancel"));
+                    Assert.False(ide.Ended(1000));
+                    Assert.True(ide.Ui(() => ide.Window.Visible && ide.Design.Visible));
+                }
+                ide.Post(() => Ide.Field<ToolStripItem>(ide.Design, "mnuQuit").PerformClick());
+                Assert.Equal("Save changes?", ide.Answer("Yes"));
+                Assert.True(ide.Ended(20000));
+                Assert.NotEqual(saved, File.ReadAllText(project));
+            });
+        }
+
         /// <summary>
         /// The library of tests/data/mcxdesign: PUMP with its own help page, VALVE with a part of
         /// the library's help.html.

@@ -318,7 +318,12 @@ namespace MCXDesign
 
         public void mnuQuit_Click(object sender, EventArgs e)
         {
-            Application.Exit(); // Just exit because we saved everything while child editor was closed. Ignore ".mcxs".
+            // Mono's Application.Exit closes this window before the editors are asked to save, so their
+            // Cancel would not keep it open; closing it asks them first.
+            if (Type.GetType("Mono.Runtime") != null)
+                Close();
+            else
+                Application.Exit(); // Just exit because we saved everything while child editor was closed. Ignore ".mcxs".
         }
 
         #endregion Main

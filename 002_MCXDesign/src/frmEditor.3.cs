@@ -359,7 +359,12 @@ namespace MCXDesign
 
 		private void mnuQuit_Click(object sender, EventArgs e)
 		{
-			Application.Exit();
+			// Mono's Application.Exit closes the MDI window before this editor is asked to save, so its
+			// Cancel would not keep the IDE open; closing that window asks this editor first.
+			if (MdiParent != null && Type.GetType("Mono.Runtime") != null)
+				MdiParent.Close();
+			else
+				Application.Exit();
 		}
 		#endregion
 
