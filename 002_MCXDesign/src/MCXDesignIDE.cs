@@ -320,7 +320,7 @@ namespace MCXDesign
         {
             // Mono's Application.Exit closes this window before the editors are asked to save, so their
             // Cancel would not keep it open; closing it asks them first.
-            if (Type.GetType("Mono.Runtime") != null)
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
                 Close();
             else
                 Application.Exit(); // Just exit because we saved everything while child editor was closed. Ignore ".mcxs".

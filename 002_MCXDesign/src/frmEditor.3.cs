@@ -361,7 +361,7 @@ namespace MCXDesign
 		{
 			// Mono's Application.Exit closes the MDI window before this editor is asked to save, so its
 			// Cancel would not keep the IDE open; closing that window asks this editor first.
-			if (MdiParent != null && Type.GetType("Mono.Runtime") != null)
+			if (MdiParent != null && Environment.OSVersion.Platform == PlatformID.Unix)
 				MdiParent.Close();
 			else
 				Application.Exit();
