@@ -80,7 +80,7 @@ namespace nvmver
                 // Strips one pair of surrounding quotes, so "\"a b\"" becomes "a b". A lone quote
                 // character also matches both tests and comes back empty.
                 if (cOption.StartsWith("\"") && cOption.EndsWith("\""))
-                    cOption = cOption.Substring(1, cOption.Length - 2);
+                    cOption = cOption.Substring(1, Math.Max(cOption.Length - 2, 0));
                 return cOption;
             }
             // An index past the end yields an empty string, for example "-o" given as the last
