@@ -108,6 +108,8 @@ namespace dvmcc
         private List<byte>ExeCode;
         private List<byte>ConstCode;
         private List<TVMAsmInstruction>Assembly;
+        // The next free offset of the function being sized; its locals follow its parameters.
+        private int FrameByteCount;
 
         public List<TParseError>Errors = new List<TParseError>();
 
@@ -167,6 +169,9 @@ namespace dvmcc
 
                 //Remove unused functions, classes and variables
                 RemoveUnusedSubItems(CompiledCode);
+                // The root class holds the globals, so sizing it gives the kept ones their
+                // addresses.
+                CalcSize(CompiledCode);
 
                 //Generate code, starting at main
                 GenerateCodeForVarList(CompiledCode);
@@ -322,12 +327,12 @@ namespace dvmcc
 
                 if (vd.VarType.TypePtr == TDVMCompiler.StdClass_bit)
                 {
-                    // Opens a new byte for bits. BitPos is an absolute bit address, so after
-                    // ByteCount becomes 3 the bits start at 24.
+                    // Opens a new byte for bits. BitPos is an absolute bit address, so with 3
+                    // bytes before them the bits start at 24.
                     if (BitPos == 0)
                     {
-                        ByteCount = ByteCount + 1;
                         BitPos = ByteCount * 8;
+                        ByteCount = ByteCount + 1;
                     }
                     vd.AddressBit = BitPos;
                     BitPos = BitPos + 1;
@@ -346,15 +351,14 @@ namespace dvmcc
         }
 
         /// <summary>
-        /// Lays out the return value first, then the parameters at increasing offsets after it. For
-        /// example, a short return and a long parameter put the parameter at offset 2.
+        /// Lays out the return value first, then the parameters and the locals at increasing offsets
+        /// after it. For example, a short return and a long parameter put the parameter at offset 2.
         /// </summary>
         private void CalcSize(TFunctionDef fd)
         {
             fd.UseCount = fd.UseCount + 1;
 
-            // fd.ReturnType is read here before the null check below it.
-            if (fd.ReturnType.ByteSize >= 0)
+            if ((fd.ReturnType != null) && (fd.ReturnType.ByteSize >= 0))
                 return;
 
             int ByteCount = 0;
@@ -382,12 +386,15 @@ namespace dvmcc
                 }
             }
 
+            int OldFrameByteCount = FrameByteCount;
+            FrameByteCount = ByteCount;
             CalcSize(fd.Code);
+            FrameByteCount = OldFrameByteCount;
         }
 
         /// <summary>
-        /// Walks a code tree, sizing local declarations and anything referenced, and counting uses
-        /// of variables and functions.
+        /// Walks a code tree, sizing and placing local declarations, sizing anything referenced,
+        /// and counting uses of variables and functions.
         /// </summary>
         private void CalcSize(TToken tk)
         {
@@ -401,6 +408,8 @@ namespace dvmcc
                 for (i = 0; i < vl.Count; i++)
                 {
                     CalcSize(vl[i].VarType, vl[i].SourcePos);
+                    vl[i].Address = FrameByteCount;
+                    FrameByteCount = FrameByteCount + vl[i].VarType.ByteSize;
                 }
             }
             else if (tk.TypeObjPtr is TVarDecl)
