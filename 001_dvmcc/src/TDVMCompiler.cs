@@ -522,9 +522,11 @@ namespace dvmcc
                         if (isTypeDef)
                         {
                             // The typedef is added to the parent class directly.
-                            // ParseClassDeclInside adds only the enum itself.
+                            // ParseClassDeclInside adds only the enum itself. An alias that
+                            // repeats the enum's own name is the enum, so it is not added.
                             TTypeDefDecl td = new TTypeDefDecl(vd);
-                            cParentClass.TypeDefs.Add(td);
+                            if (vd.Name != cEnumDef.Name || vd.VarType.DeclaredAsPointer)
+                                cParentClass.TypeDefs.Add(td);
                             vd.VarType.DeclaredAsTypeDef = true;
                             break;
                         }
@@ -650,7 +652,8 @@ namespace dvmcc
                 tki++;
 
                 // Declarators after the closing brace of a struct are handled the same way as for
-                // enums. With typedef, only the first name becomes an alias.
+                // enums. With typedef, only the first name becomes an alias, unless it repeats
+                // the struct's own name.
                 while (tki < tks.Count && !MatchToken(tki, ";"))
                 {
                     TVarType vt = new TVarType();
@@ -664,7 +667,8 @@ namespace dvmcc
                         if (isTypeDef)
                         {
                             TTypeDefDecl td = new TTypeDefDecl(vd);
-                            cParentClass.TypeDefs.Add(td);
+                            if (vd.Name != cclass.Name || vd.VarType.DeclaredAsPointer)
+                                cParentClass.TypeDefs.Add(td);
                             vd.VarType.DeclaredAsTypeDef = true;
                             break;
                         }
@@ -720,6 +724,11 @@ namespace dvmcc
                         {
                             bool isnewok = true;
                             cvd.Parent = classDecl;
+
+                            // A typedef that repeats its type's own name, as in "typedef struct
+                            // Pt Pt;", is that type and is not stored.
+                            if (cvd.VarType.DeclaredAsTypeDef && cvd.Name == cvd.VarType.TypeName && !cvd.VarType.DeclaredAsPointer)
+                                continue;
 
                             object cvditem = classDecl.FindSubItem(cvd.Name);
                             if (cvditem != null)
