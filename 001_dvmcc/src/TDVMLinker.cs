@@ -63,8 +63,8 @@ namespace dvmcc
         }
 
         /// <summary>
-        /// Sets the link only if it is still empty. Relinking to the same target does nothing. A
-        /// different target gives two errors and keeps the first link.
+        /// Sets the link only if it is still empty. Relinking to the same target, or to none, does
+        /// nothing. A different target gives two errors and keeps the first link.
         /// </summary>
         private void CheckAndSavePointer(ref TClassDef typePtr, TClassDef cParent)
         {
@@ -72,12 +72,10 @@ namespace dvmcc
             {
                 typePtr = cParent;
             }
-            else if (typePtr == cParent)
+            else if ((typePtr == cParent) || (cParent == null))
             { }
             else
             {
-                // typePtr is known to be non-null here, but cParent can be null, and then reading
-                // cParent.Name throws.
                 LinkErrors.Add(new TParseError(typePtr.Name + " diff " + cParent.Name, 0, 0, 0, "pointer already present, but is not the same"));
                 LinkErrors.Add(new TParseError(FileName, 0, 0, 3, typePtr.Name + ": error on linking symbol"));
             }
@@ -290,6 +288,7 @@ namespace dvmcc
                                 tToken.SubTokens[0] = tKDot;
                                 break;
                             }
+                            break;
                         }
                     }
                 }
@@ -666,7 +665,12 @@ namespace dvmcc
             {
                 if (classVar.SubClassList[i].BaseClass != null && classVar.SubClassList[i].BaseClass != "")
                 {
-                    CheckAndSavePointer(ref classVar.SubClassList[i].BaseClassPtr, SymStack.SearchType(classVar.SubClassList[i].BaseClass));
+                    TClassDef cBase = SymStack.SearchType(classVar.SubClassList[i].BaseClass);
+                    // A base class whose chain leads back to this class is not linked, as every
+                    // search through it would go round for ever.
+                    for (TClassDef b = cBase; b != null; b = b.BaseClassPtr)
+                        if (b == classVar.SubClassList[i]) { cBase = null; break; }
+                    CheckAndSavePointer(ref classVar.SubClassList[i].BaseClassPtr, cBase);
                 }
             }
         }
@@ -689,7 +693,7 @@ namespace dvmcc
             // cast is reported as invalid.
             TVarType vt = new TVarType();
 
-            if (cast_expr.SubTokens.Count > 1)
+            if ((cast_expr.SubTokens != null) && (cast_expr.SubTokens.Count > 1))
             {
                 List<TToken> subTokens = cast_expr.SubTokens;
                 int tokenPosition = 0;
