@@ -53,12 +53,14 @@ public class TDVMLinker2
 
          /// <summary>
          /// Records the error just added together with the function it came from, so
-         /// RemoveErrorOnUnused can remove it later if that function is never used.
+         /// RemoveErrorOnUnused can remove it later if that function is never used. An error
+         /// outside any function is kept.
          /// </summary>
          private void AddError(int Severity, string cMsg, TSourcePos pos, TFunctionDef o)
          {
              AddError(Severity, cMsg, pos);
-             Unresolved.AddUnresolved(o, LinkErrors[LinkErrors.Count - 1]);
+             if (o != null)
+                 Unresolved.AddUnresolved(o, LinkErrors[LinkErrors.Count - 1]);
          }
 
 
@@ -270,10 +272,12 @@ public class TDVMLinker2
              if ((cd.BaseClassPtr == null) && (cd.BaseClass != null) && (cd.BaseClass != ""))
              {
                  o = FindSubItem(cd.Parent, cd.BaseClass, true);
+                 TClassDef b = o as TClassDef;
+                 while ((b != null) && (b != cd)) b = b.BaseClassPtr;
 
-                 // A class whose base class name resolves to itself is reported and its
+                 // A class whose base class chain leads back to itself is reported and its
                  // BaseClassPtr stays null, so this check runs again on the next phase.
-                 if (o == cd) 
+                 if (b == cd) 
                      AddError(2, "Invalid base class: " + cd.BaseClass, cd.SourcePos);
                  else if (o is TClassDef) 
                      cd.BaseClassPtr = (TClassDef)o;
@@ -385,7 +389,7 @@ public class TDVMLinker2
                  }
              }
 
-             if (LinkPhase == 2)
+             if (LinkPhase >= 2)
              {
                  if (vd.VarType.DimensionsSize != null)
                  {
@@ -706,7 +710,7 @@ public class TDVMLinker2
                  // This search in the embedded variables in inherited class
                  if((o == null) && (cd.BaseClassPtr!=null))
                  {
-                    o = FindSubItem(cd.BaseClassPtr, cName, true);
+                    o = FindSubItem(cd.BaseClassPtr, cName, false);
                  }
 
                  if (o == null)
