@@ -124,5 +124,27 @@ namespace Tests
             Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", "one.c", "-o", "one.o", "-ep", Tool.Bin));
             Assert.Contains("f(b);", Read(d, "main_nvmcc.c"));
         }
+
+        [Fact]
+        public void TakesATypedefThatRepeatsItsStructOrEnumName()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "t.c"), "typedef struct Pt { int x; } Pt;\ntypedef enum Mode { OFF, ON } Mode;\n" +
+                "struct Q { int y; };\ntypedef struct Q Q;\nPt p;\nMode m;\nQ q;\nvoid main() { p.x = 1; m = ON; q.y = 2; }\n");
+            Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", "t.c", "-o", "t.o", "-ep", Tool.Bin));
+            string c = Read(d, "main_nvmcc.c");
+            foreach (string s in new[] { "#define Mode int", "struct Pt\r\n{", "struct Q\r\n{", "Pt p;", "Mode m;", "Q q;" })
+                Assert.Contains(s, c);
+        }
+
+        [Fact]
+        public void StructsNamingEachOtherAsBaseDoNotOverflowTheStack()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "b.c"), "struct A : B { int x; };\nstruct B : A { int y; };\nstruct B b;\nvoid main() { b.y = 1; }\n");
+            Tool.Run("dvmcc.exe", d, out string o, "-c", "b.c", "-o", "b.o", "-ep", Tool.Bin);
+            Assert.DoesNotContain("StackOverflow", o);
+            Assert.Contains("struct B : A", Read(d, "main_nvmcc.c"));
+        }
     }
 }
