@@ -124,5 +124,28 @@ namespace Tests
             Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", "one.c", "-o", "one.o", "-ep", Tool.Bin));
             Assert.Contains("f(b);", Read(d, "main_nvmcc.c"));
         }
+
+        /// <summary>Runs dvmcc in d, failing instead of waiting for ever when it does not end.</summary>
+        static int RunEnding(string d, out string o, params string[] args)
+        {
+            string output = null;
+            var run = System.Threading.Tasks.Task.Run(() => Tool.Run("dvmcc.exe", d, out output, args));
+            Assert.True(run.Wait(60000), "dvmcc did not end");
+            o = output;
+            return run.Result;
+        }
+
+        [Fact]
+        public void ARecursiveMacroStaysAWordAndAMessageTakesItsWholeLine()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "m.c"), "#define A (A + 1)\n#define P Q\n#define Q P\n#warning check the limits\n#warning\nint P;\n" +
+                "void main() { P = A; }\n");
+            Assert.Equal(0, RunEnding(d, out string o, "-c", "m.c", "-o", "m.o", "-ep", Tool.Bin));
+            Assert.Contains("m.c:4: warning: check the limits\n", o);
+            string c = Read(d, "main_nvmcc.c");
+            Assert.Contains("signed_short P;", c);
+            Assert.Contains("P = (A + 1);", c);
+        }
     }
 }

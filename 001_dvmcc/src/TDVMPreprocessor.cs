@@ -27,6 +27,7 @@ namespace dvmcc
         protected int tki;              // Token stream index
 
         private int NestedPreprocessorIf = 0;
+        private HashSet<TToken> HeldBack = new HashSet<TToken>();  // Names the recursion guard left unexpanded
         public int TotalErrors
         {
             get
@@ -141,11 +142,15 @@ namespace dvmcc
             if (macro == null)
                 return false;
 
-            // The flag is set for the whole expansion of a macro. A macro whose name appears in
-            // its own body is left as a plain word with a warning instead of looping forever.
+            // The flag is set for the whole expansion of a macro, rescan included. A macro whose
+            // name appears in its own body is left as a plain word with a warning instead of
+            // looping forever, and that word is not expanded on a later rescan either.
+            if (HeldBack.Contains(tks[tki]))
+                return false;
             if (macro.InExpansion)
             {
                 AddParseError(TParseError.SEVERITY_WARNING, "Recursive macro detected (" + macro.DefineName + ")");
+                HeldBack.Add(tks[tki]);
                 return false;
             }
 
@@ -155,10 +160,11 @@ namespace dvmcc
             tki++;
             if (macro.Params != null)
             {
+                // Without a following '(' the name is not a call of the macro and stays as it is.
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(TParseError.SEVERITY_ERROR, "Missing parameters");
-                    return true;
+                    tki = nOrigPos;
+                    return false;
                 }
                 tki++;
 
@@ -288,9 +294,13 @@ namespace dvmcc
                 }
             }
 
+            // The result is rescanned while the flag is still set, so nested macros expand and a
+            // name reached again through its own expansion stays a plain word.
+            ReplacePreprocessorMacro(ActResult);
             macro.InExpansion = false;
             // The tokens from the macro name through the closing ')' are replaced by the
-            // expansion. tki returns to the first inserted token so that the result is rescanned.
+            // expansion. tki returns to the first inserted token so that the result is scanned
+            // once more with what follows it, e.g. to join a string or take a call's arguments.
             tks.RemoveRange(nOrigPos, tki - nOrigPos);
             tks.InsertRange(nOrigPos, ActResult);
 
@@ -618,14 +628,15 @@ namespace dvmcc
                         SkipToEndOfLine();
                         break;
 
+                    // The message is the rest of the line, quoted or not, and may be empty.
                     case "error":
-                        AddParseError(TParseError.SEVERITY_ERROR, tks[tki + 1].GetString());
-                        tki += 2;
+                        tki++;
+                        AddParseError(TParseError.SEVERITY_ERROR, string.Join(" ", CollectTokenToEndOfLine().Select(t => t.GetString())));
                         break;
 
                     case "warning":
-                        AddParseError(TParseError.SEVERITY_WARNING, tks[tki + 1].GetString());
-                        tki += 2;
+                        tki++;
+                        AddParseError(TParseError.SEVERITY_WARNING, string.Join(" ", CollectTokenToEndOfLine().Select(t => t.GetString())));
                         break;
 
                     default:
@@ -842,7 +853,7 @@ namespace dvmcc
 
                             if (bElse)
                                 AddParseError(TParseError.SEVERITY_ERROR, "#else or #elif after #else");
-                            else if (tks[tki].s == "else")
+                            else if (tks[tki - 1].s == "else")
                                 bElse = true;
                         }
                     }
