@@ -147,5 +147,16 @@ namespace Tests
             Assert.Contains("signed_short P;", c);
             Assert.Contains("P = (A + 1);", c);
         }
+
+        [Fact]
+        public void LoopsOfOneStatementAndForWithoutCondition()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "l.c"), "int a;\nvoid main() { if (a) while (a) a--; if (a) for (a = 0; ; a++) a++; }\n");
+            Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", "l.c", "-o", "l.o", "-ep", Tool.Bin));
+            string c = Read(d, "main_nvmcc.c");
+            foreach (string s in new[] { "a--;\r\n", "for(a = 0; ; a++)", "a++;\r\n" })
+                Assert.Contains(s, c);
+        }
     }
 }

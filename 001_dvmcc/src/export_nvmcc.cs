@@ -142,9 +142,9 @@ namespace dvmcc
                 needToBeRemove = false;
             }
 
-            // Indentation and the #line marker are only added before real content, never before a
-            // lone newline.
-            if (StartOfLine && s != "\n")//enter新行
+            // Indentation and the #line marker are only added before real content, never before the
+            // bare line break of an empty line.
+            if (StartOfLine && s != "\r\n")//enter新行
             {
                 StartOfLine = false;
                 // Only runs when source-line output is turned on and a source line is known; line
@@ -703,8 +703,15 @@ namespace dvmcc
                 SaveCode(tk.SubTokens[0], 0);
                 WriteLine(")");
                 IndentLevel++;
-                SaveSingleInstruction(tk.SubTokens[1]);
+                // A body that still needs its ";" gets it here, which ends the loop's line.
+                short ret = (short)SaveSingleInstruction(tk.SubTokens[1]);
+                if (ret == SemiColonNeedAdded)
+                {
+                    WriteLine(";");
+                    ret = GenSemiColonHandled;
+                }
                 IndentLevel--;
+                return ret;
             }
             else if (tk.s == "do")
             {
@@ -740,10 +747,13 @@ namespace dvmcc
                 SaveSingleInstruction(tk.SubTokens[0]);
                 Write("; ");
                 SaveCode(tk.SubTokens[1], 0);
-                Write("; ");
+                // Added to the line as it is, since Write drops a ";" that follows an empty
+                // condition's ";".
+                Output += "; ";
                 SaveSingleInstruction(tk.SubTokens[2]);
                 WriteLine(")");
                 IndentLevel++;
+                short ret = SemiColonAlreadyPresent;
                 // An empty group body would write nothing, so "{}" is written to keep the for loop
                 // valid.
                 if (tk.SubTokens[3].Type == TTokenType.TOKEN_GROUP && tk.SubTokens[3].SubTokens.Count == 0)
@@ -752,9 +762,15 @@ namespace dvmcc
                 }
                 else
                 {
-                    SaveSingleInstruction(tk.SubTokens[3]);
+                    ret = (short)SaveSingleInstruction(tk.SubTokens[3]);
+                }
+                if (ret == SemiColonNeedAdded)
+                {
+                    WriteLine(";");
+                    ret = GenSemiColonHandled;
                 }
                 IndentLevel--;
+                return ret;
             }
             else if (tk.s == "switch")
             {
