@@ -158,5 +158,19 @@ namespace Tests
             foreach (string s in new[] { "a--;\r\n", "for(a = 0; ; a++)", "a++;\r\n" })
                 Assert.Contains(s, c);
         }
+
+        [Fact]
+        public void DumpAndSymbolFileTakeTheSourcesNameInAnyFolder()
+        {
+            string d = Tool.NewDir();
+            Directory.CreateDirectory(Path.Combine(d, "src.c"));
+            foreach (string f in new[] { "src.c/p.c", "p" })
+            {
+                File.WriteAllText(Path.Combine(d, f), "int a;\nvoid main() { a = 1; }\n");
+                Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", f, "-o", Path.ChangeExtension(f, ".o"), "-dy", "-ep", Tool.Bin));
+                Assert.True(File.Exists(Path.Combine(d, Path.ChangeExtension(f, ".xml"))));
+                Assert.Contains("SrcRow=\"2\"", Read(d, Path.ChangeExtension(f, ".o.sym")));
+            }
+        }
     }
 }

@@ -538,8 +538,8 @@ namespace dvmcc
 
         public bool ParseOSym(TDVMCompiler comp, string FName, FileInfo fi)
         {
-            string OSym = FName.Replace(fi.Extension, ".o.sym");
-            string OSymOut = FName.Replace(fi.Extension, ".o.sym.out");
+            string OSym = Path.ChangeExtension(FName, ".o.sym");
+            string OSymOut = Path.ChangeExtension(FName, ".o.sym.out");
 
             XmlTextReader textReader = new XmlTextReader(OSym);
             textReader.XmlResolver = null;

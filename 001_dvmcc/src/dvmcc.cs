@@ -139,7 +139,7 @@ namespace dvmcc
 
             if (comp.CompOption.GenerateDebugInfo >= 1 && comp.CompOption.Log_DetailsLevel >= 100)
             {
-                Utils.SaveXMLParams(cFile.Replace(fi.Extension, ".xml"), comp);
+                Utils.SaveXMLParams(Path.ChangeExtension(cFile, ".xml"), comp);
             }
 
             if (comp.TotalErrors == 0)
@@ -153,7 +153,7 @@ namespace dvmcc
 
                 if (comp.CompOption.GenerateDebugInfo >= 1 && comp.CompOption.Log_DetailsLevel >= 100)
                 {
-                    Utils.SaveXMLParams(cFile.Replace(fi.Extension, ".xml"), comp);
+                    Utils.SaveXMLParams(Path.ChangeExtension(cFile, ".xml"), comp);
                 }
             }
 
