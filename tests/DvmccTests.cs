@@ -172,5 +172,23 @@ namespace Tests
                 Assert.Contains("SrcRow=\"2\"", Read(d, Path.ChangeExtension(f, ".o.sym")));
             }
         }
+
+        [Fact]
+        public void ABackEndFillingStandardErrorEndsAndEachFunctionKeepsItsFile()
+        {
+            string d = Tool.NewDir(), be = Path.Combine(d, "be");
+            Directory.CreateDirectory(be);
+            File.WriteAllText(Path.Combine(d, "e.h"), "int f() { return 1; }\n");
+            File.WriteAllText(Path.Combine(d, "e.c"), "#include \"e.h\"\nint g() { return 2; }\nvoid main() { }\n");
+            // The back-end fills standard error; in its symbol file only the first function has a stack position.
+            File.WriteAllText(Path.Combine(be, "NVMcc.exe"), "#!/bin/sh\nhead -c 200000 /dev/zero >&2\n" +
+                "f=$(grep -n ' f()' main_nvmcc.c | cut -d: -f1); g=$(grep -n ' g()' main_nvmcc.c | cut -d: -f1)\n" +
+                "echo \"<s><namespace><funct SrcFile='' MaxInternalStackCallPos='main_nvmcc.c:$f'/><funct SrcFile=''><instr SrcRow='$g'/></funct></namespace></s>\" > e.o.sym\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(be, "NVMcc.exe")).WaitForExit();
+            Assert.Equal(0, RunEnding(d, out string o, "-c", "e.c", "-o", "e.o", "-ep", be));
+            string sym = Read(d, "e.o.sym");
+            Assert.Contains("<funct SrcFile=\"" + d + "/e.h\"", sym);
+            Assert.Contains("<funct SrcFile=\"" + d + "/e.c\">", sym);
+        }
     }
 }

@@ -320,7 +320,9 @@ namespace dvmcc
 				StreamReader readError = CCompiler.StandardError;
 
 
-                // Only standard output is read; standard error is redirected but never drained.
+                // Only standard output is parsed; standard error is drained alongside it, so a
+                // back-end that writes much there does not stop on a full pipe.
+                readError.ReadToEndAsync();
                 output = CCompiler.StandardOutput.ReadToEnd();
                 
                 error = ParseCompilerOutput(compOpt, output);
@@ -436,6 +438,9 @@ namespace dvmcc
                         // is always set, to "??" when no source could be found.
                         if (funcSrc == null || funcSrc.Value.Contains("sysdef"))
                             continue;
+                        // Each function starts without a file, so it never takes the one found
+                        // for the function before it.
+                        lastSrcFile = "";
 						
 						XmlAttribute funcChange = itemNode.Attributes["MaxInternalStackCallPos"];
 
