@@ -125,6 +125,72 @@ namespace Tests
             Assert.Contains("f(b);", Read(d, "main_nvmcc.c"));
         }
 
+        /// <summary>Runs dvmcc in d, failing instead of waiting for ever when it does not end.</summary>
+        static int RunEnding(string d, out string o, params string[] args)
+        {
+            string output = null;
+            var run = System.Threading.Tasks.Task.Run(() => Tool.Run("dvmcc.exe", d, out output, args));
+            Assert.True(run.Wait(60000), "dvmcc did not end");
+            o = output;
+            return run.Result;
+        }
+
+        [Fact]
+        public void ARecursiveMacroStaysAWordAndAMessageTakesItsWholeLine()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "m.c"), "#define A (A + 1)\n#define P Q\n#define Q P\n#warning check the limits\n#warning\nint P;\n" +
+                "void main() { P = A; }\n");
+            Assert.Equal(0, RunEnding(d, out string o, "-c", "m.c", "-o", "m.o", "-ep", Tool.Bin));
+            Assert.Contains("m.c:4: warning: check the limits\n", o);
+            string c = Read(d, "main_nvmcc.c");
+            Assert.Contains("signed_short P;", c);
+            Assert.Contains("P = (A + 1);", c);
+        }
+
+        [Fact]
+        public void LoopsOfOneStatementAndForWithoutCondition()
+        {
+            string d = Tool.NewDir();
+            File.WriteAllText(Path.Combine(d, "l.c"), "int a;\nvoid main() { if (a) while (a) a--; if (a) for (a = 0; ; a++) a++; }\n");
+            Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", "l.c", "-o", "l.o", "-ep", Tool.Bin));
+            string c = Read(d, "main_nvmcc.c");
+            foreach (string s in new[] { "a--;\r\n", "for(a = 0; ; a++)", "a++;\r\n" })
+                Assert.Contains(s, c);
+        }
+
+        [Fact]
+        public void DumpAndSymbolFileTakeTheSourcesNameInAnyFolder()
+        {
+            string d = Tool.NewDir();
+            Directory.CreateDirectory(Path.Combine(d, "src.c"));
+            foreach (string f in new[] { "src.c/p.c", "p" })
+            {
+                File.WriteAllText(Path.Combine(d, f), "int a;\nvoid main() { a = 1; }\n");
+                Assert.Equal(0, Tool.Run("dvmcc.exe", d, out string o, "-c", f, "-o", Path.ChangeExtension(f, ".o"), "-dy", "-ep", Tool.Bin));
+                Assert.True(File.Exists(Path.Combine(d, Path.ChangeExtension(f, ".xml"))));
+                Assert.Contains("SrcRow=\"2\"", Read(d, Path.ChangeExtension(f, ".o.sym")));
+            }
+        }
+
+        [Fact]
+        public void ABackEndFillingStandardErrorEndsAndEachFunctionKeepsItsFile()
+        {
+            string d = Tool.NewDir(), be = Path.Combine(d, "be");
+            Directory.CreateDirectory(be);
+            File.WriteAllText(Path.Combine(d, "e.h"), "int f() { return 1; }\n");
+            File.WriteAllText(Path.Combine(d, "e.c"), "#include \"e.h\"\nint g() { return 2; }\nvoid main() { }\n");
+            // The back-end fills standard error; in its symbol file only the first function has a stack position.
+            File.WriteAllText(Path.Combine(be, "NVMcc.exe"), "#!/bin/sh\nhead -c 200000 /dev/zero >&2\n" +
+                "f=$(grep -n ' f()' main_nvmcc.c | cut -d: -f1); g=$(grep -n ' g()' main_nvmcc.c | cut -d: -f1)\n" +
+                "echo \"<s><namespace><funct SrcFile='' MaxInternalStackCallPos='main_nvmcc.c:$f'/><funct SrcFile=''><instr SrcRow='$g'/></funct></namespace></s>\" > e.o.sym\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(be, "NVMcc.exe")).WaitForExit();
+            Assert.Equal(0, RunEnding(d, out string o, "-c", "e.c", "-o", "e.o", "-ep", be));
+            string sym = Read(d, "e.o.sym");
+            Assert.Contains("<funct SrcFile=\"" + d + "/e.h\"", sym);
+            Assert.Contains("<funct SrcFile=\"" + d + "/e.c\">", sym);
+        }
+
         [Fact]
         public void TakesATypedefThatRepeatsItsStructOrEnumName()
         {

@@ -320,7 +320,9 @@ namespace dvmcc
 				StreamReader readError = CCompiler.StandardError;
 
 
-                // Only standard output is read; standard error is redirected but never drained.
+                // Only standard output is parsed; standard error is drained alongside it, so a
+                // back-end that writes much there does not stop on a full pipe.
+                readError.ReadToEndAsync();
                 output = CCompiler.StandardOutput.ReadToEnd();
                 
                 error = ParseCompilerOutput(compOpt, output);
@@ -436,6 +438,9 @@ namespace dvmcc
                         // is always set, to "??" when no source could be found.
                         if (funcSrc == null || funcSrc.Value.Contains("sysdef"))
                             continue;
+                        // Each function starts without a file, so it never takes the one found
+                        // for the function before it.
+                        lastSrcFile = "";
 						
 						XmlAttribute funcChange = itemNode.Attributes["MaxInternalStackCallPos"];
 
@@ -538,8 +543,8 @@ namespace dvmcc
 
         public bool ParseOSym(TDVMCompiler comp, string FName, FileInfo fi)
         {
-            string OSym = FName.Replace(fi.Extension, ".o.sym");
-            string OSymOut = FName.Replace(fi.Extension, ".o.sym.out");
+            string OSym = Path.ChangeExtension(FName, ".o.sym");
+            string OSymOut = Path.ChangeExtension(FName, ".o.sym.out");
 
             XmlTextReader textReader = new XmlTextReader(OSym);
             textReader.XmlResolver = null;
