@@ -12,7 +12,7 @@ namespace MCXDesign
     public class frmAbout : System.Windows.Forms.Form
     {
         // A setting, so that a try or a test points the update check at this machine.
-        public static string LatestVersionUrl = "http://updates.vendor.example/MCXDesignLastVer.webver";
+        public static string LatestVersionUrl = "https://updates.vendor.example/MCXDesignLastVer.webver";
         private Utils.TWebVersionChecker WebVersion;
 
     #region Designer Code
