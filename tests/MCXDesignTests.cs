@@ -76,6 +76,7 @@ namespace Tests
                     TreeView resources = Ide.Field<TreeView>(ide.Design, "tvResourceBrowser");
                     Assert.Contains("Inputs/Outputs", ide.Ui(() => resources.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
                     Assert.Equal(6, ide.Ui(() => editor.ProjectActiveFont.GetStringBitmap("A", 0).GetLength(0)));
+                    Assert.Equal(0, ide.Ui(() => editor.ProjectActiveFont.GetStringBitmap("A", 9).Length));   // a sub font it lacks
                     Assert.Equal("MCX06C", ide.Ui(() => editor.Project.Project.Views[2].SubGraphic.Single().ItemType));
 
                     TabControl tabs = Ide.Field<TabControl>(ide.Design, "tabView");

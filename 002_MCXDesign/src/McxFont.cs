@@ -135,10 +135,11 @@ namespace MCXDesign
         /// <returns></returns>
         public byte[,] GetCharByIdBitmap(int iCharID, int iSubFont)
         {
-            // An out-of-range sub font returns a 0 by 0 bitmap, and Width and Height keep the
-            // values from the last sub font loaded.
+            // An out-of-range sub font returns a 0 by 0 bitmap, and Width and Height become 0 so a
+            // string of it is 0 by 0 too.
             if (iSubFont >= MaxSubFont) // 檢查是否小於 MaxSubFont
             {
+                Width = Height = 0;
                 return new byte[0, 0];
             }
             LoadFontInfo(iSubFont);
