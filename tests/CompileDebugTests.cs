@@ -87,6 +87,8 @@ namespace Tests
                     ide.Click(ide.Design, "btnStopDebugger");
                     Assert.False(ide.Ui(() => grid.Visible));
                     ide.Wait(() => !Process.GetProcesses().Any(p => p.Id == pid), "the debugger to end");
+                    // An array of structs: each element, nested struct and all, is one " --- ".
+                    Assert.Equal(" --- ,  --- ", debugger.manageString("(gdb) {{a = 1, b = {c = 2}}, {a = 3, b = {c = 4}}}"));
 
                     File.Delete(Path.Combine(Path.GetDirectoryName(project), "App", "app.pk"));
                     ide.Click(ide.Design, "btnDebugger");

@@ -127,7 +127,7 @@ namespace MCXDesign
             {
                 if (workstring[i] == '{')
                 {
-                    if (keyleft == 0) keyleft = i;
+                    if (leftkey == 0) keyleft = i;
                     leftkey++;
                 }
                 else if (workstring[i] == '}')
