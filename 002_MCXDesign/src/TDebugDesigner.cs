@@ -266,6 +266,8 @@ namespace MCXDesign
                 process.OutputDataReceived += new DataReceivedEventHandler(SortOutputHandler);
 
                 errorReader = process.StandardError;
+                // Standard error is read away, so a debugger that writes much there never blocks.
+                errorReader.BaseStream.CopyToAsync(Stream.Null);
                 writer = process.StandardInput;
 
                 process.BeginOutputReadLine();
