@@ -49,14 +49,14 @@ namespace MCXDesign
         // Events
         public event EventHandler Exited;
         /// <summary>
-        /// Returns the stored Data
+        /// Returns a copy of the stored Data, which the output thread does not change
         /// </summary>
         /// <returns></returns>
         public ArrayList GetData()
         {
             if ((outVal != null) && (outVal.Count > 0))
             {
-                return outVal;
+                return (ArrayList)outVal.Clone();
             }
             return null;
         }
@@ -67,10 +67,13 @@ namespace MCXDesign
         /// <returns></returns>
         public T_OutputDebugVal GetData(int index)
         {
-            if ((outVal != null) && (outVal.Count > 0))
+            lock (outVal.SyncRoot)
             {
-                // The index is not range-checked; an index past the end throws.
-                return (T_OutputDebugVal)outVal[index];
+                // An index past the end, as after a refill with fewer values, gives null.
+                if ((outVal != null) && (index < outVal.Count))
+                {
+                    return (T_OutputDebugVal)outVal[index];
+                }
             }
             return null;
         }
@@ -93,11 +96,15 @@ namespace MCXDesign
             localoutVal.Clear();
             manageString(sVal);
 
-            outVal.Clear();
-
-            foreach (T_OutputDebugVal value in localoutVal)
+            // The refill holds the list's lock, so a reader sees the old values or the new ones.
+            lock (outVal.SyncRoot)
             {
-                outVal.Add(value);
+                outVal.Clear();
+
+                foreach (T_OutputDebugVal value in localoutVal)
+                {
+                    outVal.Add(value);
+                }
             }
         }
         /// <summary>

@@ -656,7 +656,7 @@ namespace MCXDesign
                     for (int ii = 0; ii < designDebugger.GetDataLen(); ii++)
                     {
                         d = designDebugger.GetData(ii);
-                        if (d.VariableName.Trim() == (string)grdDebugger.Rows[i].Tag)
+                        if (d != null && d.VariableName.Trim() == (string)grdDebugger.Rows[i].Tag)
                         {
                             grdDebugger.Rows[i].Cells[1].Value = d.VariableVale;
                             break;
