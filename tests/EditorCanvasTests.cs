@@ -262,8 +262,18 @@ namespace Tests
                     .Select(g => g is Hotspot ? g.Name + "@" + g.x + "," + g.y : g.Text == null ? g.Name + ":" + g.CurrentImage.Width + "x" + g.CurrentImage.Height : g.Name + "=" + g.Text))));
                 ide.Drag(96 + 59, 96 + 24, 296 + 5, 96 + 53);              // AND.OUT to the new pin
                 Assert.Equal("AND_1:AND@96,96 Box_1:Box@296,96[Hotspot_1=AND_1.OUT]", Page(ide));
+                ide.Drag(300, 100, 300, 100);
+                Shortcut(ide, Keys.Control | Keys.C);
                 DoubleClick(ide, 300, 100);
                 Assert.Equal("NOT_1:NOT@200,96[IN=.Hotspot_1] Hotspot_1:Hotspot@48,96 Hotspot_2:Hotspot@400,96[Hotspot_2=NOT_1.OUT]", Page(ide));
+
+                // A copy of the box pasted in it, entered and left: each exit goes back one level.
+                ide.Drag(200, 400, 200, 400);
+                Shortcut(ide, Keys.Control | Keys.V);
+                DoubleClick(ide, 204, 404);
+                ide.Click(ide.Design, "btnExitGroup");
+                ide.Click(ide.Design, "btnExitGroup");
+                Assert.Equal("AND_1:AND@96,96 Box_1:Box@296,96[Hotspot_1=AND_1.OUT]", Page(ide));
             }));
         }
 

@@ -396,7 +396,7 @@ namespace MCXDesign
 			}
 			ViewEditor.SelectItem(ViewEditorComponent.Parent);
 			if (IsInEditGroup) {
-				ViewEditorComponent = info.EditorComponent;
+				ViewEditorComponent = EditGroupHistory[EditGroupHistory.Count - 1].EditorComponent;
 			} else {
 				ViewEditorComponent = null;
 			}
