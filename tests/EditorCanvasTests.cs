@@ -155,11 +155,13 @@ namespace Tests
             Ide.Run(this, () => Edit(ide =>
             {
                 AndIntoNot(ide);
+                ide.Click(ide.Design, "btnSave");
                 ide.Ui(() => Ide.Field<TabControl>(ide.Design, "tabView").Focus());   // a click on a tab header
                 ide.Drag(100, 100, 100, 100);                                        // then on AND_1
                 foreach (Keys key in new[] { Keys.Right, Keys.Right, Keys.Down, Keys.Down })
                     Key(ide, key);
                 Assert.Equal("AND_1:AND@98,98 NOT_1:NOT@296,96[IN=AND_1.OUT]", Page(ide));
+                Assert.True(ide.Ui(() => ide.Editor.Modified));                      // unsaved since the save
                 Key(ide, Keys.Delete);
                 Assert.Equal("NOT_1:NOT@296,96", Page(ide));
             }));

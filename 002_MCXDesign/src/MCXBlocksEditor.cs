@@ -1423,7 +1423,9 @@ namespace MCXDesign
         item.y += dy;
       }
 
+      Modified = true;
       Refresh();
+      if (Changed != null) Changed();
     }
 
     /// <summary>
