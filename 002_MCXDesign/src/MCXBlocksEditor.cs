@@ -906,6 +906,7 @@ namespace MCXDesign
             Image img = Image.FromFile(item.BackgroundImage);
             w = img.Width;
             h = img.Height;
+            img.Dispose();
             return;
         }
 
