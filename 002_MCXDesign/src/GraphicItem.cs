@@ -657,6 +657,7 @@ namespace MCXDesign
                     {
                         Image hs_image = Image.FromFile((Program.AppBinPath + "Images\\ImgHotspot.png").Replace('\\', Path.DirectorySeparatorChar));
                         picGraphics.DrawImage(hs_image, e.x, e.y);
+                        hs_image.Dispose();
 
                         // No label for Top-level box hotspots
                         if (e.Parent == null || (e.Parent.ItemType != "Brick" && e.Parent.ItemType != "Component" && e.Parent.ItemType != "Box" && e.Parent.ItemType != "Screen" && e.Parent.Name != "MCXParameter" && e.Parent.Name != "MCXAnalogInput" && e.Parent.Name != "MCXDigitalInput" && e.Parent.Name != "MCXAnalogOutput" && e.Parent.Name != "MCXDigitalOutput" && e.Parent.Name != "MCXVirtualAI" && e.Parent.Name != "MCXVirtualDI" && e.Parent.Name != "MCXVirtualAO" && e.Parent.Name != "MCXVirtualDO" && e.Parent.Name != "MCXString"))
