@@ -407,7 +407,7 @@ namespace MCXDesign
                     }
                     else // in any other case, always convert value to string
                     {
-                        th.Value = (string)Value;
+                        th.Value = Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
 
                         String[] split = ((String)th.Value).Split('.');
                         if (split.Length >= 2)
