@@ -874,10 +874,10 @@ namespace MCXDesign
 
                     int numChars = numCharInArea;
 
-                    // Tag must already hold an int; GetPropertyValue("Decimals") puts 0 into a
-                    // null Tag. Example: width 96 at charHeight 0 is 8 characters. With 2 decimals
-                    // that is 5 digits, a point and 2 digits: "00000.00".
-                    int decimals = (int)e.Tag;
+                    // GetPropertyValue("Decimals") puts 0 into a null Tag, as an older file leaves
+                    // it. Example: width 96 at charHeight 0 is 8 characters. With 2 decimals that
+                    // is 5 digits, a point and 2 digits: "00000.00".
+                    int decimals = (int)e.GetPropertyValue("Decimals");
                     if (decimals > 0)  numChars = numCharInArea - decimals - 1; // one decimal point
                     for (int i = 0; i < numChars; i++)
                     {
