@@ -49,6 +49,7 @@ namespace MCXDesign
             // file makes Image.FromFile throw during painting.
             Image Bitmap = Image.FromFile(Program.AppBinPath + "Images\\EL_MSSM_ProjectSetup.png");
             picGraphics.DrawImage(Bitmap, x, y);
+            Bitmap.Dispose();
 
             if (Text != null)
             {
@@ -122,6 +123,7 @@ namespace MCXDesign
             // This behaves like the other input boxes, with the AI image.
             Image Bitmap = Image.FromFile(Program.AppBinPath + "Images\\EL_MSSM_ProjectAI.png");
             picGraphics.DrawImage(Bitmap, x, y);
+            Bitmap.Dispose();
 
             if (Text != null)
             {
@@ -185,6 +187,7 @@ namespace MCXDesign
             // This behaves like the other input boxes, with the DI image.
             Image Bitmap = Image.FromFile(Program.AppBinPath + "Images\\EL_MSSM_ProjectDI.png");
             picGraphics.DrawImage(Bitmap, x, y);
+            Bitmap.Dispose();
 
             if (Text != null)
             {
@@ -247,6 +250,7 @@ namespace MCXDesign
 
             Image Bitmap = Image.FromFile(Program.AppBinPath + "Images\\EL_MSSM_ProjectAO.png");
             picGraphics.DrawImage(Bitmap, x, y);
+            Bitmap.Dispose();
 
             if (Text != null)
             {
@@ -336,6 +340,7 @@ namespace MCXDesign
 
             Image Bitmap = Image.FromFile(Program.AppBinPath + "Images\\EL_MSSM_ProjectAlarm.png");
             picGraphics.DrawImage(Bitmap, x, y);
+            Bitmap.Dispose();
 
             if (Text != null)
             {
