@@ -16,7 +16,7 @@ namespace MCXDesign
             private struct SHFILEINFO
             {
                 public IntPtr hIcon;
-                public IntPtr iIcon;
+                public int iIcon;
                 public uint dwAttributes;
                 [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
                 public string szDisplayName;
