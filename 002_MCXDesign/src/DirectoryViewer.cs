@@ -69,9 +69,10 @@ namespace MCXDesign
                     cap = SHIL_JUMBO;
 
                 SHGetFileInfo(cPath, 0, ref shfi, (uint)Marshal.SizeOf(shfi), SHGFI_ICON | cap);
-                // The icon wraps the shell handle without owning it. Disposing the Icon does not
-                // free the handle.
-                ico = Icon.FromHandle(shfi.hIcon);
+                // The Icon takes a copy of the shell's handle, which it owns, and the shell's handle
+                // is destroyed.
+                ico = (Icon)Icon.FromHandle(shfi.hIcon).Clone();
+                DestroyIcon(shfi.hIcon);
                 return ico;
             }
         }
