@@ -130,11 +130,19 @@ namespace MCXDesign
                     // children.
                     if ((fi.Attributes & FileAttributes.Directory) != 0)
                     {
-                        string[] cpaS = Directory.GetDirectories(fi.FullName);
-                        string[] cpaT = Directory.GetFiles(fi.FullName);
+                        string[] cpaS = new string[0];
+                        string[] cpaT = new string[0];
+                        try
+                        {
+                            cpaS = Directory.GetDirectories(fi.FullName);
+                            cpaT = Directory.GetFiles(fi.FullName);
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                        }
 
-                        // An empty folder gets no placeholder and shows no plus sign, but it still
-                        // takes the '?' tag and is loaded when it is expanded.
+                        // An empty folder, or one the user may not read, gets no placeholder and
+                        // shows no plus sign, but it still takes the '?' tag.
                         if (cpaS.Length + cpaT.Length > 0)
                             tn.Nodes.Add("(more)"); // Fake node for "plus" sign
 
