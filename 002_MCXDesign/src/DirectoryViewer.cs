@@ -16,7 +16,7 @@ namespace MCXDesign
             private struct SHFILEINFO
             {
                 public IntPtr hIcon;
-                public IntPtr iIcon;
+                public int iIcon;
                 public uint dwAttributes;
                 [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
                 public string szDisplayName;
@@ -69,9 +69,10 @@ namespace MCXDesign
                     cap = SHIL_JUMBO;
 
                 SHGetFileInfo(cPath, 0, ref shfi, (uint)Marshal.SizeOf(shfi), SHGFI_ICON | cap);
-                // The icon wraps the shell handle without owning it. Disposing the Icon does not
-                // free the handle.
-                ico = Icon.FromHandle(shfi.hIcon);
+                // The Icon takes a copy of the shell's handle, which it owns, and the shell's handle
+                // is destroyed.
+                ico = (Icon)Icon.FromHandle(shfi.hIcon).Clone();
+                DestroyIcon(shfi.hIcon);
                 return ico;
             }
         }
@@ -129,11 +130,19 @@ namespace MCXDesign
                     // children.
                     if ((fi.Attributes & FileAttributes.Directory) != 0)
                     {
-                        string[] cpaS = Directory.GetDirectories(fi.FullName);
-                        string[] cpaT = Directory.GetFiles(fi.FullName);
+                        string[] cpaS = new string[0];
+                        string[] cpaT = new string[0];
+                        try
+                        {
+                            cpaS = Directory.GetDirectories(fi.FullName);
+                            cpaT = Directory.GetFiles(fi.FullName);
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                        }
 
-                        // An empty folder gets no placeholder and shows no plus sign, but it still
-                        // takes the '?' tag and is loaded when it is expanded.
+                        // An empty folder, or one the user may not read, gets no placeholder and
+                        // shows no plus sign, but it still takes the '?' tag.
                         if (cpaS.Length + cpaT.Length > 0)
                             tn.Nodes.Add("(more)"); // Fake node for "plus" sign
 

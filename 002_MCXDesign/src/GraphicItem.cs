@@ -407,7 +407,7 @@ namespace MCXDesign
                     }
                     else // in any other case, always convert value to string
                     {
-                        th.Value = (string)Value;
+                        th.Value = Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
 
                         String[] split = ((String)th.Value).Split('.');
                         if (split.Length >= 2)
@@ -657,6 +657,7 @@ namespace MCXDesign
                     {
                         Image hs_image = Image.FromFile((Program.AppBinPath + "Images\\ImgHotspot.png").Replace('\\', Path.DirectorySeparatorChar));
                         picGraphics.DrawImage(hs_image, e.x, e.y);
+                        hs_image.Dispose();
 
                         // No label for Top-level box hotspots
                         if (e.Parent == null || (e.Parent.ItemType != "Brick" && e.Parent.ItemType != "Component" && e.Parent.ItemType != "Box" && e.Parent.ItemType != "Screen" && e.Parent.Name != "MCXParameter" && e.Parent.Name != "MCXAnalogInput" && e.Parent.Name != "MCXDigitalInput" && e.Parent.Name != "MCXAnalogOutput" && e.Parent.Name != "MCXDigitalOutput" && e.Parent.Name != "MCXVirtualAI" && e.Parent.Name != "MCXVirtualDI" && e.Parent.Name != "MCXVirtualAO" && e.Parent.Name != "MCXVirtualDO" && e.Parent.Name != "MCXString"))
@@ -873,10 +874,10 @@ namespace MCXDesign
 
                     int numChars = numCharInArea;
 
-                    // Tag must already hold an int; GetPropertyValue("Decimals") puts 0 into a
-                    // null Tag. Example: width 96 at charHeight 0 is 8 characters. With 2 decimals
-                    // that is 5 digits, a point and 2 digits: "00000.00".
-                    int decimals = (int)e.Tag;
+                    // GetPropertyValue("Decimals") puts 0 into a null Tag, as an older file leaves
+                    // it. Example: width 96 at charHeight 0 is 8 characters. With 2 decimals that
+                    // is 5 digits, a point and 2 digits: "00000.00".
+                    int decimals = (int)e.GetPropertyValue("Decimals");
                     if (decimals > 0)  numChars = numCharInArea - decimals - 1; // one decimal point
                     for (int i = 0; i < numChars; i++)
                     {

@@ -906,6 +906,7 @@ namespace MCXDesign
             Image img = Image.FromFile(item.BackgroundImage);
             w = img.Width;
             h = img.Height;
+            img.Dispose();
             return;
         }
 
@@ -1423,7 +1424,9 @@ namespace MCXDesign
         item.y += dy;
       }
 
+      Modified = true;
       Refresh();
+      if (Changed != null) Changed();
     }
 
     /// <summary>
