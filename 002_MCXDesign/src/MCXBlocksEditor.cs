@@ -280,7 +280,7 @@ namespace MCXDesign
       int h = ProjectView.height;
 
       picGraphics.Clear(Color.Gray);
-      picGraphics.FillRectangle(new SolidBrush(Color.White), 0, 0, w, h);
+      picGraphics.FillRectangle(Brushes.White, 0, 0, w, h);
 
       if (DisplayGridW != 0)
       {
@@ -689,12 +689,12 @@ namespace MCXDesign
 
           if (DragManager.DragMode == 2)
           {
-            if (DragManager.Width() != 0 || DragManager.Height() != 0)
+            if (SelectedItem.width != DragManager.X0 || SelectedItem.height != DragManager.Y0)
             {
               SavedItem.x = 0;
               SavedItem.y = 0;
-              SavedItem.width = DragManager.Width();
-              SavedItem.height = DragManager.Height();
+              SavedItem.width = SelectedItem.width - DragManager.X0;
+              SavedItem.height = SelectedItem.height - DragManager.Y0;
               SavedItem.SubGraphic.Add(SelectedItem);
               foreach (GraphicItem item in SelectedItems)
                if (PropertyUpdated != null)
@@ -1699,11 +1699,12 @@ namespace MCXDesign
         if (Environment.OSVersion.Platform == PlatformID.Unix)
             printDoc.DefaultPageSettings.PaperSize = new PaperSize(a3.PaperName, a3.Height, a3.Width);
         printDoc.PrintPage += new PrintPageEventHandler(pd_PrintPage);
-        PrintPreviewDialog pd = new PrintPreviewDialog();
+        using PrintPreviewDialog pd = new PrintPreviewDialog();
 
         pd.Document = printDoc;
         PageToPrint = 0;
         pd.ShowDialog();
+        printDoc.Dispose();
     }
 
     private int PageToPrint;
@@ -1785,6 +1786,8 @@ namespace MCXDesign
               "Attention please!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         return;
       }
+      if (formExOrder != null)
+        newSelectedViewElement -= formExOrder.SelectListViewElementCallbackFn;
       formExOrder = new frmExecutionOrder(ProjectView.SubGraphic);
       formExOrder.newSelectedProjectElement += new frmExecutionOrder.SelectedProjectElementEvent(SelectElementCallbackFn);
       formExOrder.newSaveNewOrderCommand += new frmExecutionOrder.SaveNewOrderCommand(NewOrderRequestSaveCallbackFn);
