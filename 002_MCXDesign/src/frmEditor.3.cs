@@ -95,6 +95,7 @@ namespace MCXDesign
 
 					// Any answer other than Yes leaves the project and the current file untouched.
 					DialogResult result = frmLogForm.ShowDialog();
+					frmLogForm.Dispose();
 					if (result != DialogResult.Yes)
 					{
 						return;
@@ -530,7 +531,7 @@ namespace MCXDesign
 
 		private void mnuAbout_Click(object sender, EventArgs e)
 		{
-			Form frmAboutForm = new frmAbout();
+			using Form frmAboutForm = new frmAbout();
 			frmAboutForm.ShowDialog();
 		}
 

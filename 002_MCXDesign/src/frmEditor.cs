@@ -361,9 +361,9 @@ namespace MCXDesign
 			// backup file (*.mcxb_bk or *.mcxlib_bk) for displaying differences
 			string sBackupFileName = string.Empty;
 			if (Program.GlobalConfig.ProjectType == 1)
-				sBackupFileName = CurrentFile.FullName.Replace(CurrentFile.Extension, ".mcxlib_bk");
+				sBackupFileName = Path.ChangeExtension(CurrentFile.FullName, ".mcxlib_bk");
 			else
-				sBackupFileName = CurrentFile.FullName.Replace(CurrentFile.Extension, ".mcxb_bk");
+				sBackupFileName = Path.ChangeExtension(CurrentFile.FullName, ".mcxb_bk");
 			File.Copy(CurrentFile.FullName, sBackupFileName, true);
 
 			this.Cursor = Cursors.Default;
@@ -399,6 +399,7 @@ namespace MCXDesign
 			{
 				formLibrariesLog = new frmLibrariesLog(ViewEditor.Project.Project.ProjectLibraries, ViewEditor.Project.LibrariesList, true);
 				formLibrariesLog.ShowDialog();
+				formLibrariesLog.Dispose();
 			}
 
 			tabView.SelectedTab = tabWire;
