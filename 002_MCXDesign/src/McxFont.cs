@@ -65,14 +65,14 @@ namespace MCXDesign
                 }
 
                 // On any failure the font is cleared, so later lookups find no characters and the
-                // method returns 0; it returns 1 only when both files load.
+                // method returns the error code; it returns 1 only when both files load.
                 if (nError != 0)
                 {
                     FontBin = new byte[0];
                     FontDef = "";
                     MaxSubFont = 0;
 
-                    return 0;
+                    return nError;
                 }
             }
             catch

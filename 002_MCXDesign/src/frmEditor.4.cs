@@ -420,8 +420,8 @@ namespace MCXDesign
                 }
 
                 // The .def path follows the font path unless the language names its own, e.g.
-                // App\font_WE.bin gives App\font_WE.def. Replace changes every ".bin" in the path.
-                String DefFilePath = FontFilePath.Replace(".bin", ".def");
+                // App\font_WE.bin gives App\font_WE.def.
+                String DefFilePath = Path.ChangeExtension(FontFilePath, ".def");
                 if (mcxData.LanguageList[mcxData.SelectedLanguage].DefFileName != null &&
                     mcxData.LanguageList[mcxData.SelectedLanguage].DefFileName != string.Empty)
                 {
@@ -446,6 +446,8 @@ namespace MCXDesign
                         case -3:  ErrorMsg = "LoadFont: File " + FontFilePath + " is not a Font File!"; 
                                   break;
                     }
+                    if (ErrorMsg != String.Empty)
+                        MessageBox.Show(ErrorMsg, "Attention please!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
         }
