@@ -48,11 +48,21 @@ namespace MCXDesign
                 }
                 else
                 {
-                    // A new Font is built on every read whenever FontName is set.
-                    return new Font(FontName, FontSize, FontBold ? FontStyle.Bold : FontStyle.Regular);
+                    // The Font is built again only when FontName, FontSize or FontBold changed
+                    // since the last read; the one it replaces is released.
+                    string key = FontName + "|" + FontSize + "|" + FontBold;
+                    if (cachedFont == null || cachedFontKey != key)
+                    {
+                        if (cachedFont != null) cachedFont.Dispose();
+                        cachedFont = new Font(FontName, FontSize, FontBold ? FontStyle.Bold : FontStyle.Regular);
+                        cachedFontKey = key;
+                    }
+                    return cachedFont;
                 }
             }
         }
+        private Font cachedFont;
+        private string cachedFontKey;
 
         public string ItemType = ""; // comp, form, text, image, hotspot, etc.
         public int fill_color = Color.White.ToArgb();
@@ -151,24 +161,24 @@ namespace MCXDesign
 
         public int GetTextWidth(string cText)
         {
-            Bitmap bmp = new Bitmap(10, 10);
-            Graphics g = Graphics.FromImage(bmp);
+            using Bitmap bmp = new Bitmap(10, 10);
+            using Graphics g = Graphics.FromImage(bmp);
             // One pixel is added to make up for the truncation of the measured float width.
             return (int)g.MeasureString(cText, this.Font).Width + 1;
         }
 
         public int GetTextWidthForFont(string cText, Font font)
         {
-            Bitmap bmp = new Bitmap(10, 10);
-            Graphics g = Graphics.FromImage(bmp);
+            using Bitmap bmp = new Bitmap(10, 10);
+            using Graphics g = Graphics.FromImage(bmp);
             // This variant pads by 3 pixels instead of 1.
             return (int)g.MeasureString(cText, font).Width + 3;
         }
 
         public int GetTextHeight(string cText)
         {
-            Bitmap bmp = new Bitmap(10, 10);
-            Graphics g = Graphics.FromImage(bmp);
+            using Bitmap bmp = new Bitmap(10, 10);
+            using Graphics g = Graphics.FromImage(bmp);
             return (int)g.MeasureString(cText, this.Font).Height + 1;
         }
 
@@ -616,7 +626,7 @@ namespace MCXDesign
 
                     if (File.Exists(Program.AppBinPath + "Icons\\ImgLibrary.png"))
                     {
-                        Image img = Image.FromFile(Program.AppBinPath + "Icons\\ImgLibrary.png");
+                        using Image img = Image.FromFile(Program.AppBinPath + "Icons\\ImgLibrary.png");
                         picGraphics.DrawImage(img, e.x, e.y);
                     }
                     picGraphics.DrawString(text, e.Font, new SolidBrush(linePen.Color), new Rectangle(e.x + 30, e.y + 3, e.width - 30, e.height));
@@ -631,7 +641,7 @@ namespace MCXDesign
                 }
                 else if (e.ItemType == "Frame" || e.ItemType == "FRAME")
                 {
-                    Font font = new Font("Verdana", 10, FontStyle.Regular);
+                    using Font font = new Font("Verdana", 10, FontStyle.Regular);
                     int size = e.GetTextWidthForFont(e.FriendlyDescription, font);
                     // The frame only grows to fit its title plus 80 px; it never shrinks here.
                     if (e.width < size + 80) e.width = size + 80;

@@ -78,12 +78,12 @@ namespace MCXDesign
         {
             GraphicItem oThis = this;
 
-            Pen p = new Pen(Color.FromArgb(oThis.border_color), oThis.LineThickness);
+            using Pen p = new Pen(Color.FromArgb(oThis.border_color), oThis.LineThickness);
             // A fill_color of zero skips the fill, so a colour whose ARGB value is zero cannot be
             // painted.
             if (oThis.fill_color != 0)
             {
-                SolidBrush b = new SolidBrush(Color.FromArgb(oThis.fill_color));
+                using SolidBrush b = new SolidBrush(Color.FromArgb(oThis.fill_color));
                 picGraphics.FillRectangle(b, oThis.x, oThis.y, oThis.width, oThis.height);
             }
 

@@ -126,6 +126,8 @@ namespace MCXDesign
                                         x, y);
             }
 
+            p.Dispose();
+            if (brush != null) brush.Dispose();
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace MCXDesign
 
             string drawtext = this.FriendlyDescription;
 
-            Pen p = new Pen(Color.FromArgb(this.border_color), this.LineThickness);
+            using Pen p = new Pen(Color.FromArgb(this.border_color), this.LineThickness);
             Font font = this.Font;
 
             // The text is kept 30 px from the left edge and 10 px from the right, so a 100 px wide
@@ -32,11 +32,12 @@ namespace MCXDesign
             int MarginLeft = 30;
             int MarginRight = 10;
 
-            StringFormat format = new StringFormat();
+            using StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
-            picGraphics.DrawString(drawtext, font, new SolidBrush(p.Color), new Rectangle(x + MarginLeft, y, width - (MarginLeft + MarginRight), height), format);
+            using SolidBrush brush = new SolidBrush(p.Color);
+            picGraphics.DrawString(drawtext, font, brush, new Rectangle(x + MarginLeft, y, width - (MarginLeft + MarginRight), height), format);
         }
     }
 }

@@ -68,6 +68,7 @@ namespace MCXDesign
             // The measuring pass counts every inner input and output, including ones that are
             // hidden or have no match in hsList. Those still reserve a row, so margin_v and
             // max_output_height can leave blank space.
+            using Font descFont = new Font("Verdana", 8, FontStyle.Regular);
             foreach (Hotspot mhs in sortedInner)
             {
                 desc_w = 0;
@@ -75,7 +76,7 @@ namespace MCXDesign
                 if (mhs.Input)
                 {
                     max_input++;
-                    desc_w = item.GetTextWidthForFont(mhs.FriendlyDescription, new Font("Verdana", 8, FontStyle.Regular));
+                    desc_w = item.GetTextWidthForFont(mhs.FriendlyDescription, descFont);
 
                     if (desc_w > desc_i)
                     {
@@ -86,7 +87,7 @@ namespace MCXDesign
                 {
                     if (mhs.Output)
                     {
-                        desc_w = item.GetTextWidthForFont(mhs.FriendlyDescription, new Font("Verdana", 8, FontStyle.Regular));
+                        desc_w = item.GetTextWidthForFont(mhs.FriendlyDescription, descFont);
 
                         if (desc_w > desc_o)
                         {
@@ -105,7 +106,8 @@ namespace MCXDesign
             max_h_prop = desc_i + desc_o + 10;
             
             // Calculates header width
-            max_w_header = item.GetTextWidthForFont(GetFriendlyDescription(item.Name, item.Description), new Font("Verdana", 10, FontStyle.Bold));
+            using Font headerFont = new Font("Verdana", 10, FontStyle.Bold);
+            max_w_header = item.GetTextWidthForFont(GetFriendlyDescription(item.Name, item.Description), headerFont);
 
             // The 16 px reserves room for the type icon, which is placed at width - 24 (width - 27
             // for screens).

@@ -23,7 +23,7 @@ namespace MCXDesign
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
         {
-            Pen penBD =new Pen(Color.FromArgb(border_color),LineThickness);
+            using Pen penBD =new Pen(Color.FromArgb(border_color),LineThickness);
 
 
             if (p == null)
@@ -57,7 +57,8 @@ namespace MCXDesign
                 StringFormat s = new StringFormat();
                 s.Alignment = StringAlignment.Center;
                 s.LineAlignment = StringAlignment.Center;
-                picGraphics.DrawString(Text, aFont, new SolidBrush(penBD.Color), new Rectangle(x, y, width, height), s);
+                using SolidBrush brushBD = new SolidBrush(penBD.Color);
+                picGraphics.DrawString(Text, aFont, brushBD, new Rectangle(x, y, width, height), s);
             }
 
             //Draw hotspot
@@ -66,7 +67,8 @@ namespace MCXDesign
                 // The hotspot is shown when hotspot display is on and show_hs is 1, or when the
                 // mouse is over an unselected item. It is drawn at the right edge, 7 px down. For
                 // example, x = 100 and width = 205 put its left side at 305 - HotspotSize.
-                picGraphics.FillEllipse(new SolidBrush(Editor.HotspotColor), (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
+                using SolidBrush brushHS = new SolidBrush(Editor.HotspotColor);
+                picGraphics.FillEllipse(brushHS, (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
             }
         }
 
@@ -100,7 +102,7 @@ namespace MCXDesign
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
         {
-            Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
+            using Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
 
 
             if (p == null)
@@ -130,13 +132,15 @@ namespace MCXDesign
                 StringFormat s = new StringFormat();
                 s.Alignment = StringAlignment.Center;
                 s.LineAlignment = StringAlignment.Center;
-                picGraphics.DrawString(Text, aFont, new SolidBrush(penBD.Color), new Rectangle(x, y, width, height), s);
+                using SolidBrush brushBD = new SolidBrush(penBD.Color);
+                picGraphics.DrawString(Text, aFont, brushBD, new Rectangle(x, y, width, height), s);
             }
 
             //Draw hotspot
             if ((show_hs == 1 && Editor.ShowHotspot) || ((this == Editor.MouseOverItem) && (this != Editor.SelectedItem)))
             {
-                picGraphics.FillEllipse(new SolidBrush(Editor.HotspotColor), (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
+                using SolidBrush brushHS = new SolidBrush(Editor.HotspotColor);
+                picGraphics.FillEllipse(brushHS, (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
             }
         }
 
@@ -164,7 +168,7 @@ namespace MCXDesign
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
         {
-            Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
+            using Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
 
 
             if (p == null)
@@ -193,13 +197,15 @@ namespace MCXDesign
                 StringFormat s = new StringFormat();
                 s.Alignment = StringAlignment.Center;
                 s.LineAlignment = StringAlignment.Center;
-                picGraphics.DrawString(Text, aFont, new SolidBrush(penBD.Color), new Rectangle(x, y, width, height), s);
+                using SolidBrush brushBD = new SolidBrush(penBD.Color);
+                picGraphics.DrawString(Text, aFont, brushBD, new Rectangle(x, y, width, height), s);
             }
 
             //Draw hotspot
             if ((show_hs == 1 && Editor.ShowHotspot) || ((this == Editor.MouseOverItem) && (this != Editor.SelectedItem)))
             {
-                picGraphics.FillEllipse(new SolidBrush(Editor.HotspotColor), (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
+                using SolidBrush brushHS = new SolidBrush(Editor.HotspotColor);
+                picGraphics.FillEllipse(brushHS, (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
             }
         }
 
@@ -227,7 +233,7 @@ namespace MCXDesign
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
         {
-            Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
+            using Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
 
 
             if (p == null)
@@ -255,7 +261,8 @@ namespace MCXDesign
                 StringFormat s = new StringFormat();
                 s.Alignment = StringAlignment.Center;
                 s.LineAlignment = StringAlignment.Center;
-                picGraphics.DrawString(Text, aFont, new SolidBrush(penBD.Color), new Rectangle(x, y, width, height), s);
+                using SolidBrush brushBD = new SolidBrush(penBD.Color);
+                picGraphics.DrawString(Text, aFont, brushBD, new Rectangle(x, y, width, height), s);
             }
 
             //Draw hotspot
@@ -263,7 +270,8 @@ namespace MCXDesign
             {
                 // Outputs take their connection on the left edge, so the hotspot sits at x rather
                 // than at the right side.
-                picGraphics.FillEllipse(new SolidBrush(Editor.HotspotColor), x, y + 7, Hotspot.HotspotSize, Hotspot.HotspotSize);
+                using SolidBrush brushHS = new SolidBrush(Editor.HotspotColor);
+                picGraphics.FillEllipse(brushHS, x, y + 7, Hotspot.HotspotSize, Hotspot.HotspotSize);
             }
         }
 
@@ -299,14 +307,15 @@ namespace MCXDesign
         {
             base.DrawItem(Editor, picGraphics, show_hs);
 
-            Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
+            using Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
 
             Font aFont = Font;
 
             StringFormat s = new StringFormat();
             s.Alignment = StringAlignment.Center;
             s.LineAlignment = StringAlignment.Center;
-            picGraphics.DrawString(Text, aFont, new SolidBrush(penBD.Color), new Rectangle(x, y, width, height), s);
+            using SolidBrush brushBD = new SolidBrush(penBD.Color);
+            picGraphics.DrawString(Text, aFont, brushBD, new Rectangle(x, y, width, height), s);
         }
     }
 
@@ -316,7 +325,7 @@ namespace MCXDesign
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
         {
-            Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
+            using Pen penBD = new Pen(Color.FromArgb(border_color), LineThickness);
 
 
             if (p == null)
@@ -344,16 +353,18 @@ namespace MCXDesign
                 StringFormat s = new StringFormat();
                 s.Alignment = StringAlignment.Center;
                 s.LineAlignment = StringAlignment.Center;
-                picGraphics.DrawString(Text, aFont, new SolidBrush(penBD.Color), new Rectangle(x, y, width, height), s);
+                using SolidBrush brushBD = new SolidBrush(penBD.Color);
+                picGraphics.DrawString(Text, aFont, brushBD, new Rectangle(x, y, width, height), s);
             }
 
             //Draw hotspot
             if ((show_hs == 1 && Editor.ShowHotspot) || ((this == Editor.MouseOverItem) && (this != Editor.SelectedItem)))
             {
                 // An alarm has two hotspots, one on each edge.
-                picGraphics.FillEllipse(new SolidBrush(Editor.HotspotColor), x, y + 7, Hotspot.HotspotSize, Hotspot.HotspotSize);
+                using SolidBrush brushHS = new SolidBrush(Editor.HotspotColor);
+                picGraphics.FillEllipse(brushHS, x, y + 7, Hotspot.HotspotSize, Hotspot.HotspotSize);
 
-                picGraphics.FillEllipse(new SolidBrush(Editor.HotspotColor), (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
+                picGraphics.FillEllipse(brushHS, (x + width) - Hotspot.HotspotSize, y+7, Hotspot.HotspotSize, Hotspot.HotspotSize);
             }
         }
 
