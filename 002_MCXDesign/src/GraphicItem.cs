@@ -526,8 +526,8 @@ namespace MCXDesign
                     this.CurrentImage = new Bitmap(64, 64);
                     Graphics g = Graphics.FromImage(this.CurrentImage);
                     g.Clear(GraphicItem.InvalidItemColor);
-                    g.FillRectangle(new SolidBrush(GraphicItem.InvalidItemColor), this.x, this.y, this.width, this.height);
-                    g.DrawString(this.BackgroundImage, SystemFonts.DefaultFont, new SolidBrush(Color.Black), new Rectangle(this.x, this.y, this.width, this.height));
+                    g.FillRectangle(new SolidBrush(GraphicItem.InvalidItemColor), 0, 0, this.width, this.height);
+                    g.DrawString(this.BackgroundImage, SystemFonts.DefaultFont, new SolidBrush(Color.Black), new Rectangle(0, 0, this.width, this.height));
                     g.Dispose();
                 }
             }

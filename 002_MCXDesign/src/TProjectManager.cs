@@ -866,7 +866,7 @@ namespace MCXDesign
 			
 			// Stored as a relative path with forward slashes; a file under the project folder gets
 			// a "../" prefix.
-			string RelLibPath=Path.GetDirectoryName(cLibraryFile)+"/"+Path.GetFileNameWithoutExtension(cLibraryFile);
+			string RelLibPath=Path.GetDirectoryName(cLibraryFile)+Path.DirectorySeparatorChar+Path.GetFileNameWithoutExtension(cLibraryFile);
 			RelLibPath=RelLibPath.Replace(Program.AppBinPath,string.Empty);
 			RelLibPath=RelLibPath.Replace(ProjectBasePath.Replace('\\', Path.DirectorySeparatorChar), "../");
 			RelLibPath=RelLibPath.Replace("\\", "/");
@@ -938,7 +938,7 @@ namespace MCXDesign
 					g.CurrentImage=new Bitmap(64, 64);
 					Graphics p=Graphics.FromImage(g.CurrentImage);
 					p.Clear(Color.LightGray);
-					p.DrawString(g.BackgroundImage, SystemFonts.DefaultFont, new System.Drawing.SolidBrush(System.Drawing.Color.Black), new System.Drawing.Rectangle(g.x, g.y, g.width, g.height));
+					p.DrawString(g.BackgroundImage, SystemFonts.DefaultFont, new System.Drawing.SolidBrush(System.Drawing.Color.Black), new System.Drawing.Rectangle(0, 0, g.width, g.height));
 					p.Dispose();
 				}
 			}
