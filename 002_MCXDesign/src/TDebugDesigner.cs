@@ -232,8 +232,8 @@ namespace MCXDesign
         }
 
         /// <summary>
-        /// Always returns false, even when the process started; a missing executable or access
-        /// failure is only written to the console.
+        /// Returns true once the debugger has started and been told to run; a failed start is
+        /// written to the console and returns false.
         /// </summary>
         public bool OpenWithStartInfo(String[] args, String workingPath)
         {
@@ -273,6 +273,7 @@ namespace MCXDesign
                 process.Exited += new EventHandler(this.process_Exited);
 
                 Send("run");
+                retValue = true;
             }
             catch (System.ComponentModel.Win32Exception e)
             {
@@ -284,6 +285,10 @@ namespace MCXDesign
                 else if (e.NativeErrorCode == ERROR_ACCESS_DENIED)
                 {
                     System.Console.WriteLine(e.Message + ". You do not have permission to print this file.");
+                }
+                else
+                {
+                    System.Console.WriteLine(e.Message);
                 }
             }
 
@@ -307,6 +312,11 @@ namespace MCXDesign
                     process.Close();
                     process = null;
                 }
+            }
+            else if (process != null)
+            {
+                process.Close();
+                process = null;
             }
 
             processStarted = false;

@@ -763,8 +763,8 @@ namespace MCXDesign
                 try
                 {
                     WebRequest request = WebRequest.Create(cUrl);
-                    WebResponse response = request.GetResponse();
-                    XmlTextReader reader = new XmlTextReader(response.GetResponseStream());
+                    using WebResponse response = request.GetResponse();
+                    using XmlTextReader reader = new XmlTextReader(response.GetResponseStream());
                     reader.XmlResolver = null;
 
                     XmlSerializer serializer = new XmlSerializer(typeof(TWebVersionChecker));
@@ -907,7 +907,7 @@ namespace MCXDesign
 
             [DllImport("user32.dll")]
             private static extern int SendMessage(IntPtr window,
-                int message, int wParam, LVGROUP lParam);
+                int message, int wParam, ref LVGROUP lParam);
 
             public static void SetGroupState(
                 ListViewGroup grp, GroupState state)
@@ -915,11 +915,12 @@ namespace MCXDesign
                 LVGROUP group = new LVGROUP();
                 group.cbSize = System.Runtime.InteropServices.Marshal.SizeOf(group);
                 group.state = (int)state;
+                group.stateMask = (int)(GroupState.Collapsible | GroupState.Collapsed);
                 group.mask = 4; // LVGF_STATE
                 // The group's index in the collection is used as the native group id.
                 group.iGroupId = grp.ListView.Groups.IndexOf(grp);
                 SendMessage(grp.ListView.Handle,
-                    0x1000 + 147, group.iGroupId, group);
+                    0x1000 + 147, group.iGroupId, ref group);
                 grp.ListView.Refresh();
             }
         }

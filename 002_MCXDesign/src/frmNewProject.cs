@@ -101,7 +101,7 @@ namespace MCXDesign
 
     private void btnLoadParentDir_Click(object sender, EventArgs e)
     {
-      FolderBrowserDialog fb = new FolderBrowserDialog();
+      using FolderBrowserDialog fb = new FolderBrowserDialog();
       fb.ShowNewFolderButton = true;
       fb.SelectedPath = m_StartPath;
 
