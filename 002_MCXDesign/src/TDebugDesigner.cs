@@ -70,7 +70,7 @@ namespace MCXDesign
             lock (outVal.SyncRoot)
             {
                 // An index past the end, as after a refill with fewer values, gives null.
-                if ((outVal != null) && (index < outVal.Count))
+                if (index < outVal.Count)
                 {
                     return (T_OutputDebugVal)outVal[index];
                 }
