@@ -12,7 +12,7 @@ namespace nvmfontc
     // The files nvmresc writes and reads; every number is big-endian.
     // - A resource file begins 00 00 00 <type>, the type being the position in the table -unpk prints
     //   (0 descriptor, 2 font, 3 text, 4 graph, 9 VM object); anything else counts as Generic (7).
-    // - font.bin (type 2, as 002_MCXDesign/src/McxFont.cs reads it), text.bin (3) and graph.bin (4):
+    // - font.bin (type 2, as MCXDesign/src/McxFont.cs reads it), text.bin (3) and graph.bin (4):
     //   u16 count at 4, then one u16 absolute offset per item, then the items. Text and graph items
     //   stand at the position their id gives; an id not listed gets the empty item 00 00.
     //   - font item (a sub-font): width, height, first char 0x20, last char 0x20+n-1, then n glyphs,
