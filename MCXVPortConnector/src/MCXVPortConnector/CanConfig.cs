@@ -19,8 +19,8 @@ namespace MCXVPortConnector
         /// </summary>
         private void CanConfig_Load(object sender, EventArgs e)
         {
-            string[] s2;
-            Program.mcx.MyK.Initialize(out ser, out s2);
+            string[] descriptions;
+            Program.mcx.MyK.Initialize(out ser, out descriptions);
             txtMyK.Items.Clear();
             txtMyK.Items.Add("(Auto)");
             txtMyK.SelectedIndex = 0;
@@ -29,7 +29,7 @@ namespace MCXVPortConnector
            
              for (int i = 0; i < ser.Length; i++)
             {
-                txtMyK.Items.Add(ser[i] + " - " + s2[i]);
+                txtMyK.Items.Add(ser[i] + " - " + descriptions[i]);
                 // Item 0 is the automatic entry, so adapter i sits at index i + 1.
                 if (frmMain.Config.AutoSelectMYK == false)
                     if (Program.mcx.MyK_ID == ser[i])
@@ -37,7 +37,7 @@ namespace MCXVPortConnector
             }
             // The automatic entry names the first adapter found; with none found it stays plain
             // "(Auto)".
-            if (ser.Length > 0) txtMyK.Items[0] = "(Auto) " + ser[0] + " - " + s2[0];
+            if (ser.Length > 0) txtMyK.Items[0] = "(Auto) " + ser[0] + " - " + descriptions[0];
 
             txtNodeID.Items.Clear();
             // A blank item at index 0 makes each index equal its node ID, 1 to 127; an

@@ -41,13 +41,13 @@ namespace MCXVPortConnector
         /// </summary>
         void OpenMyK()
         {
-            string[] ser, s2;
-            Program.mcx.MyK.Initialize(out ser, out s2);
+            string[] ser, descriptions;
+            Program.mcx.MyK.Initialize(out ser, out descriptions);
             int i = Config.AutoSelectMYK ? 0 : System.Array.IndexOf(ser, Program.mcx.MyK_ID);
             if (i >= 0 && i < ser.Length && Program.mcx.MyK.Open(ser[i], Program.mcx.MyK_CANSpeed))
             {
                 Program.mcx.MyK_CurrSpeed = Program.mcx.MyK.Speed;
-                Text = "MCXVPortConnector - MyK " + ser[i] + " - " + s2[i];
+                Text = "MCXVPortConnector - MyK " + ser[i] + " - " + descriptions[i];
             }
             else
                 Text = "MCXVPortConnector - no MyK";
