@@ -24,7 +24,7 @@ namespace nvmfontc
 			bool usage = false;
 			bool bFontName = false;
 			bool buildFont = false;
-			bool jsmode = false;
+			bool fontOptionGiven = false;
 			bool bGeneratedDefines = false;
 			int command_found = 0;
 			int i;
@@ -107,14 +107,14 @@ namespace nvmfontc
                     case "-c": { sInputFile = GetStringOption(args, argIndex++); break; }
 
                     // -f, -s, -w and -h describe one TrueType font taken from the input file.
-                    // bFontName makes the font branch build that font, and jsmode keeps the XML
+                    // bFontName makes the font branch build that font, and fontOptionGiven keeps the XML
                     // Compile path from running.
-                    case "-f": { fontCompiler.FontName = GetStringOption(args, argIndex++); bFontName = true; jsmode = true; break; }
+                    case "-f": { fontCompiler.FontName = GetStringOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
                     // A size that is missing or cannot be parsed becomes 0 through GetNumOption,
                     // with no error reported.
-                    case "-s": { fontCompiler.FontSize = (float)GetNumOption(args, argIndex++); bFontName = true; jsmode = true; break; }
-                    case "-w": { fontCompiler.Width = (int)GetNumOption(args, argIndex++); bFontName = true; jsmode = true; break; }
-                    case "-h": { fontCompiler.Height = (int)GetNumOption(args, argIndex++); bFontName = true; jsmode = true; break; }
+                    case "-s": { fontCompiler.FontSize = (float)GetNumOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
+                    case "-w": { fontCompiler.Width = (int)GetNumOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
+                    case "-h": { fontCompiler.Height = (int)GetNumOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
                     case "-sx": { fontCompiler.ShiftX = (int)GetNumOption(args, argIndex++); break; }
                     case "-sy": { fontCompiler.ShiftY = (int)GetNumOption(args, argIndex++); break; }
                     case "-b": { fontCompiler.FontStyle = System.Drawing.FontStyle.Bold; break; }
@@ -133,7 +133,7 @@ namespace nvmfontc
                         usage = false;
                         bFontName = false;
                         buildFont = true;
-                        jsmode = true;
+                        fontOptionGiven = true;
                         fontCompiler.ResetFontData();
                         break;
                     }
@@ -145,18 +145,18 @@ namespace nvmfontc
                     case "-a":
                     {
                         // -a merges fonts from an existing font file. buildFont then makes the
-                        // font branch write the output, and jsmode keeps the XML path from
+                        // font branch write the output, and fontOptionGiven keeps the XML path from
                         // running.
                         fontCompiler.AddFontFromFontFile(GetStringOption(args, argIndex++));
                         buildFont = true;
-                        jsmode = true;
+                        fontOptionGiven = true;
                         break;
                     }
                     case "-debug": { DebugMode = true; break; }
                     // 1 and 2 are the two bitmap modes the font compiler accepts. Any non-zero
                     // value makes the font branch derive a .bmp path next to the output.
-                    case "-bmpintegrate": { fontCompiler.UseBmpToIntegrateFont = 1; jsmode = true; break; }
-                    case "-bmp": { fontCompiler.UseBmpToIntegrateFont = 2; jsmode = true; break; }
+                    case "-bmpintegrate": { fontCompiler.UseBmpToIntegrateFont = 1; fontOptionGiven = true; break; }
+                    case "-bmp": { fontCompiler.UseBmpToIntegrateFont = 2; fontOptionGiven = true; break; }
                     case "-d": { bGeneratedDefines = true; break; }
                     case "-p": { imagesDirPrefix = GetStringOption(args, argIndex++); break; }
                     default:
@@ -396,7 +396,7 @@ namespace nvmfontc
                     }
                     else if (buildFont)
                         fontCompiler.WriteOutputFontFile(sOutputFile);
-                    else if (jsmode == false)
+                    else if (fontOptionGiven == false)
                         fontCompiler.Compile(sInputFile, sOutputFile);
                 }
                 // Image
