@@ -31,7 +31,7 @@ namespace nvmfontc
 			int rVal = 0;
             string imagesDirPrefix = "";
 			List<string> listArchitectures = new List<string>();
-            bool newCharFile = false;
+            bool updateCharFile = false;
             string charFile = "";
             bool identifyFiles = false;
 
@@ -138,7 +138,7 @@ namespace nvmfontc
                         break;
                     }
                     case "-cf": { charFile = GetStringOption(args, argIndex++); break; }
-                    case "-updcf": { newCharFile = true; break; }
+                    case "-updcf": { updateCharFile = true; break; }
                     // -CustomFont only sets the default char file name. A later -cf overrides it,
                     // and an earlier -cf is overridden by it.
                     case "-CustomFont": { charFile = "font0.def"; break; }
@@ -362,7 +362,7 @@ namespace nvmfontc
                 {
                     stringTableCompiler = new TextCompiler();
                     stringTableCompiler.CharFile = charFile;
-                    stringTableCompiler.UpdateCF = newCharFile;
+                    stringTableCompiler.UpdateCF = updateCharFile;
                     i = stringTableCompiler.CompileStringTable(sInputFile, sOutputFile);
                     if (i < 0)
                         rVal = 1;
