@@ -496,20 +496,20 @@ namespace nvmfontc
                     }
                     pkInfo.UpdateSymFile(sOutputFile);
 
-                    foreach (string iName in listArchitectures)
+                    foreach (string device in listArchitectures)
                     {
                         // A negative value means the device lacks the memory. i is set to -1 so
                         // the exit code is 1, but the remaining devices are still checked and
                         // reported.
-                        int value = pkInfo.CheckMemory(iName);
+                        int value = pkInfo.CheckMemory(device);
                         if (value < 0)
                         {
-                            Console.WriteLine(sOutputFile + ":0: error: Can't run on " + iName);
+                            Console.WriteLine(sOutputFile + ":0: error: Can't run on " + device);
                             i = -1;
                         }
                         else if (DebugMode)
                         {
-                            Console.WriteLine(sOutputFile + ":0: note: Can run on " + iName);
+                            Console.WriteLine(sOutputFile + ":0: note: Can run on " + device);
                         }
                     }
                     if (i < 0)
