@@ -501,8 +501,7 @@ namespace nvmfontc
                         // A negative value means the device lacks the memory. i is set to -1 so
                         // the exit code is 1, but the remaining devices are still checked and
                         // reported.
-                        int value = pkInfo.CheckMemory(device);
-                        if (value < 0)
+                        if (pkInfo.CheckMemory(device) < 0)
                         {
                             Console.WriteLine(sOutputFile + ":0: error: Can't run on " + device);
                             i = -1;
