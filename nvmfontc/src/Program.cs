@@ -24,14 +24,14 @@ namespace nvmfontc
 			bool usage = false;
 			bool bFontName = false;
 			bool buildFont = false;
-			bool jsmode = false;
+			bool fontOptionGiven = false;
 			bool bGeneratedDefines = false;
 			int command_found = 0;
 			int i;
 			int rVal = 0;
             string imagesDirPrefix = "";
 			List<string> listArchitectures = new List<string>();
-            bool newCharFile = false;
+            bool updateCharFile = false;
             string charFile = "";
             bool identifyFiles = false;
 
@@ -107,14 +107,14 @@ namespace nvmfontc
                     case "-c": { sInputFile = GetStringOption(args, argIndex++); break; }
 
                     // -f, -s, -w and -h describe one TrueType font taken from the input file.
-                    // bFontName makes the font branch build that font, and jsmode keeps the XML
+                    // bFontName makes the font branch build that font, and fontOptionGiven keeps the XML
                     // Compile path from running.
-                    case "-f": { fontCompiler.FontName = GetStringOption(args, argIndex++); bFontName = true; jsmode = true; break; }
+                    case "-f": { fontCompiler.FontName = GetStringOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
                     // A size that is missing or cannot be parsed becomes 0 through GetNumOption,
                     // with no error reported.
-                    case "-s": { fontCompiler.FontSize = (float)GetNumOption(args, argIndex++); bFontName = true; jsmode = true; break; }
-                    case "-w": { fontCompiler.Width = (int)GetNumOption(args, argIndex++); bFontName = true; jsmode = true; break; }
-                    case "-h": { fontCompiler.Height = (int)GetNumOption(args, argIndex++); bFontName = true; jsmode = true; break; }
+                    case "-s": { fontCompiler.FontSize = (float)GetNumOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
+                    case "-w": { fontCompiler.Width = (int)GetNumOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
+                    case "-h": { fontCompiler.Height = (int)GetNumOption(args, argIndex++); bFontName = true; fontOptionGiven = true; break; }
                     case "-sx": { fontCompiler.ShiftX = (int)GetNumOption(args, argIndex++); break; }
                     case "-sy": { fontCompiler.ShiftY = (int)GetNumOption(args, argIndex++); break; }
                     case "-b": { fontCompiler.FontStyle = System.Drawing.FontStyle.Bold; break; }
@@ -133,30 +133,30 @@ namespace nvmfontc
                         usage = false;
                         bFontName = false;
                         buildFont = true;
-                        jsmode = true;
+                        fontOptionGiven = true;
                         fontCompiler.ResetFontData();
                         break;
                     }
                     case "-cf": { charFile = GetStringOption(args, argIndex++); break; }
-                    case "-updcf": { newCharFile = true; break; }
+                    case "-updcf": { updateCharFile = true; break; }
                     // -CustomFont only sets the default char file name. A later -cf overrides it,
                     // and an earlier -cf is overridden by it.
                     case "-CustomFont": { charFile = "font0.def"; break; }
                     case "-a":
                     {
                         // -a merges fonts from an existing font file. buildFont then makes the
-                        // font branch write the output, and jsmode keeps the XML path from
+                        // font branch write the output, and fontOptionGiven keeps the XML path from
                         // running.
                         fontCompiler.AddFontFromFontFile(GetStringOption(args, argIndex++));
                         buildFont = true;
-                        jsmode = true;
+                        fontOptionGiven = true;
                         break;
                     }
                     case "-debug": { DebugMode = true; break; }
                     // 1 and 2 are the two bitmap modes the font compiler accepts. Any non-zero
                     // value makes the font branch derive a .bmp path next to the output.
-                    case "-bmpintegrate": { fontCompiler.UseBmpToIntegrateFont = 1; jsmode = true; break; }
-                    case "-bmp": { fontCompiler.UseBmpToIntegrateFont = 2; jsmode = true; break; }
+                    case "-bmpintegrate": { fontCompiler.UseBmpToIntegrateFont = 1; fontOptionGiven = true; break; }
+                    case "-bmp": { fontCompiler.UseBmpToIntegrateFont = 2; fontOptionGiven = true; break; }
                     case "-d": { bGeneratedDefines = true; break; }
                     case "-p": { imagesDirPrefix = GetStringOption(args, argIndex++); break; }
                     default:
@@ -362,7 +362,7 @@ namespace nvmfontc
                 {
                     stringTableCompiler = new TextCompiler();
                     stringTableCompiler.CharFile = charFile;
-                    stringTableCompiler.UpdateCF = newCharFile;
+                    stringTableCompiler.UpdateCF = updateCharFile;
                     i = stringTableCompiler.CompileStringTable(sInputFile, sOutputFile);
                     if (i < 0)
                         rVal = 1;
@@ -396,7 +396,7 @@ namespace nvmfontc
                     }
                     else if (buildFont)
                         fontCompiler.WriteOutputFontFile(sOutputFile);
-                    else if (jsmode == false)
+                    else if (fontOptionGiven == false)
                         fontCompiler.Compile(sInputFile, sOutputFile);
                 }
                 // Image
@@ -496,20 +496,19 @@ namespace nvmfontc
                     }
                     pkInfo.UpdateSymFile(sOutputFile);
 
-                    foreach (string iName in listArchitectures)
+                    foreach (string device in listArchitectures)
                     {
                         // A negative value means the device lacks the memory. i is set to -1 so
                         // the exit code is 1, but the remaining devices are still checked and
                         // reported.
-                        int value = pkInfo.CheckMemory(iName);
-                        if (value < 0)
+                        if (pkInfo.CheckMemory(device) < 0)
                         {
-                            Console.WriteLine(sOutputFile + ":0: error: Can't run on " + iName);
+                            Console.WriteLine(sOutputFile + ":0: error: Can't run on " + device);
                             i = -1;
                         }
                         else if (DebugMode)
                         {
-                            Console.WriteLine(sOutputFile + ":0: note: Can run on " + iName);
+                            Console.WriteLine(sOutputFile + ":0: note: Can run on " + device);
                         }
                     }
                     if (i < 0)
