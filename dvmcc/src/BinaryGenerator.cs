@@ -179,7 +179,7 @@ namespace dvmcc
             }
             else
             {
-                AddError(CompiledCode.SourcePos, 2, "Main function not found");
+                AddError(CompiledCode.SourcePos, TParseError.SEVERITY_ERROR, "Main function not found");
             }
         }
 
@@ -285,12 +285,12 @@ namespace dvmcc
                         }
                         else
                         {
-                            AddError(sp, 2, "Integer constant expected as array index");
+                            AddError(sp, TParseError.SEVERITY_ERROR, "Integer constant expected as array index");
                         }
                     }
                     else
                     {
-                        AddError(sp, 2, "Unknown array size");
+                        AddError(sp, TParseError.SEVERITY_ERROR, "Unknown array size");
                     }
                 }
             }
@@ -375,7 +375,7 @@ namespace dvmcc
                 CalcSize(vd.VarType, vd.SourcePos);
                 if (vd.VarType.TypePtr == TDVMCompiler.StdClass_bit)
                 {
-                    AddError(vd.SourcePos, 2, "bit parameters not supported");
+                    AddError(vd.SourcePos, TParseError.SEVERITY_ERROR, "bit parameters not supported");
                     vd.Address = ByteCount;
                     ByteCount = ByteCount + vd.VarType.ByteSize;
                 }

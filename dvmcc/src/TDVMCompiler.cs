@@ -53,7 +53,7 @@ namespace dvmcc
                 }
                 else
                 {
-                    AddParseError(2, "Invalid namespace syntax.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid namespace syntax.");
                 }
             }
 
@@ -74,7 +74,7 @@ namespace dvmcc
             {
                 if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                     SkipToName(";");
                 }
                 else
@@ -126,7 +126,7 @@ namespace dvmcc
                     {
                         if (vdx != null && vd != null && vdx.Name == vd.Name)
                         {
-                            AddParseError(2, "Duplicate name \"" + vd.Name + "\"");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Duplicate name \"" + vd.Name + "\"");
                             bl = false;
                         }
                     }
@@ -145,7 +145,7 @@ namespace dvmcc
                         vt = ParseVarType();
                         if (vt == null)
                         {
-                            AddParseError(2, "Expected type.");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected type.");
                             CollectTokenToEndOfExpression();
                             break;
                         }
@@ -179,7 +179,7 @@ namespace dvmcc
                 List<TVarDecl> lgen = ParseVarDecl2(true);
                 if (lgen == null || !MatchToken(tki, ")") || !MatchToken(tki + 1, ";"))
                 {
-                    AddParseError(2, "Invalid parameter declaration");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid parameter declaration");
                 }
 
                 //skip the ';'. the declaration ending ';' will be skipped too later
@@ -441,13 +441,13 @@ namespace dvmcc
 
                     if (!MatchToken(tki, TTokenType.TOKEN_WORD))
                     {
-                        AddParseError(2, "Expected name");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected name");
                         return cEnumDef;
                     }
 
                     if (MatchKeyWord(tki))
                     {
-                        AddParseError(2, "Invalid name. Used keyword " + this.tks[tki].s);
+                        AddParseError(TParseError.SEVERITY_ERROR, "Invalid name. Used keyword " + this.tks[tki].s);
                         return cEnumDef;
                     }
 
@@ -465,7 +465,7 @@ namespace dvmcc
                             cInstVar.InitVal = ParseExpression();
                             if (!(cInstVar.InitVal is TCompiledConstExpr))
                             {
-                                AddParseError(2, "Simple expression expected");
+                                AddParseError(TParseError.SEVERITY_ERROR, "Simple expression expected");
                                 return cEnumDef;
                             }
 
@@ -473,7 +473,7 @@ namespace dvmcc
                             // safely when the counter is advanced.
                             if (!(((TCompiledConstExpr)(cInstVar.InitVal)).val is int))
                             {
-                                AddParseError(2, "Integer expression expected");
+                                AddParseError(TParseError.SEVERITY_ERROR, "Integer expression expected");
                                 return cEnumDef;
                             }
                             CurValue = (int)cInstVar.InitVal.GetInt64() + 1;
@@ -501,7 +501,7 @@ namespace dvmcc
                             tki++;
                             break;
                         }
-                        AddParseError(2, "Expected '}'");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'");
                         return cEnumDef;
                     }
                 }
@@ -544,7 +544,7 @@ namespace dvmcc
 
                 if (isTypeDef && !MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'.");
                     return cEnumDef;
                 }
 
@@ -553,7 +553,7 @@ namespace dvmcc
                 return cEnumDef;
             }
 
-            AddParseError(2, "Expected '{'");
+            AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'");
             return null;
         }
 
@@ -624,7 +624,7 @@ namespace dvmcc
 
                     if (!MatchToken(tki, TTokenType.TOKEN_WORD))
                     {
-                        AddParseError(2, "Name expected.");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Name expected.");
                         return null;
                     }
                     cclass.BaseClass = tks[tki].s;
@@ -638,7 +638,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "{"))
                 {
-                    AddParseError(2, "Expected '{'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'.");
                     return null;
                 }
 
@@ -646,7 +646,7 @@ namespace dvmcc
                 ParseClassDeclInside(cclass);
                 if (!MatchToken(tki, "}"))
                 {
-                    AddParseError(2, "Expected '}'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'.");
                     return cclass;
                 }
                 tki++;
@@ -686,7 +686,7 @@ namespace dvmcc
 
                 if (isTypeDef && !MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'.");
                     return null;
                 }
 
@@ -767,7 +767,7 @@ namespace dvmcc
 
                             }
                             else
-                                AddParseError(2, cvd.SourcePos, "Duplicate \"" + cvd.Name + "\"");
+                                AddParseError(TParseError.SEVERITY_ERROR, cvd.SourcePos, "Duplicate \"" + cvd.Name + "\"");
                         }
                     }
                     continue;
@@ -789,7 +789,7 @@ namespace dvmcc
                         {
                             if ((cvditem = classDecl.FindSubItem(v.Name)) != null)
                             {
-                                AddParseError(2, v.SourcePos, "Duplicate name \"" + v.Name + "\"");
+                                AddParseError(TParseError.SEVERITY_ERROR, v.SourcePos, "Duplicate name \"" + v.Name + "\"");
                                 errn = "Error on enum \"" + cEnumDef.Name + "\"";
                                 isnewok = false;
                             }
@@ -798,7 +798,7 @@ namespace dvmcc
                     if (isnewok)
                         classDecl.EnumVar.Add(cEnumDef);
                     else
-                        AddParseError(2, cEnumDef.SourcePos, errn);
+                        AddParseError(TParseError.SEVERITY_ERROR, cEnumDef.SourcePos, errn);
                     continue;
                 }
 
@@ -829,7 +829,7 @@ namespace dvmcc
                         }
 
                         if (isnewok)
-                            AddParseError(2, cFuncDef.SourcePos, "Duplicate Function \"" + cFuncDef.Name + "\"");
+                            AddParseError(TParseError.SEVERITY_ERROR, cFuncDef.SourcePos, "Duplicate Function \"" + cFuncDef.Name + "\"");
                         else
                             classDecl.MethodList.Add(cFuncDef);
                     }
@@ -844,7 +844,7 @@ namespace dvmcc
                     if (classDecl.FindSubItem(cSubClassDecl.Name) == null)
                         classDecl.SubClassList.Add(cSubClassDecl);
                     else
-                        AddParseError(2, cSubClassDecl.SourcePos, "Duplicate class \"" + cSubClassDecl.Name + "\"");
+                        AddParseError(TParseError.SEVERITY_ERROR, cSubClassDecl.SourcePos, "Duplicate class \"" + cSubClassDecl.Name + "\"");
                     continue;
                 }
 
@@ -877,7 +877,7 @@ namespace dvmcc
 
                 // Any other token ends the class body with an error, after skipping to the next
                 // "}".
-                AddParseError(2, "Expected '}'.");
+                AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'.");
                 SkipToName("}");
                 break;
 
@@ -903,7 +903,7 @@ namespace dvmcc
 
             if (!MatchToken(tki, "("))
             {
-                AddParseError(2, "Expected '('");
+                AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                 return null;
             }
 
@@ -917,7 +917,7 @@ namespace dvmcc
                 TToken tc = new TToken(CollectTokenToEndOfExpression());
                 if (tc.SubTokens.Count != 1)
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                     return null;
                 }
                 else
@@ -1001,12 +1001,12 @@ namespace dvmcc
 
             if (!MatchToken(tki, TTokenType.TOKEN_WORD))
             {
-                AddParseError(2, "Name expected.");
+                AddParseError(TParseError.SEVERITY_ERROR, "Name expected.");
                 return null;
             }
             else if (MatchKeyWord(tki))
             {
-                AddParseError(2, "Invalid name. Used keyword " + this.tks[tki].s);
+                AddParseError(TParseError.SEVERITY_ERROR, "Invalid name. Used keyword " + this.tks[tki].s);
                 return null;
             }
 
@@ -1033,14 +1033,14 @@ namespace dvmcc
                         vt.StringSize = (int)o;
                     else
                     {
-                        AddParseError(2, "Expected constant integer expression");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected constant integer expression");
                         return null;
                     }
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1077,7 +1077,7 @@ namespace dvmcc
                     }
                     else
                     {
-                        AddParseError(2, "Expected ']'");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected ']'");
                         return null;
                     }
                 }
@@ -1139,7 +1139,7 @@ namespace dvmcc
             {
                 if (MatchKeyWord(tki))
                 {
-                    AddParseError(2, "Invalid name. Used keyword '" + this.tks[tki].s + "'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid name. Used keyword '" + this.tks[tki].s + "'");
                 }
 
                 TFunctionDef cFuncDef = new TFunctionDef();
@@ -1172,7 +1172,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Invalid parameter declaration");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid parameter declaration");
                 }
 
                 tki++;
@@ -1186,7 +1186,7 @@ namespace dvmcc
                 }
                 else if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                 }
                 else
                     cFuncDef.Code = null;
@@ -1205,7 +1205,7 @@ namespace dvmcc
                 // Other modifiers are rolled back so that the other parsers can try.
                 if (isOverride || isInline)
                 {
-                    AddParseError(2, "Expected function declaration.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected function declaration.");
                     return null;
                 }
                 tki = i;
@@ -1342,7 +1342,7 @@ namespace dvmcc
                     // rest of the expression is skipped to force tki forward.
                     if (stok.Count > 1000)
                     {
-                        AddParseError(2, "Syntax error (too many instructions?)");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Syntax error (too many instructions?)");
                         CollectTokenToEndOfExpression();
                         tki++;
                     }
@@ -1357,7 +1357,7 @@ namespace dvmcc
                         // skipped, so the loop always moves forward.
                         if (tk == null)
                         {
-                            AddParseError(2, "Syntax error");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Syntax error");
                             CollectTokenToEndOfExpression();
                             tki++;
                         }
@@ -1366,7 +1366,7 @@ namespace dvmcc
 
                 if (tki < tks.Count && !MatchToken(tki, "}"))
                 {
-                    AddParseError(2, "Expected '}'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'");
                 }
                 else
                     tki++;
@@ -1406,7 +1406,7 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                 }
                 tki++;
 
@@ -1426,7 +1426,7 @@ namespace dvmcc
 
             if (MatchToken(tki, "else"))
             {
-                AddParseError(2, "else without if");
+                AddParseError(TParseError.SEVERITY_ERROR, "else without if");
                 tki++;
                 return null;
             }
@@ -1437,7 +1437,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1452,13 +1452,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1467,7 +1467,7 @@ namespace dvmcc
                 cExprIf.SubTokens.Add(ParseSingleInstruction());
                 if (cExprIf.SubTokens[1] == null)
                 {
-                    AddParseError(2, "Empty instruction not allowed here, use {}");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Empty instruction not allowed here, use {}");
                 }
 
                 if (MatchToken(tki, "else"))
@@ -1484,7 +1484,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1499,13 +1499,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1523,7 +1523,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "{"))
                 {
-                    AddParseError(2, "Expected '{'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'");
                     return null;
                 }
 
@@ -1538,7 +1538,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "while"))
                 {
-                    AddParseError(2, "Expected 'while'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected 'while'");
                     return null;
                 }
                 tki++;
@@ -1546,13 +1546,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                     return null;
                 }
                 tki++;
@@ -1567,7 +1567,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1590,7 +1590,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1605,7 +1605,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1620,13 +1620,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1635,7 +1635,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "{"))
                 {
-                    AddParseError(2, "Expected '{'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'");
                     return null;
                 }
                 tki++;
@@ -1663,7 +1663,7 @@ namespace dvmcc
                         }
                         else
                         {
-                            AddParseError(2, "Expected expression");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                             return null;
                         }
 
@@ -1671,7 +1671,7 @@ namespace dvmcc
 
                         if (!MatchToken(tki, ":"))
                         {
-                            AddParseError(2, "Expected ':'");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected ':'");
                             return null;
                         }
                         tki++;
@@ -1686,7 +1686,7 @@ namespace dvmcc
                     else if (MatchToken(tki, "default"))
                     {
                         if (hasDef)
-                            AddParseError(2, "Duplicated default label in switch/case.");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Duplicated default label in switch/case.");
 
                         hasDef = true;
 
@@ -1697,7 +1697,7 @@ namespace dvmcc
 
                         if (!MatchToken(tki, ":"))
                         {
-                            AddParseError(2, "Expected ':'");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected ':'");
                             return null;
                         }
                         tki++;
@@ -1711,7 +1711,7 @@ namespace dvmcc
                     }
                     else
                     {
-                        AddParseError(2, "Expected keyword case or default");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected keyword case or default");
                         return null;
                     }
 
@@ -1720,7 +1720,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "}"))
                 {
-                    AddParseError(2, "Expected costant");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected costant");
                     return null;
                 }
                 tki++;
@@ -1732,7 +1732,7 @@ namespace dvmcc
                         && cExprSwitch.SubTokens[i].SubTokens.Count > 0
                         && cExprSwitch.SubTokens[i].
                             SubTokens[cExprSwitch.SubTokens[i].SubTokens.Count - 1].s != "break")
-                        AddParseError(2, "Missing break at end of default");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Missing break at end of default");
                 }
 
                 return cExprSwitch;
@@ -1783,7 +1783,7 @@ namespace dvmcc
                     break;
                 }
 
-                AddParseError(2, "Expected ';'");
+                AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                 tki++;
                 break;
             }

@@ -278,7 +278,7 @@ public class TDVMLinker2
                  // A class whose base class chain leads back to itself is reported and its
                  // BaseClassPtr stays null, so this check runs again on the next phase.
                  if (b == cd) 
-                     AddError(2, "Invalid base class: " + cd.BaseClass, cd.SourcePos);
+                     AddError(TParseError.SEVERITY_ERROR, "Invalid base class: " + cd.BaseClass, cd.SourcePos);
                  else if (o is TClassDef) 
                      cd.BaseClassPtr = (TClassDef)o;
                  else
@@ -286,7 +286,7 @@ public class TDVMLinker2
                      // Unresolved names point to the shared UNRESOLVED class so that later phases
                      // skip the lookup and do not report the error again.
                      cd.BaseClassPtr = UnresolvedClass;
-                     AddError(2, "Base class not found: " + cd.BaseClass, cd.SourcePos);
+                     AddError(TParseError.SEVERITY_ERROR, "Base class not found: " + cd.BaseClass, cd.SourcePos);
                  }
              }
 
@@ -326,7 +326,7 @@ public class TDVMLinker2
              }
              
              td.VarType.TypePtr = UnresolvedClass;
-             AddError(2, "Type not found: " + td.VarType.TypeName, td.SourcePos);
+             AddError(TParseError.SEVERITY_ERROR, "Type not found: " + td.VarType.TypeName, td.SourcePos);
              
          }
 
@@ -347,7 +347,7 @@ public class TDVMLinker2
                  else
                  {
                      fd.ReturnType.TypePtr = UnresolvedClass;
-                     AddError(2, "Type not found: " + fd.ReturnType.TypeName, fd.SourcePos, fd);
+                     AddError(TParseError.SEVERITY_ERROR, "Type not found: " + fd.ReturnType.TypeName, fd.SourcePos, fd);
                  }
              }
 
@@ -383,9 +383,9 @@ public class TDVMLinker2
                      // Outside a function, for example on instance variables, the error is not
                      // tied to a function and so is always kept.
                      if (CurrMeth != null)
-                         AddError(2, "Type not found: " + vd.VarType.TypeName, vd.SourcePos, CurrMeth);
+                         AddError(TParseError.SEVERITY_ERROR, "Type not found: " + vd.VarType.TypeName, vd.SourcePos, CurrMeth);
                      else
-                         AddError(2, "Type not found: " + vd.VarType.TypeName, vd.SourcePos);
+                         AddError(TParseError.SEVERITY_ERROR, "Type not found: " + vd.VarType.TypeName, vd.SourcePos);
                  }
              }
 
@@ -534,12 +534,12 @@ public class TDVMLinker2
              {
                      if (tk.SubTokens.Count < 2)
                      {
-                         AddError(2, "Array index expected", GetCurrPos(tk));
+                         AddError(TParseError.SEVERITY_ERROR, "Array index expected", GetCurrPos(tk));
                          return;
                      }
                      else if (!IsInheritedFromType(GetExprType(tk.SubTokens[1]), TDVMCompiler.StdClass_signed_char))
                      {
-                         AddError(2, "Integer expression expected", GetCurrPos(tk));
+                         AddError(TParseError.SEVERITY_ERROR, "Integer expression expected", GetCurrPos(tk));
                          return;
                      }
                      else
@@ -578,7 +578,7 @@ public class TDVMLinker2
                  }
                  else
                  {
-                     AddError(2, "Pointer expected", GetCurrPos(tk));
+                     AddError(TParseError.SEVERITY_ERROR, "Pointer expected", GetCurrPos(tk));
                      return;
                  }
              }
@@ -605,7 +605,7 @@ public class TDVMLinker2
                  }
                  else
                  {
-                     AddError(2, "Unknown constant", GetCurrPos(tk));
+                     AddError(TParseError.SEVERITY_ERROR, "Unknown constant", GetCurrPos(tk));
                  }
 
                  return;
@@ -682,7 +682,7 @@ public class TDVMLinker2
                  {
                      // CurrMeth ties the error to the current function, so it is dropped if that
                      // function turns out to be unused.
-                     AddError(2, "Variable or function not found: " + @Pre + tk.s, GetCurrPos(tk), CurrMeth);
+                     AddError(TParseError.SEVERITY_ERROR, "Variable or function not found: " + @Pre + tk.s, GetCurrPos(tk), CurrMeth);
                  }
              }
          }

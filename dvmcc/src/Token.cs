@@ -354,7 +354,7 @@ namespace dvmcc
 			string sev;
 			
 			// Severity 2 and above prints as an error; 0 and 1 print as warnings.
-			if (Severity > 1) sev = "error:"; else sev = "warning:";
+			if (Severity > SEVERITY_WARNING) sev = "error:"; else sev = "warning:";
 			
 			if ((File != null) && (File.Length > 0))
 			{

@@ -648,7 +648,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count < 2)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 Write("if (");
@@ -696,7 +696,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count != 2)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 Write("while (");
@@ -717,7 +717,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count != 2)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 // do/while is written as an endless loop whose body runs first and then breaks
@@ -740,7 +740,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count != 4)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 Write("for(");
@@ -834,7 +834,7 @@ namespace dvmcc
                             {    TCompiledConstExpr tmpTk = (TCompiledConstExpr)tk.SubTokens[0];
                             if (!(tmpTk.val is int && ((int)tmpTk.val) == 0))
                             {//just in case return null; made it this far.
-                                AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Invalid constant (only 0 is allowed)");
+                                AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Invalid constant (only 0 is allowed)");
                             }
                             }
                             Write("ExitFunction;");
