@@ -314,7 +314,7 @@ namespace dvmcc
 
             if (DimensionsSize != null)
             {
-                for (int i = 0; i < (int)DimensionsSize.Count; i++)
+                for (int i = 0; i < DimensionsSize.Count; i++)
                     res += "[]";
             }
 				

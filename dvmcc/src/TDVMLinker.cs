@@ -54,9 +54,9 @@ namespace dvmcc
             {
                 for (j = 0; j < InstanceVar.Count; j++)
                 {
-                    if ((((TVarDecl)InstanceVar[i]).Name == ((TVarDecl)InstanceVar[j]).Name) && (i != j))
+                    if ((InstanceVar[i].Name == InstanceVar[j].Name) && (i != j))
                     {
-                        LinkErrors.Add(new TParseError(FileName, 0, 0, 3, "Redefined Variable " + ((TVarDecl)InstanceVar[i]).Name));
+                        LinkErrors.Add(new TParseError(FileName, 0, 0, 3, "Redefined Variable " + InstanceVar[i].Name));
                     }
                 }
             }
@@ -122,22 +122,22 @@ namespace dvmcc
             for (i = 0; i < FunctionVar.Count; i++)
             {
                 // Errors from this function are reported against its own source file.
-                FileName = (FunctionVar[i]).SourcePos.SourceFile;
-                ParsParams(((TFunctionDef)FunctionVar[i]).Params);
-                ParsReturnType(ref ((TFunctionDef)FunctionVar[i]).ReturnType);
+                FileName = FunctionVar[i].SourcePos.SourceFile;
+                ParsParams(FunctionVar[i].Params);
+                ParsReturnType(ref FunctionVar[i].ReturnType);
 
-                for (j = 0; j < ((TFunctionDef)FunctionVar[i]).Params.Count; j++)
+                for (j = 0; j < FunctionVar[i].Params.Count; j++)
                 {
                     // Parameters must be on the stack before the body is parsed so that names in
                     // the body resolve to them, and they are pulled off again right after.
-                    SymStack.Add(((TFunctionDef)FunctionVar[i]).Params[j]);
+                    SymStack.Add(FunctionVar[i].Params[j]);
                 }
 
-                ParsCode(ref ((TFunctionDef)FunctionVar[i]).Code);
+                ParsCode(ref FunctionVar[i].Code);
 
-                for (j = 0; j < ((TFunctionDef)FunctionVar[i]).Params.Count; j++)
+                for (j = 0; j < FunctionVar[i].Params.Count; j++)
                 {
-                    SymStack.Pull(((TFunctionDef)FunctionVar[i]).Params[j]);
+                    SymStack.Pull(FunctionVar[i].Params[j]);
                 }
             }
 
@@ -149,12 +149,12 @@ namespace dvmcc
                     //function has a non-definitive return (haven't declared a type yet)
                     bool functionMayBeDuplicated = (FunctionVar[i].ReturnType.DeclaredAsDefault || FunctionVar[j].ReturnType.DeclaredAsDefault);
 
-                    if ((((TFunctionDef)FunctionVar[i]).Name == ((TFunctionDef)FunctionVar[j]).Name) &&
+                    if ((FunctionVar[i].Name == FunctionVar[j].Name) &&
                         (i != j) && !functionMayBeDuplicated)
                     {
                         // The message uses FileName, which still holds the source file of the last
                         // function from the first loop.
-                        LinkErrors.Add(new TParseError(FileName, 0, 0, 3, "Redefined function " + ((TFunctionDef)FunctionVar[i]).Name));
+                        LinkErrors.Add(new TParseError(FileName, 0, 0, 3, "Redefined function " + FunctionVar[i].Name));
                     }
                 }
             }
