@@ -11,7 +11,7 @@ namespace dvmcc
     public  class  TSrcFileAlignment 
     {
         public string tSupp;
-        private int DestiantionPos;
+        private int DestinationPos;
 
 
 
@@ -23,7 +23,7 @@ namespace dvmcc
         }
         public void AddSourcePos(int DestPos)
         {
-            DestiantionPos = DestPos;
+            DestinationPos = DestPos;
 
         }
 

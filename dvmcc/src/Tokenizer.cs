@@ -793,7 +793,7 @@ namespace dvmcc
             }
             else if (lVarType.TypePtr != null)
             {
-                sfound = SearcVal(lVarType.TypePtr, cName);
+                sfound = SearchVal(lVarType.TypePtr, cName);
             }
             return sfound;
         }
@@ -802,7 +802,7 @@ namespace dvmcc
         /// Order is instance variables, methods as declarations (itype 1), the aliased var type,
         /// nested-class members, then typedef members.
         /// </summary>
-        private object SearcVal(TClassDef oobj, String cName)
+        private object SearchVal(TClassDef oobj, String cName)
         {
             object sfound = null;
             sfound = SearchInstanceVar(oobj, cName);
