@@ -10,7 +10,7 @@ namespace dvmcc
     /// </summary>
     public  class  TSrcFileAlignment 
     {
-        public string tSupp;
+        public string WrittenText;
         private int DestinationPos;
 
 

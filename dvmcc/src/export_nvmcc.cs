@@ -78,9 +78,9 @@ namespace dvmcc
         {
             // Captured before StartOfLine is cleared below; a write that began at line start is
             // flushed to the file at the end of this call.
-            bool StartOfLinet = StartOfLine;
+            bool WasStartOfLine = StartOfLine;
             bool HaveRemove = false;//判断Output是否有去掉“；”的操作
-            TSrcFileAlignment cc = new TSrcFileAlignment();
+            TSrcFileAlignment lineAlign = new TSrcFileAlignment();
             // Null or empty text changes nothing, not even the line-start state.
             if (s is null || s == "")
             {
@@ -152,9 +152,9 @@ namespace dvmcc
                 if (AddSrcLineInfo && SourcePos.SourceLine != 0)//解释控制台命令 +-l or +-e  将源文件行号和源文件名存储在dnl中
                 {
                     lineCount++;
-                    cc.AddSourcePos(SourcePos);//保存原始文件名、行到集合中
-                    cc.AddSourcePos(lineCount);
-                    LocalsrcAlign.Add(cc);
+                    lineAlign.AddSourcePos(SourcePos);//保存原始文件名、行到集合中
+                    lineAlign.AddSourcePos(lineCount);
+                    LocalsrcAlign.Add(lineAlign);
                     // This WriteLine recurses into Write while StartOfLine is already false, so
                     // the marker is not indented and does not emit a second marker.
                     WriteLine("#line " + SourcePos.SourceLine + " \"" + SourcePos.SourceFile + "\"");
@@ -170,13 +170,13 @@ namespace dvmcc
 
             // Writes that start a line flush the whole buffer; WriteLine always ends with a "\r\n"
             // written at line start, so every completed line reaches the file here.
-            if (StartOfLinet)
+            if (WasStartOfLine)
             {
                 //ouput 加入文件
-                cc.AddSourcePos(SourcePos);
-                cc.AddSourcePos(lineCount);
-                cc.tSupp = s;
-                LocalsrcAlign.Add(cc);
+                lineAlign.AddSourcePos(SourcePos);
+                lineAlign.AddSourcePos(lineCount);
+                lineAlign.WrittenText = s;
+                LocalsrcAlign.Add(lineAlign);
                 lineCount++;
                 fi.Write(Output);
                 // Looks at the last visible character of the flushed text; a ";" or "{" there arms
