@@ -9,7 +9,7 @@ namespace dvmcc
 {
     partial class export_nvmcc
     {
-        private StreamWriter fi;
+        private StreamWriter outFile;
         /// <summary>
         /// Set after a flushed line ended in ";" or "{"; while set, Write drops leading semicolons
         /// of the next chunk so no doubled or stray ";" appears after a block opener.
@@ -178,7 +178,7 @@ namespace dvmcc
                 lineAlign.WrittenText = s;
                 LocalsrcAlign.Add(lineAlign);
                 lineCount++;
-                fi.Write(Output);
+                outFile.Write(Output);
                 // Looks at the last visible character of the flushed text; a ";" or "{" there arms
                 // needToBeRemove for the next chunk.
                 for (int i = Output.Length - 1; i >= 0; i--)
@@ -1208,7 +1208,7 @@ namespace dvmcc
                 StreamWriter sw;
                 using (sw = new StreamWriter(fs, Encoding.UTF8))
                 {
-                    exportC.fi = sw;
+                    exportC.outFile = sw;
                     UtilityFileName = "";//dvmcUtility 输出的文件
                     exportC.LocalsrcAlign = comp.SrcFileAlign;
                     exportC.Init();
@@ -1252,8 +1252,8 @@ namespace dvmcc
                         comp.ParseErrors.Add(pErr);
                     }
                     exportC.SaveMacroList(comp.MacroList);
-                    exportC.fi.WriteLine("\n");
-                    exportC.fi.Close();      
+                    exportC.outFile.WriteLine("\n");
+                    exportC.outFile.Close();      
                 }
             }
 
