@@ -821,9 +821,9 @@ namespace dvmcc
                 tki++;
         }
 
-        private void SkipToEndif(bool iElse)
+        private void SkipToEndif(bool stopAtElse)
         {
-            // nLevel counts open conditionals, starting at 1 for the one being skipped. With iElse
+            // nLevel counts open conditionals, starting at 1 for the one being skipped. With stopAtElse
             // set, it returns just after a same-level #else or #elif keyword, so tki-1 names which
             // one. Otherwise it runs through the matching #endif.
             int nLevel = 1;
@@ -848,7 +848,7 @@ namespace dvmcc
 
                         if (nLevel == 1)
                         {
-                            if (iElse)
+                            if (stopAtElse)
                                 return;
 
                             if (bElse)
