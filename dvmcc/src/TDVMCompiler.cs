@@ -811,24 +811,23 @@ namespace dvmcc
                     // dropped.
                     if (cFuncDef.Code != null)
                     {
-                        bool isnewok = false;
+                        bool isDuplicate = false;
                         object cvditem = classDecl.FindSubItem(cFuncDef.Name);
 
-                        // isnewok here actually means "is a duplicate". A clash with a
-                        // default_impl function renames the old one, and the new one is then
-                        // added.
+                        // A clash with a default_impl function renames the old one, and the new
+                        // one is then added.
                         if (cvditem != null)
                         {
-                            isnewok = true;
+                            isDuplicate = true;
                             if (cvditem is TFunctionDef && ((TFunctionDef)cvditem).ReturnType.DeclaredAsDefault)
                             {
                                 //change default name
                                 ((TFunctionDef)cvditem).Name = "is_def_" + ((TFunctionDef)cvditem).Name;
-                                isnewok = false;
+                                isDuplicate = false;
                             }
                         }
 
-                        if (isnewok)
+                        if (isDuplicate)
                             AddParseError(TParseError.SEVERITY_ERROR, cFuncDef.SourcePos, "Duplicate Function \"" + cFuncDef.Name + "\"");
                         else
                             classDecl.MethodList.Add(cFuncDef);
