@@ -1287,7 +1287,7 @@ namespace dvmcc
         //special keyword
         public static string[] cSpecialKeyWord = new string[] { "double", "float", "int", "long", "short", "signed", "unsigned", "char", "void" };
         //DVMCC Keyword must match DVMClasses.dll
-        public static string[] cDvmccSpecialWorld = new string[] { "RetVal","Def","Me","SysCall","GetByteRef","GetPointer",
+        public static string[] cDvmccSpecialWord = new string[] { "RetVal","Def","Me","SysCall","GetByteRef","GetPointer",
                                                     "SetSuspend","Sleep","nvmcc_CompileDate","SetSuspend","SetSuspend","SetWatchdog",
                                                     "GetSysParam","shl","LBit","RBit", "dvmcc_CAST"
                                                       ,"ModbusTable","ExportTable"};
@@ -1873,9 +1873,9 @@ namespace dvmcc
             //some keywords cannot be used on as fn names/variables e.g. "new"
             //Match DVMCC keyword
             int j = 0;
-            for (j = 0; j < cDvmccSpecialWorld.Length; j++)
+            for (j = 0; j < cDvmccSpecialWord.Length; j++)
             {
-                if (sString == cDvmccSpecialWorld[j])
+                if (sString == cDvmccSpecialWord[j])
                 {
                     return true;
                 }
