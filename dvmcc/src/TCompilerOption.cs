@@ -227,7 +227,7 @@ namespace dvmcc
                         TMacroDef md = new TMacroDef();
                         md.DefineName = l[0];
                         md.SourcePos = new TSourcePos("args", 0, 0);
-                        value = AddTToken(l[1]);
+                        value = NewMacroValueToken(l[1]);
 
                         md.Value = new List<TToken>();
                         md.Value.Add(value);
@@ -289,7 +289,7 @@ namespace dvmcc
         /// <summary>
         /// Builds a single method-call token with no operands to serve as a macro value.
         /// </summary>
-        private TToken AddTToken(String value)
+        private TToken NewMacroValueToken(String value)
         {
             TToken tk = new TToken();
             tk.Type = TTokenType.TOKEN_METHODCALL;
