@@ -627,7 +627,7 @@ public class TDVMLinker2
                  object o = null;
                  string cName = tk.s;
 
-                 string @Pre = "";
+                 string prefix = "";
 
                  cName = TDVMCompiler.GetLiteralName(cName);
 
@@ -650,8 +650,8 @@ public class TDVMLinker2
                          
                          o = FindSubItem(vt, cName, false);
                      }
-                     if (vt == null) @Pre = "(ERR_NO_VT).";
-                     else @Pre = vt.TypeName + ".";
+                     if (vt == null) prefix = "(ERR_NO_VT).";
+                     else prefix = vt.TypeName + ".";
                  }
                  else
                  {
@@ -659,7 +659,7 @@ public class TDVMLinker2
                      // and no error is reported.
                      if ((tk.SubTokens != null) && (tk.SubTokens.Count >= 1) && (tk.SubTokens[0] != null) && (tk.SubTokens[0].s != null))
                      {
-                         @Pre = tk.SubTokens[0].s + ".";
+                         prefix = tk.SubTokens[0].s + ".";
 
                          return;
                      }
@@ -682,7 +682,7 @@ public class TDVMLinker2
                  {
                      // CurrMeth ties the error to the current function, so it is dropped if that
                      // function turns out to be unused.
-                     AddError(TParseError.SEVERITY_ERROR, "Variable or function not found: " + @Pre + tk.s, GetCurrPos(tk), CurrMeth);
+                     AddError(TParseError.SEVERITY_ERROR, "Variable or function not found: " + prefix + tk.s, GetCurrPos(tk), CurrMeth);
                  }
              }
          }
