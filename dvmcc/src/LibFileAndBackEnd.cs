@@ -386,9 +386,9 @@ namespace dvmcc
 		/// <summary>
 		/// Nodes that lack the attribute are left untouched.
 		/// </summary>
-		private static void setAttributeForNodes(XmlNode pPatentNode, string xpath, string attribute, string value)
+		private static void setAttributeForNodes(XmlNode pParentNode, string xpath, string attribute, string value)
 		{
-			XmlNodeList newNodes = pPatentNode.SelectNodes(xpath);
+			XmlNodeList newNodes = pParentNode.SelectNodes(xpath);
 			foreach (XmlNode node in newNodes)
 			{
 				XmlAttribute attr = node.Attributes[attribute];
@@ -482,9 +482,9 @@ namespace dvmcc
                         if (lastSrcFile == "" && functLastSrcFile != "")
                             lastSrcFile = AbsolutePathSet( functLastSrcFile, basePath ) ;
 
-                        XmlNodeList funcVarrSubItems = itemNode.SelectNodes(".//var");
+                        XmlNodeList funcVarSubItems = itemNode.SelectNodes(".//var");
 
-                        functLastSrcFile = ParseObject(comp, funcVarrSubItems, basePath);
+                        functLastSrcFile = ParseObject(comp, funcVarSubItems, basePath);
                         if (lastSrcFile == "" && functLastSrcFile != "")
                             lastSrcFile = AbsolutePathSet( functLastSrcFile, basePath ) ;
 
@@ -528,7 +528,7 @@ namespace dvmcc
             return lastSrcFile;
         }
 
-		///<sumarry>devuelve la ruta absoluta del fichero en el path base</sumarry>
+		///<summary>devuelve la ruta absoluta del fichero en el path base</summary>
 		string AbsolutePathSet( string LastSrcFile, string basePath  ) {
 			string srcFile = "";
 			if (LastSrcFile == null)
