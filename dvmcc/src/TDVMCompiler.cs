@@ -1250,8 +1250,7 @@ namespace dvmcc
         public virtual object Evaluate(TToken tk)
         {
             TExprEval e = new TExprEvalDVMCC();
-            object r = e.EvaluateExpr(tk);
-            return r;
+            return e.EvaluateExpr(tk);
         }
         #endregion
 
@@ -1381,9 +1380,7 @@ namespace dvmcc
                 return rtk;
             }
 
-            TToken x = ParseCode();
-
-            return x;
+            return ParseCode();
         }
 
         /// <summary>

@@ -45,10 +45,7 @@ public class TDVMLinker2
          {
              if (pos == null) pos = new TSourcePos("", 0, 0);
 
-             TParseError err = new TParseError(pos.SourceFile, pos.SourceLine, pos.SourceColumn, Severity, cMsg);
-
-
-             LinkErrors.Add(err);
+             LinkErrors.Add(new TParseError(pos.SourceFile, pos.SourceLine, pos.SourceColumn, Severity, cMsg));
          }
 
          /// <summary>

@@ -799,14 +799,12 @@ namespace dvmcc
             if (nToken >= tks.Count)
                 nToken = tks.Count - 1;
 
-            TParseError e = new TParseError(FileName, tks[nToken].Line, tks[nToken].Column, severity, msg);
-            ParseErrors.Add(e);
+            ParseErrors.Add(new TParseError(FileName, tks[nToken].Line, tks[nToken].Column, severity, msg));
         }
 
         public void AddParseError(int severity, TSourcePos srcPos, string msg)
         {
-            TParseError e = new TParseError(srcPos.SourceFile, srcPos.SourceLine, srcPos.SourceColumn, severity, msg);
-            ParseErrors.Add(e);
+            ParseErrors.Add(new TParseError(srcPos.SourceFile, srcPos.SourceLine, srcPos.SourceColumn, severity, msg));
         }
 
         private void SkipToEndOfLine()

@@ -227,13 +227,11 @@ namespace dvmcc
             AppFullVer = ((version.Major * 100 + version.Minor) * 10000 + version.Build);
             DateTime now = GetBuildDate();
             // AppVer is major*100+minor, so 102 prints as "1.02".
-            int subVer = (AppVer / 100);
-            AppVerStr = subVer.ToString() + "." + (AppVer % 100).ToString("00");
+            AppVerStr = (AppVer / 100).ToString() + "." + (AppVer % 100).ToString("00");
             AppVerStr = AppVerStr + " (" + now.ToString("yyMMdd") + ")";
 
             TDebugLog.DebugLog(TDebugLog.LOGLEVEL1, "MCX pre-compiler v" + AppVerStr);
-            string sCommArgs = String.Join(" ", commArgs);
-            TDebugLog.DebugLog(TDebugLog.LOGLEVEL1, "compiling " + comp.CompOption.CompileSource + " with options " + sCommArgs);
+            TDebugLog.DebugLog(TDebugLog.LOGLEVEL1, "compiling " + comp.CompOption.CompileSource + " with options " + String.Join(" ", commArgs));
             TDebugLog.DebugLog(TDebugLog.LOGLEVEL1, comp.CompOption.CompileSource);
         }
 
@@ -245,10 +243,8 @@ namespace dvmcc
         {
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
             
-            DateTime dtBuild = new DateTime(2000, 1, 1)
+            return new DateTime(2000, 1, 1)
                 .AddDays(version.Build).AddSeconds(version.Revision * 2);
-
-            return dtBuild;
         }
     }
 

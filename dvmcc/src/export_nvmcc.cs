@@ -18,8 +18,7 @@ namespace dvmcc
         public List<TParseError> ParseErrors = new List<TParseError>();
         public void AddParseError(int severity, String FileName, int Line, int Column, String msg)
         {
-            TParseError p = new TParseError(FileName, Line, Column, severity, msg);
-            ParseErrors.Add(p);
+            ParseErrors.Add(new TParseError(FileName, Line, Column, severity, msg));
         }
 
         String Output = "";
