@@ -899,27 +899,27 @@ namespace dvmcc
             return null;
         }
 
-        private bool MacroCompare(TMacroDef m2, TMacroDef def)
+        private bool MacroCompare(TMacroDef oldDef, TMacroDef newDef)
         {
             // Returns true when the definitions differ. The body is compared token by token by
             // text, then the parameter names in order. A null Value always counts as different.
-            if (m2.Value != null && def.Value != null && m2.Value.Count == def.Value.Count)
+            if (oldDef.Value != null && newDef.Value != null && oldDef.Value.Count == newDef.Value.Count)
             {
-                for (int i = 0; i < m2.Value.Count; i++)
+                for (int i = 0; i < oldDef.Value.Count; i++)
                 {
-                    if (m2.Value[i].s != def.Value[i].s)
+                    if (oldDef.Value[i].s != newDef.Value[i].s)
                         return true;
                 }
             }
             else return true;
 
-            if (m2.Params == null && def.Params == null)
+            if (oldDef.Params == null && newDef.Params == null)
                 return false;
-            if (m2.Params != null && def.Params != null && m2.Params.Count == def.Params.Count)
+            if (oldDef.Params != null && newDef.Params != null && oldDef.Params.Count == newDef.Params.Count)
             {
-                for (int i = 0; i < m2.Params.Count; i++)
+                for (int i = 0; i < oldDef.Params.Count; i++)
                 {
-                    if (m2.Params[i].ToString() != def.Params[i].ToString())
+                    if (oldDef.Params[i].ToString() != newDef.Params[i].ToString())
                         return true;
                 }
             }
