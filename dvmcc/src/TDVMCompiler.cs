@@ -53,7 +53,7 @@ namespace dvmcc
                 }
                 else
                 {
-                    AddParseError(2, "Invalid namespace syntax.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid namespace syntax.");
                 }
             }
 
@@ -74,7 +74,7 @@ namespace dvmcc
             {
                 if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                     SkipToName(";");
                 }
                 else
@@ -126,7 +126,7 @@ namespace dvmcc
                     {
                         if (vdx != null && vd != null && vdx.Name == vd.Name)
                         {
-                            AddParseError(2, "Duplicate name \"" + vd.Name + "\"");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Duplicate name \"" + vd.Name + "\"");
                             bl = false;
                         }
                     }
@@ -145,7 +145,7 @@ namespace dvmcc
                         vt = ParseVarType();
                         if (vt == null)
                         {
-                            AddParseError(2, "Expected type.");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected type.");
                             CollectTokenToEndOfExpression();
                             break;
                         }
@@ -179,7 +179,7 @@ namespace dvmcc
                 List<TVarDecl> lgen = ParseVarDecl2(true);
                 if (lgen == null || !MatchToken(tki, ")") || !MatchToken(tki + 1, ";"))
                 {
-                    AddParseError(2, "Invalid parameter declaration");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid parameter declaration");
                 }
 
                 //skip the ';'. the declaration ending ';' will be skipped too later
@@ -441,13 +441,13 @@ namespace dvmcc
 
                     if (!MatchToken(tki, TTokenType.TOKEN_WORD))
                     {
-                        AddParseError(2, "Expected name");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected name");
                         return cEnumDef;
                     }
 
                     if (MatchKeyWord(tki))
                     {
-                        AddParseError(2, "Invalid name. Used keyword " + this.tks[tki].s);
+                        AddParseError(TParseError.SEVERITY_ERROR, "Invalid name. Used keyword " + this.tks[tki].s);
                         return cEnumDef;
                     }
 
@@ -465,7 +465,7 @@ namespace dvmcc
                             cInstVar.InitVal = ParseExpression();
                             if (!(cInstVar.InitVal is TCompiledConstExpr))
                             {
-                                AddParseError(2, "Simple expression expected");
+                                AddParseError(TParseError.SEVERITY_ERROR, "Simple expression expected");
                                 return cEnumDef;
                             }
 
@@ -473,7 +473,7 @@ namespace dvmcc
                             // safely when the counter is advanced.
                             if (!(((TCompiledConstExpr)(cInstVar.InitVal)).val is int))
                             {
-                                AddParseError(2, "Integer expression expected");
+                                AddParseError(TParseError.SEVERITY_ERROR, "Integer expression expected");
                                 return cEnumDef;
                             }
                             CurValue = (int)cInstVar.InitVal.GetInt64() + 1;
@@ -501,7 +501,7 @@ namespace dvmcc
                             tki++;
                             break;
                         }
-                        AddParseError(2, "Expected '}'");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'");
                         return cEnumDef;
                     }
                 }
@@ -544,7 +544,7 @@ namespace dvmcc
 
                 if (isTypeDef && !MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'.");
                     return cEnumDef;
                 }
 
@@ -553,7 +553,7 @@ namespace dvmcc
                 return cEnumDef;
             }
 
-            AddParseError(2, "Expected '{'");
+            AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'");
             return null;
         }
 
@@ -624,7 +624,7 @@ namespace dvmcc
 
                     if (!MatchToken(tki, TTokenType.TOKEN_WORD))
                     {
-                        AddParseError(2, "Name expected.");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Name expected.");
                         return null;
                     }
                     cclass.BaseClass = tks[tki].s;
@@ -638,7 +638,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "{"))
                 {
-                    AddParseError(2, "Expected '{'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'.");
                     return null;
                 }
 
@@ -646,7 +646,7 @@ namespace dvmcc
                 ParseClassDeclInside(cclass);
                 if (!MatchToken(tki, "}"))
                 {
-                    AddParseError(2, "Expected '}'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'.");
                     return cclass;
                 }
                 tki++;
@@ -686,7 +686,7 @@ namespace dvmcc
 
                 if (isTypeDef && !MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'.");
                     return null;
                 }
 
@@ -767,7 +767,7 @@ namespace dvmcc
 
                             }
                             else
-                                AddParseError(2, cvd.SourcePos, "Duplicate \"" + cvd.Name + "\"");
+                                AddParseError(TParseError.SEVERITY_ERROR, cvd.SourcePos, "Duplicate \"" + cvd.Name + "\"");
                         }
                     }
                     continue;
@@ -789,7 +789,7 @@ namespace dvmcc
                         {
                             if ((cvditem = classDecl.FindSubItem(v.Name)) != null)
                             {
-                                AddParseError(2, v.SourcePos, "Duplicate name \"" + v.Name + "\"");
+                                AddParseError(TParseError.SEVERITY_ERROR, v.SourcePos, "Duplicate name \"" + v.Name + "\"");
                                 errn = "Error on enum \"" + cEnumDef.Name + "\"";
                                 isnewok = false;
                             }
@@ -798,7 +798,7 @@ namespace dvmcc
                     if (isnewok)
                         classDecl.EnumVar.Add(cEnumDef);
                     else
-                        AddParseError(2, cEnumDef.SourcePos, errn);
+                        AddParseError(TParseError.SEVERITY_ERROR, cEnumDef.SourcePos, errn);
                     continue;
                 }
 
@@ -811,25 +811,24 @@ namespace dvmcc
                     // dropped.
                     if (cFuncDef.Code != null)
                     {
-                        bool isnewok = false;
+                        bool isDuplicate = false;
                         object cvditem = classDecl.FindSubItem(cFuncDef.Name);
 
-                        // isnewok here actually means "is a duplicate". A clash with a
-                        // default_impl function renames the old one, and the new one is then
-                        // added.
+                        // A clash with a default_impl function renames the old one, and the new
+                        // one is then added.
                         if (cvditem != null)
                         {
-                            isnewok = true;
+                            isDuplicate = true;
                             if (cvditem is TFunctionDef && ((TFunctionDef)cvditem).ReturnType.DeclaredAsDefault)
                             {
                                 //change default name
                                 ((TFunctionDef)cvditem).Name = "is_def_" + ((TFunctionDef)cvditem).Name;
-                                isnewok = false;
+                                isDuplicate = false;
                             }
                         }
 
-                        if (isnewok)
-                            AddParseError(2, cFuncDef.SourcePos, "Duplicate Function \"" + cFuncDef.Name + "\"");
+                        if (isDuplicate)
+                            AddParseError(TParseError.SEVERITY_ERROR, cFuncDef.SourcePos, "Duplicate Function \"" + cFuncDef.Name + "\"");
                         else
                             classDecl.MethodList.Add(cFuncDef);
                     }
@@ -844,7 +843,7 @@ namespace dvmcc
                     if (classDecl.FindSubItem(cSubClassDecl.Name) == null)
                         classDecl.SubClassList.Add(cSubClassDecl);
                     else
-                        AddParseError(2, cSubClassDecl.SourcePos, "Duplicate class \"" + cSubClassDecl.Name + "\"");
+                        AddParseError(TParseError.SEVERITY_ERROR, cSubClassDecl.SourcePos, "Duplicate class \"" + cSubClassDecl.Name + "\"");
                     continue;
                 }
 
@@ -877,7 +876,7 @@ namespace dvmcc
 
                 // Any other token ends the class body with an error, after skipping to the next
                 // "}".
-                AddParseError(2, "Expected '}'.");
+                AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'.");
                 SkipToName("}");
                 break;
 
@@ -903,7 +902,7 @@ namespace dvmcc
 
             if (!MatchToken(tki, "("))
             {
-                AddParseError(2, "Expected '('");
+                AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                 return null;
             }
 
@@ -917,7 +916,7 @@ namespace dvmcc
                 TToken tc = new TToken(CollectTokenToEndOfExpression());
                 if (tc.SubTokens.Count != 1)
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                     return null;
                 }
                 else
@@ -1001,12 +1000,12 @@ namespace dvmcc
 
             if (!MatchToken(tki, TTokenType.TOKEN_WORD))
             {
-                AddParseError(2, "Name expected.");
+                AddParseError(TParseError.SEVERITY_ERROR, "Name expected.");
                 return null;
             }
             else if (MatchKeyWord(tki))
             {
-                AddParseError(2, "Invalid name. Used keyword " + this.tks[tki].s);
+                AddParseError(TParseError.SEVERITY_ERROR, "Invalid name. Used keyword " + this.tks[tki].s);
                 return null;
             }
 
@@ -1033,14 +1032,14 @@ namespace dvmcc
                         vt.StringSize = (int)o;
                     else
                     {
-                        AddParseError(2, "Expected constant integer expression");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected constant integer expression");
                         return null;
                     }
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1077,7 +1076,7 @@ namespace dvmcc
                     }
                     else
                     {
-                        AddParseError(2, "Expected ']'");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected ']'");
                         return null;
                     }
                 }
@@ -1139,7 +1138,7 @@ namespace dvmcc
             {
                 if (MatchKeyWord(tki))
                 {
-                    AddParseError(2, "Invalid name. Used keyword '" + this.tks[tki].s + "'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid name. Used keyword '" + this.tks[tki].s + "'");
                 }
 
                 TFunctionDef cFuncDef = new TFunctionDef();
@@ -1172,7 +1171,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Invalid parameter declaration");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Invalid parameter declaration");
                 }
 
                 tki++;
@@ -1186,7 +1185,7 @@ namespace dvmcc
                 }
                 else if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                 }
                 else
                     cFuncDef.Code = null;
@@ -1205,7 +1204,7 @@ namespace dvmcc
                 // Other modifiers are rolled back so that the other parsers can try.
                 if (isOverride || isInline)
                 {
-                    AddParseError(2, "Expected function declaration.");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected function declaration.");
                     return null;
                 }
                 tki = i;
@@ -1251,8 +1250,7 @@ namespace dvmcc
         public virtual object Evaluate(TToken tk)
         {
             TExprEval e = new TExprEvalDVMCC();
-            object r = e.EvaluateExpr(tk);
-            return r;
+            return e.EvaluateExpr(tk);
         }
         #endregion
 
@@ -1288,7 +1286,7 @@ namespace dvmcc
         //special keyword
         public static string[] cSpecialKeyWord = new string[] { "double", "float", "int", "long", "short", "signed", "unsigned", "char", "void" };
         //DVMCC Keyword must match DVMClasses.dll
-        public static string[] cDvmccSpecialWorld = new string[] { "RetVal","Def","Me","SysCall","GetByteRef","GetPointer",
+        public static string[] cDvmccSpecialWord = new string[] { "RetVal","Def","Me","SysCall","GetByteRef","GetPointer",
                                                     "SetSuspend","Sleep","nvmcc_CompileDate","SetSuspend","SetSuspend","SetWatchdog",
                                                     "GetSysParam","shl","LBit","RBit", "dvmcc_CAST"
                                                       ,"ModbusTable","ExportTable"};
@@ -1342,7 +1340,7 @@ namespace dvmcc
                     // rest of the expression is skipped to force tki forward.
                     if (stok.Count > 1000)
                     {
-                        AddParseError(2, "Syntax error (too many instructions?)");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Syntax error (too many instructions?)");
                         CollectTokenToEndOfExpression();
                         tki++;
                     }
@@ -1357,7 +1355,7 @@ namespace dvmcc
                         // skipped, so the loop always moves forward.
                         if (tk == null)
                         {
-                            AddParseError(2, "Syntax error");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Syntax error");
                             CollectTokenToEndOfExpression();
                             tki++;
                         }
@@ -1366,7 +1364,7 @@ namespace dvmcc
 
                 if (tki < tks.Count && !MatchToken(tki, "}"))
                 {
-                    AddParseError(2, "Expected '}'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '}'");
                 }
                 else
                     tki++;
@@ -1382,9 +1380,7 @@ namespace dvmcc
                 return rtk;
             }
 
-            TToken x = ParseCode();
-
-            return x;
+            return ParseCode();
         }
 
         /// <summary>
@@ -1406,7 +1402,7 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                 }
                 tki++;
 
@@ -1426,7 +1422,7 @@ namespace dvmcc
 
             if (MatchToken(tki, "else"))
             {
-                AddParseError(2, "else without if");
+                AddParseError(TParseError.SEVERITY_ERROR, "else without if");
                 tki++;
                 return null;
             }
@@ -1437,7 +1433,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1452,13 +1448,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1467,7 +1463,7 @@ namespace dvmcc
                 cExprIf.SubTokens.Add(ParseSingleInstruction());
                 if (cExprIf.SubTokens[1] == null)
                 {
-                    AddParseError(2, "Empty instruction not allowed here, use {}");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Empty instruction not allowed here, use {}");
                 }
 
                 if (MatchToken(tki, "else"))
@@ -1484,7 +1480,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1499,13 +1495,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1523,7 +1519,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "{"))
                 {
-                    AddParseError(2, "Expected '{'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'");
                     return null;
                 }
 
@@ -1538,7 +1534,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "while"))
                 {
-                    AddParseError(2, "Expected 'while'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected 'while'");
                     return null;
                 }
                 tki++;
@@ -1546,13 +1542,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ";"))
                 {
-                    AddParseError(2, "Expected ';'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                     return null;
                 }
                 tki++;
@@ -1567,7 +1563,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1590,7 +1586,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1605,7 +1601,7 @@ namespace dvmcc
                 tki++;
                 if (!MatchToken(tki, "("))
                 {
-                    AddParseError(2, "Expected '('");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '('");
                     return null;
                 }
                 tki++;
@@ -1620,13 +1616,13 @@ namespace dvmcc
                 cExpr = ParseExpression();
                 if (cExpr == null)
                 {
-                    AddParseError(2, "Expected expression");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                     return null;
                 }
 
                 if (!MatchToken(tki, ")"))
                 {
-                    AddParseError(2, "Expected ')'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected ')'");
                     return null;
                 }
                 tki++;
@@ -1635,7 +1631,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "{"))
                 {
-                    AddParseError(2, "Expected '{'");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected '{'");
                     return null;
                 }
                 tki++;
@@ -1663,7 +1659,7 @@ namespace dvmcc
                         }
                         else
                         {
-                            AddParseError(2, "Expected expression");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected expression");
                             return null;
                         }
 
@@ -1671,7 +1667,7 @@ namespace dvmcc
 
                         if (!MatchToken(tki, ":"))
                         {
-                            AddParseError(2, "Expected ':'");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected ':'");
                             return null;
                         }
                         tki++;
@@ -1686,7 +1682,7 @@ namespace dvmcc
                     else if (MatchToken(tki, "default"))
                     {
                         if (hasDef)
-                            AddParseError(2, "Duplicated default label in switch/case.");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Duplicated default label in switch/case.");
 
                         hasDef = true;
 
@@ -1697,7 +1693,7 @@ namespace dvmcc
 
                         if (!MatchToken(tki, ":"))
                         {
-                            AddParseError(2, "Expected ':'");
+                            AddParseError(TParseError.SEVERITY_ERROR, "Expected ':'");
                             return null;
                         }
                         tki++;
@@ -1711,7 +1707,7 @@ namespace dvmcc
                     }
                     else
                     {
-                        AddParseError(2, "Expected keyword case or default");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Expected keyword case or default");
                         return null;
                     }
 
@@ -1720,7 +1716,7 @@ namespace dvmcc
 
                 if (!MatchToken(tki, "}"))
                 {
-                    AddParseError(2, "Expected costant");
+                    AddParseError(TParseError.SEVERITY_ERROR, "Expected costant");
                     return null;
                 }
                 tki++;
@@ -1732,7 +1728,7 @@ namespace dvmcc
                         && cExprSwitch.SubTokens[i].SubTokens.Count > 0
                         && cExprSwitch.SubTokens[i].
                             SubTokens[cExprSwitch.SubTokens[i].SubTokens.Count - 1].s != "break")
-                        AddParseError(2, "Missing break at end of default");
+                        AddParseError(TParseError.SEVERITY_ERROR, "Missing break at end of default");
                 }
 
                 return cExprSwitch;
@@ -1783,7 +1779,7 @@ namespace dvmcc
                     break;
                 }
 
-                AddParseError(2, "Expected ';'");
+                AddParseError(TParseError.SEVERITY_ERROR, "Expected ';'");
                 tki++;
                 break;
             }
@@ -1874,9 +1870,9 @@ namespace dvmcc
             //some keywords cannot be used on as fn names/variables e.g. "new"
             //Match DVMCC keyword
             int j = 0;
-            for (j = 0; j < cDvmccSpecialWorld.Length; j++)
+            for (j = 0; j < cDvmccSpecialWord.Length; j++)
             {
-                if (sString == cDvmccSpecialWorld[j])
+                if (sString == cDvmccSpecialWord[j])
                 {
                     return true;
                 }

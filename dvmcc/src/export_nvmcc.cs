@@ -9,7 +9,7 @@ namespace dvmcc
 {
     partial class export_nvmcc
     {
-        private StreamWriter fi;
+        private StreamWriter outFile;
         /// <summary>
         /// Set after a flushed line ended in ";" or "{"; while set, Write drops leading semicolons
         /// of the next chunk so no doubled or stray ";" appears after a block opener.
@@ -18,8 +18,7 @@ namespace dvmcc
         public List<TParseError> ParseErrors = new List<TParseError>();
         public void AddParseError(int severity, String FileName, int Line, int Column, String msg)
         {
-            TParseError p = new TParseError(FileName, Line, Column, severity, msg);
-            ParseErrors.Add(p);
+            ParseErrors.Add(new TParseError(FileName, Line, Column, severity, msg));
         }
 
         String Output = "";
@@ -78,9 +77,9 @@ namespace dvmcc
         {
             // Captured before StartOfLine is cleared below; a write that began at line start is
             // flushed to the file at the end of this call.
-            bool StartOfLinet = StartOfLine;
+            bool WasStartOfLine = StartOfLine;
             bool HaveRemove = false;//判断Output是否有去掉“；”的操作
-            TSrcFileAlignment cc = new TSrcFileAlignment();
+            TSrcFileAlignment lineAlign = new TSrcFileAlignment();
             // Null or empty text changes nothing, not even the line-start state.
             if (s is null || s == "")
             {
@@ -152,9 +151,9 @@ namespace dvmcc
                 if (AddSrcLineInfo && SourcePos.SourceLine != 0)//解释控制台命令 +-l or +-e  将源文件行号和源文件名存储在dnl中
                 {
                     lineCount++;
-                    cc.AddSourcePos(SourcePos);//保存原始文件名、行到集合中
-                    cc.AddSourcePos(lineCount);
-                    LocalsrcAlign.Add(cc);
+                    lineAlign.AddSourcePos(SourcePos);//保存原始文件名、行到集合中
+                    lineAlign.AddSourcePos(lineCount);
+                    LocalsrcAlign.Add(lineAlign);
                     // This WriteLine recurses into Write while StartOfLine is already false, so
                     // the marker is not indented and does not emit a second marker.
                     WriteLine("#line " + SourcePos.SourceLine + " \"" + SourcePos.SourceFile + "\"");
@@ -170,15 +169,15 @@ namespace dvmcc
 
             // Writes that start a line flush the whole buffer; WriteLine always ends with a "\r\n"
             // written at line start, so every completed line reaches the file here.
-            if (StartOfLinet)
+            if (WasStartOfLine)
             {
                 //ouput 加入文件
-                cc.AddSourcePos(SourcePos);
-                cc.AddSourcePos(lineCount);
-                cc.tSupp = s;
-                LocalsrcAlign.Add(cc);
+                lineAlign.AddSourcePos(SourcePos);
+                lineAlign.AddSourcePos(lineCount);
+                lineAlign.WrittenText = s;
+                LocalsrcAlign.Add(lineAlign);
                 lineCount++;
-                fi.Write(Output);
+                outFile.Write(Output);
                 // Looks at the last visible character of the flushed text; a ";" or "{" there arms
                 // needToBeRemove for the next chunk.
                 for (int i = Output.Length - 1; i >= 0; i--)
@@ -648,7 +647,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count < 2)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 Write("if (");
@@ -696,7 +695,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count != 2)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 Write("while (");
@@ -717,7 +716,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count != 2)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 // do/while is written as an endless loop whose body runs first and then breaks
@@ -740,7 +739,7 @@ namespace dvmcc
             {
                 if (tk.SubTokens.Count != 4)
                 {
-                    AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
+                    AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Syntax Error");
                     return SemiColonNeedAdded;
                 }
                 Write("for(");
@@ -834,7 +833,7 @@ namespace dvmcc
                             {    TCompiledConstExpr tmpTk = (TCompiledConstExpr)tk.SubTokens[0];
                             if (!(tmpTk.val is int && ((int)tmpTk.val) == 0))
                             {//just in case return null; made it this far.
-                                AddParseError(2, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Invalid constant (only 0 is allowed)");
+                                AddParseError(TParseError.SEVERITY_ERROR, LocalsrcAlign[LocalsrcAlign.Count - 1].getsrcPos().SourceFile, tk.Line, tk.Column, "Invalid constant (only 0 is allowed)");
                             }
                             }
                             Write("ExitFunction;");
@@ -1208,7 +1207,7 @@ namespace dvmcc
                 StreamWriter sw;
                 using (sw = new StreamWriter(fs, Encoding.UTF8))
                 {
-                    exportC.fi = sw;
+                    exportC.outFile = sw;
                     UtilityFileName = "";//dvmcUtility 输出的文件
                     exportC.LocalsrcAlign = comp.SrcFileAlign;
                     exportC.Init();
@@ -1252,8 +1251,8 @@ namespace dvmcc
                         comp.ParseErrors.Add(pErr);
                     }
                     exportC.SaveMacroList(comp.MacroList);
-                    exportC.fi.WriteLine("\n");
-                    exportC.fi.Close();      
+                    exportC.outFile.WriteLine("\n");
+                    exportC.outFile.Close();      
                 }
             }
 
