@@ -77,7 +77,7 @@ namespace Tests
                     ide.Ui(() => ide.Editor.SelectItem(and));
                     Func<string> value = () => (string)grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Tag == "OUT").Cells[1].Value;
                     Assert.Equal("0", ide.Wait(value, "the value of OUT").Trim());
-                    Assert.Equal("MyApp.AND_1", debugger.inputvaltest);
+                    Assert.Equal("MyApp.AND_1", debugger.WatchedVariable);
                     Assert.EndsWith("App/mcxblocks_app.c:" + (Array.FindIndex(File.ReadAllLines(Path.Combine(Path.GetDirectoryName(project), "App", "mcxblocks_app.c")), l => l.Trim() == "MyApp_Debugger = 0;") + 1), debugger.sBreakLine);
 
                     // It goes on stopping there after each continue, until it is stopped.

@@ -22,7 +22,7 @@ namespace MCXDesign
         ArrayList localoutVal = new ArrayList();
 
         #region Start Debug Utils
-        // Define the Win32 API error codes used in this sample.
+        // Define the Win32 API error codes used below.
         private const int ERROR_FILE_NOT_FOUND = 2;
         private const int ERROR_ACCESS_DENIED = 5;
 
@@ -32,10 +32,10 @@ namespace MCXDesign
         private StreamWriter writer;
         private StreamReader errorReader;
 
-        private static StringBuilder sortOutput;
+        private static StringBuilder debuggerOutput;
         #endregion
-        //Variable test
-        public string inputvaltest
+        // The watched variable and the breakpoint location
+        public string WatchedVariable
         {
             get;
             set;
@@ -161,8 +161,8 @@ namespace MCXDesign
             if (strData.Length == 1)
             {
                 cVal = new T_OutputDebugVal();
-                cVal.VariableName = this.inputvaltest;
-                cVal.VariableVale = strData[0];
+                cVal.VariableName = this.WatchedVariable;
+                cVal.VariableValue = strData[0];
                 localoutVal.Add(cVal);
                 return workstring;
             }
@@ -173,7 +173,7 @@ namespace MCXDesign
                 cVal.VariableName = strData[countleft++];
                 // Names and values are taken in pairs; an odd number of parts throws
                 // IndexOutOfRangeException.
-                cVal.VariableVale = strData[countleft++];
+                cVal.VariableValue = strData[countleft++];
                 localoutVal.Add(cVal);
             }
             return workstring;
@@ -193,7 +193,7 @@ namespace MCXDesign
                 sFileLine = StripLineBreaks(sFileLine);
                 Send("break " + sFileLine);
                 this.sBreakLine = sFileLine;
-                this.inputvaltest = StripLineBreaks(sStructRead);
+                this.WatchedVariable = StripLineBreaks(sStructRead);
             }
         }
 
@@ -204,7 +204,7 @@ namespace MCXDesign
             return sValue.Replace("\r", " ").Replace("\n", " ");
         }
 
-        private void SortOutputHandler(object sendingProcess, DataReceivedEventArgs outLine)
+        private void DebuggerOutputHandler(object sendingProcess, DataReceivedEventArgs outLine)
         {
             if (!String.IsNullOrEmpty(outLine.Data))
             {
@@ -215,7 +215,7 @@ namespace MCXDesign
                  // Check for pointer instead of struct for outputing the value
                 if (outLine.Data.StartsWith(lastbreak))
                 {
-                    Send("output " + this.inputvaltest);
+                    Send("output " + this.WatchedVariable);
                 }
                 
                 // Check for stopping at breakpoints
@@ -232,7 +232,7 @@ namespace MCXDesign
                 {
                     FillList(outLine.Data);
                 }
-                sortOutput.AppendLine(outLine.Data);
+                debuggerOutput.AppendLine(outLine.Data);
 
                 System.Console.WriteLine(outLine.Data);
             }
@@ -247,7 +247,7 @@ namespace MCXDesign
             ProcessStartInfo psi = null;
 
             bool retValue = false;
-            inputvaltest = "";
+            WatchedVariable = "";
             try
             {
 
@@ -269,8 +269,8 @@ namespace MCXDesign
 
                 // The output buffer and handler are set up after Start, before BeginOutputReadLine
                 // begins delivering lines.
-                sortOutput = new StringBuilder("");
-                process.OutputDataReceived += new DataReceivedEventHandler(SortOutputHandler);
+                debuggerOutput = new StringBuilder("");
+                process.OutputDataReceived += new DataReceivedEventHandler(DebuggerOutputHandler);
 
                 errorReader = process.StandardError;
                 // Standard error is read away, so a debugger that writes much there never blocks.
@@ -353,7 +353,7 @@ namespace MCXDesign
         /// <summary>What the debugger printed since it was started, a line each.</summary>
         public string GetOutput()
         {
-            return sortOutput == null ? "" : sortOutput.ToString();
+            return debuggerOutput == null ? "" : debuggerOutput.ToString();
         }
     }
 }

@@ -12,7 +12,7 @@ namespace MCXDesign
             get;
             set;
         }
-        public string VariableVale
+        public string VariableValue
         {
             get;
             set;

@@ -658,7 +658,7 @@ namespace MCXDesign
                         d = designDebugger.GetData(ii);
                         if (d != null && d.VariableName.Trim() == (string)grdDebugger.Rows[i].Tag)
                         {
-                            grdDebugger.Rows[i].Cells[1].Value = d.VariableVale;
+                            grdDebugger.Rows[i].Cells[1].Value = d.VariableValue;
                             break;
                         }
                     }
