@@ -211,8 +211,8 @@ namespace MCXDesign
 				}
 				else if(Utils.IsMcxExpansionElement(objectType))
 				{
-					int expansioCount = ViewEditor.ProjectView.SubGraphic.FindIndex(delegate(GraphicItem itemg) { return Utils.IsMcxExpansionElement(itemg.ItemType); });
-					if( expansioCount >= 0)
+					int expansionCount = ViewEditor.ProjectView.SubGraphic.FindIndex(delegate(GraphicItem itemg) { return Utils.IsMcxExpansionElement(itemg.ItemType); });
+					if( expansionCount >= 0)
 					{
 						MessageBox.Show("You can not insert this element: a MCX EXPANSION is already present on the page!", "Attention please!",	MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						e.Effect = DragDropEffects.None;
@@ -469,7 +469,7 @@ namespace MCXDesign
 			// Screen item.
 			if(item.ItemType == null || item.ItemType == string.Empty)
 			{
-				if( IsSpecificatedUIComponent("Screen") ) {
+				if( IsSpecifiedUIComponent("Screen") ) {
 					if (name == "Name") {
 						//read only
 						row.Cells[3].ReadOnly = true;
@@ -498,7 +498,7 @@ namespace MCXDesign
       row.Cells[3].ReadOnly = false;
       
 		}
-		private bool IsSpecificatedUIComponent(string sComponentType)
+		private bool IsSpecifiedUIComponent(string sComponentType)
 		{
 			// The view count is checked first so that Views[3] cannot go out of range.
 			if(this.ViewEditor.Project.Project.Views.Count >= 4) {
@@ -546,10 +546,10 @@ namespace MCXDesign
 				// character, sizes up to 16 give 12, and 16 or more gives 24. For example, 10
 				// characters at size 8 gives 120.
 				float fontScale = 1;
-				object fontSizeStringType = ViewEditor.SelectedItem.GetPropertyValue("FontSize");
-				if((float)fontSizeStringType == 1) fontScale = 8;
-				else if((float)fontSizeStringType > 1 && (float)fontSizeStringType < 16) fontScale = 12;
-				else if((float)fontSizeStringType >= 16) fontScale = 24;
+				object fontSize = ViewEditor.SelectedItem.GetPropertyValue("FontSize");
+				if((float)fontSize == 1) fontScale = 8;
+				else if((float)fontSize > 1 && (float)fontSize < 16) fontScale = 12;
+				else if((float)fontSize >= 16) fontScale = 24;
 				else fontScale = 12;
 				val = (int)( (int)val * fontScale );
 			}
@@ -719,14 +719,14 @@ namespace MCXDesign
 			DialogResult res = newProject.ShowDialog(this);
 			if(res == System.Windows.Forms.DialogResult.OK)
 			{
-				byte projectionType = newProject.NewProjectType;
+				byte projectType = newProject.NewProjectType;
 				string newProjectName = newProject.NewProjectName;
 				string newProjectParentPath = newProject.NewProjectParentPath;
 				string templateFolder = newProject.TemplateFolderPath;
 
 				// 0 builds a controller project from the template folder. 1 creates a library from
 				// the empty library file.
-				if(projectionType == 0) //create mcxbox project
+				if(projectType == 0) //create mcxbox project
 				{
 					string newProjectPath = newProjectParentPath + "\\" + newProjectName;
 					
@@ -758,7 +758,7 @@ namespace MCXDesign
        				File.Delete(newProjectPath + "\\MCXApp.mcxs");
        				System.Threading.Thread.Sleep(500);
 				}
-				else if(projectionType == 1) //create library project
+				else if(projectType == 1) //create library project
 				{
 					string newProjectPath = newProjectParentPath + "\\" + newProjectName;
 					

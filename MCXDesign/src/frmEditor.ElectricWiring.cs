@@ -159,7 +159,7 @@ namespace MCXDesign {
 				HotspotInstance hotspot = null;
 				int cnt = 0;
 				int pinNumber = 0;
-				int sec;
+				int funcIndex;
 
 				for (int i = 0; i < MCXShapePrj.AnalogInputInstance.AvailableAnalogInputNumber; i++) {
 					// An analog channel whose type code is "NO" (any case) is not configured and
@@ -173,12 +173,12 @@ namespace MCXDesign {
 						if (MCXShapePrj.AnalogInputInstance.AIConfigList[i].VariableName != "AI_Not_Used") {
 							itemVarRef = new GraphicItem_VarRef();
 							itemVarRef.Name = MCXShapePrj.AnalogInputInstance.AIConfigList[i].VariableName;
-							sec = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.AnalogInputInstance.AIConfigList[i].VariableName; } );
+							funcIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.AnalogInputInstance.AIConfigList[i].VariableName; } );
 							// A match at index 0 falls back to "NoName", just like no match (-1).
 							// This keeps it consistent with the lookups in GetMCXSDescr, which
 							// skip entry 0.
-							if (sec > 0) {
-								itemVarRef.Description = MCXShapePrj.AnalogInputInstance.AIFunctionList[sec].FunctionDescription;
+							if (funcIndex > 0) {
+								itemVarRef.Description = MCXShapePrj.AnalogInputInstance.AIFunctionList[funcIndex].FunctionDescription;
 							} else {
 								itemVarRef.Description = "NoName";
 							}
@@ -293,9 +293,9 @@ namespace MCXDesign {
 						if (MCXShapePrj.AnalogOutputInstance.AOConfigList[i].VariableName != "AO_Not_Used") {
 							itemVarRef = new GraphicItem_VarRef();
 							itemVarRef.Name = MCXShapePrj.AnalogOutputInstance.AOConfigList[i].VariableName;
-							sec = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.AnalogOutputInstance.AOConfigList[i].VariableName; } );
-							if (sec > 0) {
-								itemVarRef.Description = MCXShapePrj.AnalogOutputInstance.AOFunctionList[sec].FunctionDescription;
+							funcIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.AnalogOutputInstance.AOConfigList[i].VariableName; } );
+							if (funcIndex > 0) {
+								itemVarRef.Description = MCXShapePrj.AnalogOutputInstance.AOFunctionList[funcIndex].FunctionDescription;
 							} else {
 								itemVarRef.Description = "NoName";
 							}
@@ -353,9 +353,9 @@ namespace MCXDesign {
 						// VarRef
 						itemVarRef = new GraphicItem_VarRef();
 						itemVarRef.Name = MCXShapePrj.DigitalInputInstance.DIConfigList[i].VariableName;
-						sec = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.DigitalInputInstance.DIConfigList[i].VariableName; } );
-						if (sec > 0) {
-							itemVarRef.Description = MCXShapePrj.DigitalInputInstance.DIFunctionList[sec].FunctionDescription;
+						funcIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.DigitalInputInstance.DIConfigList[i].VariableName; } );
+						if (funcIndex > 0) {
+							itemVarRef.Description = MCXShapePrj.DigitalInputInstance.DIFunctionList[funcIndex].FunctionDescription;
 						} else {
 							itemVarRef.Description = "NoName";
 						}
@@ -412,9 +412,9 @@ namespace MCXDesign {
 						// VarRef
 						itemVarRef = new GraphicItem_VarRef();
 						itemVarRef.Name = MCXShapePrj.DigitalOutputInstance.DOConfigList[i].VariableName;
-						sec = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.DigitalOutputInstance.DOConfigList[i].VariableName; } );
-						if (sec > 0) {
-							itemVarRef.Description = MCXShapePrj.DigitalOutputInstance.DOFunctionList[sec].FunctionDescription;
+						funcIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction function) { return function.FunctionDefine == MCXShapePrj.DigitalOutputInstance.DOConfigList[i].VariableName; } );
+						if (funcIndex > 0) {
+							itemVarRef.Description = MCXShapePrj.DigitalOutputInstance.DOFunctionList[funcIndex].FunctionDescription;
 						} else {
 							itemVarRef.Description = "NoName";
 						}

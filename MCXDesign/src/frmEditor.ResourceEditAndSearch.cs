@@ -493,18 +493,18 @@ namespace MCXDesign
             SearchResourceProcedure(p_VarToSearch, p_LabelToSearch, p_TypeToSearch, true);
         }
 
-        private void SearchResourceProcedure(string var2search, string lable2search, byte type2search, bool searchNext)
+        private void SearchResourceProcedure(string var2search, string label2search, byte type2search, bool searchNext)
         {
             // A repeat search skips the dialog and reuses the stored term and type.
             if (searchNext)
             {
                 p_VarToSearch = var2search;
-                p_LabelToSearch = lable2search;
+                p_LabelToSearch = label2search;
                 p_TypeToSearch = type2search;
             }
             else
             {
-                frmSearchElement frmSearch = new frmSearchElement(var2search, lable2search, type2search);
+                frmSearchElement frmSearch = new frmSearchElement(var2search, label2search, type2search);
                 DialogResult frmResult = frmSearch.ShowDialog();
                 // Cancel leaves the stored search fields unchanged, so a later "next" repeats the
                 // previous search.
@@ -596,15 +596,15 @@ namespace MCXDesign
                 MessageBox.Show("No valid project!", "Attention", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            FolderBrowserDialog folderOk = new FolderBrowserDialog();
-            folderOk.ShowNewFolderButton = true;
+            FolderBrowserDialog folderDialog = new FolderBrowserDialog();
+            folderDialog.ShowNewFolderButton = true;
             // The dialog opens at the last imported library folder. That path is updated before
             // copying, so it is kept even if the copy fails.
-            folderOk.SelectedPath = Program.GlobalConfig.LastImportLibPrjPath;
-            DialogResult dOk = folderOk.ShowDialog();
+            folderDialog.SelectedPath = Program.GlobalConfig.LastImportLibPrjPath;
+            DialogResult dOk = folderDialog.ShowDialog();
             if (dOk == DialogResult.OK)
             {
-                string origFolderPath = folderOk.SelectedPath;
+                string origFolderPath = folderDialog.SelectedPath;
                 Program.GlobalConfig.LastImportLibPrjPath = origFolderPath;
                 DirectoryInfo dirOrig = new DirectoryInfo(origFolderPath);
                 FileInfo mainPrjFI = new FileInfo(Program.GlobalConfig.LastPrj);

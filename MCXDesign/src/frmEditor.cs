@@ -567,10 +567,10 @@ namespace MCXDesign
 						cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
 						// Library projects (ProjectType 1) offer extra data types beyond the four
 						// basic ones.
-						string cComstats = "BOOL;INT;UINT;DINT";
+						string cChoices = "BOOL;INT;UINT;DINT";
 						if (Program.GlobalConfig.ProjectType == 1)
-							cComstats += ";STRING;AI_TYPE;DI_TYPE;AO_TYPE;DO_TYPE";
-						string[] Options = cComstats.Split(';');
+							cChoices += ";STRING;AI_TYPE;DI_TYPE;AO_TYPE;DO_TYPE";
+						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
 						{
 							cb.Items.Add(cO);
@@ -590,7 +590,7 @@ namespace MCXDesign
 							ViewEditor.SelectedItem.SetPropertyValue(hp.Name, PropValue);
 						}
 
-						cb.Value = hp.GetEnumString((string)PropValue, cComstats);
+						cb.Value = hp.GetEnumString((string)PropValue, cChoices);
 						r.Cells[3] = cb;
 					}
 
@@ -598,8 +598,8 @@ namespace MCXDesign
 					{
 						DataGridViewComboBoxCell cb = new DataGridViewComboBoxCell();
 						cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
-						string cComstats = "NO;YES";
-						string[] Options = cComstats.Split(';');
+						string cChoices = "NO;YES";
+						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
 						{
 							cb.Items.Add(cO);
@@ -615,7 +615,7 @@ namespace MCXDesign
 						{
 							cValue = "YES";
 						}
-						cb.Value = hp.GetEnumString(cValue, cComstats);
+						cb.Value = hp.GetEnumString(cValue, cChoices);
 						r.Cells[3] = cb;
 					}
 
@@ -624,8 +624,8 @@ namespace MCXDesign
 					{
 						DataGridViewComboBoxCell cb = new DataGridViewComboBoxCell();
 						cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
-						string cComstats = "SMALL;NORMAL;LARGE";
-						string[] Options = cComstats.Split(';');
+						string cChoices = "SMALL;NORMAL;LARGE";
+						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
 						{
 							cb.Items.Add(cO);
@@ -652,7 +652,7 @@ namespace MCXDesign
 							cValue = "NORMAL";
 						}
 
-						cb.Value = hp.GetEnumString(cValue, cComstats);
+						cb.Value = hp.GetEnumString(cValue, cChoices);
 						r.Cells[3] = cb;
 					}
 					else if (hp.Name == "NumberOfCharacters")
