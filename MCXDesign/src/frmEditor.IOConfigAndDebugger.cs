@@ -16,8 +16,8 @@ namespace MCXDesign
 		/// </summary>
 		void SaveInputOutputConfiguration(GraphicItem electricWireView)
 		{
-			int iTmpNO;
-			int iTmpNC;
+			int iMainChannel;
+			int iExpansionChannel;
 			int i;
             int maxAIConsider = 32; 
             int maxDIConsider = 32; 
@@ -120,24 +120,24 @@ namespace MCXDesign
 				// starts with this prefix are mapped.
 				if (item.ItemType.Length > 3 && item.ItemType.Substring(0, 3) == "AI_")
 				{
-					iTmpNO = -1;
+					iMainChannel = -1;
 					if (pMainBoardElement.HotspotsInstance != null)
                     {
-						iTmpNO = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
+						iMainChannel = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
                     }
 
 					// A hotspot on the main board wins, and the expansion is searched only when
 					// the main board has none for this item. When two items resolve to the same
 					// channel, the later one in SubGraphic overwrites the earlier.
-					if (iTmpNO >= 0)
+					if (iMainChannel >= 0)
 					{
 						//The configuration defined on the pMainBoardElement has priority
-						iTmpNO = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iTmpNO].Name.Substring(3));
+						iMainChannel = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iMainChannel].Name.Substring(3));
 						// The text of the board hotspot name from its fourth character on is read
 						// as a 1-based channel number, so a channel read as 5 fills slot [4]. A
 						// non-numeric remainder throws FormatException, and channel 0 or above 32
 						// throws ArgumentOutOfRangeException.
-						MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].TypeCode = Utils.GetAnalogInputMCXTypeFromDesignType(item.ItemType);
+						MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].TypeCode = Utils.GetAnalogInputMCXTypeFromDesignType(item.ItemType);
 
 						if (item.HotspotsInstance != null)
 						{
@@ -147,43 +147,43 @@ namespace MCXDesign
 									int idx = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "FUNCTION");
 									if (idx >= 0)
                                     {
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].VariableName = item.HotspotsInstance[idx].SourceComponent;
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].VariableName = item.HotspotsInstance[idx].SourceComponent;
                                     }
 								}
 								{
 									int idx = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "DECIMALS");
 									if (idx >= 0)
                                     {
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].DecimalNumber = Convert.ToInt32(item.HotspotsInstance[idx].Value);
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].DecimalNumber = Convert.ToInt32(item.HotspotsInstance[idx].Value);
                                     }
 								}
 								{
                                     int idx = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "MINIMUM");
 									if (idx >= 0)
                                     {
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].MinValue = (string)item.HotspotsInstance[idx].Value;
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].MinValue = (string)item.HotspotsInstance[idx].Value;
                                     }
 								}
 								{
                                     int idx = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "MAXIMUM");
 									if (idx >= 0)
                                     {
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].MaxValue = (string)item.HotspotsInstance[idx].Value;
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].MaxValue = (string)item.HotspotsInstance[idx].Value;
                                     }
 								}
 								{
                                     int idx = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "OVERRANGE");
 									if (idx >= 0)
                                     {
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].Overrange = (Convert.ToInt32(item.HotspotsInstance[idx].Value) != 0);
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].Overrange = (Convert.ToInt32(item.HotspotsInstance[idx].Value) != 0);
                                     }
 								}
 								{
                                     int idx = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "PERCENT");
 									if (idx >= 0)
 									{
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].RangeMinPerc = Convert.ToSingle(item.HotspotsInstance[idx].Value);
-										MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNO - 1].RangeMaxPerc = Convert.ToSingle(item.HotspotsInstance[idx].Value);
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].RangeMinPerc = Convert.ToSingle(item.HotspotsInstance[idx].Value);
+										MCXShapePrj.AnalogInputInstance.AIConfigList[iMainChannel - 1].RangeMaxPerc = Convert.ToSingle(item.HotspotsInstance[idx].Value);
 									}
 								}
 							}
@@ -194,12 +194,12 @@ namespace MCXDesign
                         int idx = pExpansionElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
 						if (idx >= 0)
 						{
-                            iTmpNC = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
+                            iExpansionChannel = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
 							// Expansion channels follow the main board channels. With 6 main AI
 							// and expansion channel 2, the result is channel 8, which is slot [7].
-							iTmpNC = iTmpNC + iAvailableMainAINumber;
+							iExpansionChannel = iExpansionChannel + iAvailableMainAINumber;
 							//The configuration defined on the pExpansionElement has priority
-							MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].TypeCode = Utils.GetAnalogInputMCXTypeFromDesignType(item.ItemType);
+							MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].TypeCode = Utils.GetAnalogInputMCXTypeFromDesignType(item.ItemType);
 
 							if (item.HotspotsInstance != null)
 							{
@@ -209,43 +209,43 @@ namespace MCXDesign
 										int idx1 = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "FUNCTION");
 										if (idx1 >= 0)
                                         {
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].VariableName = item.HotspotsInstance[idx1].SourceComponent;
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].VariableName = item.HotspotsInstance[idx1].SourceComponent;
                                         }
 									}
 									{
 										int idx1 = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "DECIMALS");
 										if (idx1 >= 0)
                                         {
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].DecimalNumber = Convert.ToInt32(item.HotspotsInstance[idx1].Value);
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].DecimalNumber = Convert.ToInt32(item.HotspotsInstance[idx1].Value);
                                         }
 									}
 									{
                                         int idx1 = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "MINIMUM");
 										if (idx1 >= 0)
                                         {
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].MinValue = (string)item.HotspotsInstance[idx1].Value;
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].MinValue = (string)item.HotspotsInstance[idx1].Value;
                                         }
 									}
 									{
                                         int idx1 = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "MAXIMUM");
 										if (idx1 >= 0)
                                         {
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].MaxValue = (string)item.HotspotsInstance[idx1].Value;
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].MaxValue = (string)item.HotspotsInstance[idx1].Value;
                                         }
 									}
 									{
                                         int idx1 = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "OVERRANGE");
 										if (idx1 >= 0)
                                         {
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].Overrange = (Convert.ToInt32(item.HotspotsInstance[idx1].Value) != 0);
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].Overrange = (Convert.ToInt32(item.HotspotsInstance[idx1].Value) != 0);
                                         }
 									}
 									{
                                         int idx1 = item.HotspotsInstance.FindIndex(hInst => hInst.Name == "PERCENT");
 										if (idx1 >= 0)
 										{
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].RangeMinPerc = Convert.ToSingle(item.HotspotsInstance[idx1].Value);
-											MCXShapePrj.AnalogInputInstance.AIConfigList[iTmpNC - 1].RangeMaxPerc = Convert.ToSingle(item.HotspotsInstance[idx1].Value);
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].RangeMinPerc = Convert.ToSingle(item.HotspotsInstance[idx1].Value);
+											MCXShapePrj.AnalogInputInstance.AIConfigList[iExpansionChannel - 1].RangeMaxPerc = Convert.ToSingle(item.HotspotsInstance[idx1].Value);
 										}
 									}
 								}
@@ -272,26 +272,26 @@ namespace MCXDesign
 			{
 				if (item.ItemType.Length > 3 && item.ItemType.Substring(0, 3) == "DI_")
 				{
-					iTmpNO = -1;
+					iMainChannel = -1;
 					if (pMainBoardElement.HotspotsInstance != null)
                     {
-						iTmpNO = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
+						iMainChannel = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
                     }
 
-					if (iTmpNO >= 0)
+					if (iMainChannel >= 0)
 					{
 						//The configuration defined on the pMainBoardElement has priority
-						iTmpNO = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iTmpNO].Name.Substring(3));
+						iMainChannel = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iMainChannel].Name.Substring(3));
 						//Polarity
 						if (item.ItemType == "DI_NC")
 						{
 							//Normally closed
-							MCXShapePrj.DigitalInputInstance.DIConfigList[iTmpNO - 1].Polarity = 0;
+							MCXShapePrj.DigitalInputInstance.DIConfigList[iMainChannel - 1].Polarity = 0;
 						}
 						else if (item.ItemType == "DI_NO")
 						{
 							//Normally open
-							MCXShapePrj.DigitalInputInstance.DIConfigList[iTmpNO - 1].Polarity = 1;                            
+							MCXShapePrj.DigitalInputInstance.DIConfigList[iMainChannel - 1].Polarity = 1;                            
 						}
 
 						if (item.HotspotsInstance != null)
@@ -300,7 +300,7 @@ namespace MCXDesign
 							{
 								// For DI, AO and DO items the variable name always comes from the
 								// first hotspot of the item, whatever that hotspot is named.
-								MCXShapePrj.DigitalInputInstance.DIConfigList[iTmpNO - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
+								MCXShapePrj.DigitalInputInstance.DIConfigList[iMainChannel - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
 							}
 						}
 					}
@@ -309,25 +309,25 @@ namespace MCXDesign
                         int idx = pExpansionElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
 						if (idx >= 0)
 						{
-                            iTmpNC = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
-							iTmpNC = iTmpNC + iAvailableMainDINumber;
+                            iExpansionChannel = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
+							iExpansionChannel = iExpansionChannel + iAvailableMainDINumber;
 							//Polarity
 							if (item.ItemType == "DI_NC")
 							{
 								//Normally closed
-								MCXShapePrj.DigitalInputInstance.DIConfigList[iTmpNC - 1].Polarity = 0;
+								MCXShapePrj.DigitalInputInstance.DIConfigList[iExpansionChannel - 1].Polarity = 0;
 							}
 							else if (item.ItemType == "DI_NO")
 							{
 								//Normally open
-								MCXShapePrj.DigitalInputInstance.DIConfigList[iTmpNC - 1].Polarity = 1;
+								MCXShapePrj.DigitalInputInstance.DIConfigList[iExpansionChannel - 1].Polarity = 1;
 							}
 
 							if (item.HotspotsInstance != null)
 							{
 								if (item.HotspotsInstance.Count > 0)
 								{
-									MCXShapePrj.DigitalInputInstance.DIConfigList[iTmpNC - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
+									MCXShapePrj.DigitalInputInstance.DIConfigList[iExpansionChannel - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
 								}
 							}
 						}
@@ -352,23 +352,23 @@ namespace MCXDesign
 			{
 				if (item.ItemType.Length > 3 && item.ItemType.Substring(0, 3) == "AO_")
 				{
-					iTmpNO = -1;
+					iMainChannel = -1;
 					if (pMainBoardElement.HotspotsInstance != null)
                     {
-						iTmpNO = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
+						iMainChannel = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
                     }
 
-					if (iTmpNO >= 0)
+					if (iMainChannel >= 0)
 					{
 						//The configuration defined on the pMainBoardElement has priority
-						iTmpNO = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iTmpNO].Name.Substring(3));
-						MCXShapePrj.AnalogOutputInstance.AOConfigList[iTmpNO - 1].TypeCode = Utils.GetAnalogOutputMCXTypeFromDesignType(item.ItemType);
+						iMainChannel = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iMainChannel].Name.Substring(3));
+						MCXShapePrj.AnalogOutputInstance.AOConfigList[iMainChannel - 1].TypeCode = Utils.GetAnalogOutputMCXTypeFromDesignType(item.ItemType);
 
 						if (item.HotspotsInstance != null)
 						{
 							if (item.HotspotsInstance.Count > 0)
 							{
-								MCXShapePrj.AnalogOutputInstance.AOConfigList[iTmpNO - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
+								MCXShapePrj.AnalogOutputInstance.AOConfigList[iMainChannel - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
 							}
 						}
 					}
@@ -377,16 +377,16 @@ namespace MCXDesign
                         int idx = pExpansionElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
 						if (idx >= 0)
 						{
-                            iTmpNC = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
-							iTmpNC = iTmpNC + iAvailableMainAONumber;
+                            iExpansionChannel = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
+							iExpansionChannel = iExpansionChannel + iAvailableMainAONumber;
 							//The configuration defined on the pExpansionElement has priority
-							MCXShapePrj.AnalogOutputInstance.AOConfigList[iTmpNC - 1].TypeCode = Utils.GetAnalogOutputMCXTypeFromDesignType(item.ItemType);
+							MCXShapePrj.AnalogOutputInstance.AOConfigList[iExpansionChannel - 1].TypeCode = Utils.GetAnalogOutputMCXTypeFromDesignType(item.ItemType);
 
 							if (item.HotspotsInstance != null)
 							{
 								if (item.HotspotsInstance.Count > 0)
 								{
-									MCXShapePrj.AnalogOutputInstance.AOConfigList[iTmpNC - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
+									MCXShapePrj.AnalogOutputInstance.AOConfigList[iExpansionChannel - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
 								}
 							}
 						}
@@ -411,33 +411,33 @@ namespace MCXDesign
 			{
 				if (item.ItemType.Length > 3 && item.ItemType.Substring(0, 3) == "DO_")
 				{
-					iTmpNO = -1;
+					iMainChannel = -1;
 					if (pMainBoardElement.HotspotsInstance != null)
                     {
-						iTmpNO = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
+						iMainChannel = pMainBoardElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
                     }
 
-					if (iTmpNO >= 0)
+					if (iMainChannel >= 0)
 					{
 						//The configuration defined on the pMainBoardElement has priority
-						iTmpNO = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iTmpNO].Name.Substring(3));
+						iMainChannel = Convert.ToInt16(pMainBoardElement.HotspotsInstance[iMainChannel].Name.Substring(3));
 						//Polarity
 						if (item.ItemType == "DO_NO")
 						{
 							//Normally open
-							MCXShapePrj.DigitalOutputInstance.DOConfigList[iTmpNO - 1].Polarity = 0;
+							MCXShapePrj.DigitalOutputInstance.DOConfigList[iMainChannel - 1].Polarity = 0;
 						}
 						else if (item.ItemType == "DO_NC")
 						{
 							//Normally closed
-							MCXShapePrj.DigitalOutputInstance.DOConfigList[iTmpNO - 1].Polarity = 1;
+							MCXShapePrj.DigitalOutputInstance.DOConfigList[iMainChannel - 1].Polarity = 1;
 						}
 
 						if (item.HotspotsInstance != null)
 						{
 							if (item.HotspotsInstance.Count > 0)
 							{
-								MCXShapePrj.DigitalOutputInstance.DOConfigList[iTmpNO - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
+								MCXShapePrj.DigitalOutputInstance.DOConfigList[iMainChannel - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
 							}
 						}
 					}
@@ -446,25 +446,25 @@ namespace MCXDesign
                         int idx = pExpansionElement.HotspotsInstance.FindIndex(hInst => hInst.SourceComponent == item.Name);
 						if (idx >= 0)
 						{
-                            iTmpNC = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
-							iTmpNC = iTmpNC + iAvailableMainDONumber;
+                            iExpansionChannel = Convert.ToInt16(pExpansionElement.HotspotsInstance[idx].Name.Substring(3));
+							iExpansionChannel = iExpansionChannel + iAvailableMainDONumber;
 							//Polarity
 							if (item.ItemType == "DO_NO")
 							{
 								//Normally open
-								MCXShapePrj.DigitalOutputInstance.DOConfigList[iTmpNC - 1].Polarity = 0;
+								MCXShapePrj.DigitalOutputInstance.DOConfigList[iExpansionChannel - 1].Polarity = 0;
 							}
 							else if (item.ItemType == "DO_NC")
 							{
 								//Normally closed
-								MCXShapePrj.DigitalOutputInstance.DOConfigList[iTmpNC - 1].Polarity = 1;
+								MCXShapePrj.DigitalOutputInstance.DOConfigList[iExpansionChannel - 1].Polarity = 1;
 							}
 
 							if (item.HotspotsInstance != null)
 							{
 								if (item.HotspotsInstance.Count > 0)
 								{
-									MCXShapePrj.DigitalOutputInstance.DOConfigList[iTmpNC - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
+									MCXShapePrj.DigitalOutputInstance.DOConfigList[iExpansionChannel - 1].VariableName = item.HotspotsInstance[0].SourceComponent;
 								}
 							}
 						}
