@@ -129,7 +129,7 @@ namespace MCXDesign
     private System.Windows.Forms.ToolStripSeparator toolStripSeparator7;
     private System.Windows.Forms.ToolStripMenuItem mnuInvertPolarity;
 
-    public void TViewManager_Init()
+    public void InitView()
     {
       SelectedItemPen.DashStyle = DashStyle.Dash;
       GridPen.DashStyle = DashStyle.Dot;
@@ -910,11 +910,11 @@ namespace MCXDesign
             return;
         }
 
-        var callbackLC = item.LinkedComponent;
-        if (callbackLC != null)
+        var linkedComponent = item.LinkedComponent;
+        if (linkedComponent != null)
         {
-            def_w = callbackLC.width;
-            def_h = callbackLC.height;
+            def_w = linkedComponent.width;
+            def_h = linkedComponent.height;
         }
         w = def_w;
         h = def_h;
@@ -1056,10 +1056,10 @@ namespace MCXDesign
    public MCXBlocksEditor()
    {
       InitializeComponent();
-      TViewManager_Init();
+      InitView();
    }
 
-    private void MCXViewEditor_Load(object sender, EventArgs e)
+    private void MCXBlocksEditor_Load(object sender, EventArgs e)
     {
       MouseWheel += new System.Windows.Forms.MouseEventHandler(this.picView_MouseWheel);
       picView.MouseWheel += new System.Windows.Forms.MouseEventHandler(this.picView_MouseWheel);
@@ -1257,13 +1257,11 @@ namespace MCXDesign
       }
     }
 
-    private void picView_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs ee)
+    private void picView_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs e)
     {
       // A click gives the canvas the keyboard, which a picture box does not take by itself.
       picView.Focus();
-      OnMouseDown(ee);
-
-      var e = ee;
+      OnMouseDown(e);
 
       int x = e.X;
       int y = e.Y;
@@ -1319,16 +1317,15 @@ namespace MCXDesign
     /// While the selected item is rotated, moves are neither tracked nor forwarded. Shift is read
     /// on every move, so ratio locking follows the key during a resize.
     /// </summary>
-    private void picView_MouseMove(System.Object sender, System.Windows.Forms.MouseEventArgs ee)
+    private void picView_MouseMove(System.Object sender, System.Windows.Forms.MouseEventArgs e)
     {
       if (SelectedItem != null && SelectedItem.Rotation != 0)
         return;
 
       KeepRatio = Control.ModifierKeys == Keys.Shift;
 
-      MouseMoveAction(ee.X, ee.Y);
+      MouseMoveAction(e.X, e.Y);
 
-      var e = ee;
       int x = e.X;
       int y = e.Y;
 
@@ -1448,7 +1445,7 @@ namespace MCXDesign
       picView.Refresh();
     }
 
-    private void VScroll_Scroll(System.Object sender, System.Windows.Forms.ScrollEventArgs e)
+    private void ScrollBar_Scroll(System.Object sender, System.Windows.Forms.ScrollEventArgs e)
     {
       SetViewOffset(XScroll.Value, YScroll.Value);
     }
@@ -1477,8 +1474,7 @@ namespace MCXDesign
     /// </summary>
     public void PasteXML(String xml, int dx, int dy)
     {
-      object o = Utils.LoadXMLParamsFromString(xml, new List<GraphicItem>());
-      List<GraphicItem> items = (List<GraphicItem>)o;
+      List<GraphicItem> items = (List<GraphicItem>)Utils.LoadXMLParamsFromString(xml, new List<GraphicItem>());
 
       Project.GetItemsArea(items, out int minX, out int minY, out int Width, out int Height);
       dx = dx - minX;
@@ -1551,9 +1547,7 @@ namespace MCXDesign
       // Text is preferred over a file list when the clipboard holds both.
       if (Clipboard.ContainsText())
       {
-          String cLinkedItem = Clipboard.GetText();
-
-          PasteXML(cLinkedItem, LastMouseX, LastMouseY);
+          PasteXML(Clipboard.GetText(), LastMouseX, LastMouseY);
       }
       else
       if (Clipboard.ContainsFileDropList())
@@ -2072,7 +2066,7 @@ namespace MCXDesign
       this.XScroll.Name = "XScroll";
       this.XScroll.Size = new System.Drawing.Size(561, 17);
       this.XScroll.TabIndex = 0;
-      this.XScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.VScroll_Scroll);
+      this.XScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.ScrollBar_Scroll);
       this.XScroll.Enter += new System.EventHandler(this.MCXBlocksEditor_Enter);
       // 
       // YScroll
@@ -2083,7 +2077,7 @@ namespace MCXDesign
       this.YScroll.Name = "YScroll";
       this.YScroll.Size = new System.Drawing.Size(17, 396);
       this.YScroll.TabIndex = 1;
-      this.YScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.VScroll_Scroll);
+      this.YScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.ScrollBar_Scroll);
       this.YScroll.Enter += new System.EventHandler(this.MCXBlocksEditor_Enter);
       // 
       // picView
@@ -2124,7 +2118,7 @@ namespace MCXDesign
       this.Controls.Add(this.picView);
       this.Name = "MCXBlocksEditor";
       this.Size = new System.Drawing.Size(561, 413);
-      this.Load += new System.EventHandler(this.MCXViewEditor_Load);
+      this.Load += new System.EventHandler(this.MCXBlocksEditor_Load);
       this.Enter += new System.EventHandler(this.MCXBlocksEditor_Enter);
       this.mnuViewContextMenu.ResumeLayout(false);
       ((System.ComponentModel.ISupportInitialize)(this.picView)).EndInit();
