@@ -325,8 +325,7 @@ namespace MCXDesign
                         {
                             if (hsi.Name == PropName)
                             {
-                                object value = hsi.Value;
-                                return value;
+                                return hsi.Value;
                             }
                         }
                     return selectedHotspot.Default;
@@ -749,8 +748,8 @@ namespace MCXDesign
                             double ratioX = ((double)e.width) / img.Width;
                             double ratioY = ((double)e.height) / img.Height;
                             if (ratioY > ratioX) ratioX = ratioY;// use biggest ratio
-                            e.width = (int)Math.Round((double)(img.Width * ratioX));
-                            e.height = (int)Math.Round((double)(img.Height * ratioX));
+                            e.width = (int)Math.Round(img.Width * ratioX);
+                            e.height = (int)Math.Round(img.Height * ratioX);
                         }
                         else if (e.ResizeMode == 1)
                         {
@@ -928,8 +927,8 @@ namespace MCXDesign
                 }
                 else if (e.ItemType == "FormHorizLine")
                 {
-                    Pen Black = new Pen(Color.White, 1);
-                    picGraphics.DrawLine(Black, e.x, e.y, e.x + e.width, e.y);
+                    Pen White = new Pen(Color.White, 1);
+                    picGraphics.DrawLine(White, e.x, e.y, e.x + e.width, e.y);
 
                     // Look for the Rectangle_IN hotspot, to get the x,y position
                     GraphicItem CurrentHotspot = null;
@@ -955,8 +954,8 @@ namespace MCXDesign
                 }
                 else if (e.ItemType == "FormVertLine")
                 {
-                    Pen Black = new Pen(Color.White, 1);
-                    picGraphics.DrawLine(Black, e.x, e.y, e.x, e.y + e.height);
+                    Pen White = new Pen(Color.White, 1);
+                    picGraphics.DrawLine(White, e.x, e.y, e.x, e.y + e.height);
 
                     // Look for the Rectangle_IN hotspot, to get the x,y position
                     GraphicItem CurrentHotspot = null;
@@ -998,7 +997,7 @@ namespace MCXDesign
                         {
                             for (int j = 0; j < e.LinkedComponent.SubGraphic.Count; j++)
                             {
-                                CurrentComponent = (GraphicItem)e.LinkedComponent.SubGraphic[j];
+                                CurrentComponent = e.LinkedComponent.SubGraphic[j];
                                 if (CurrentComponent != null)
                                 {
                                     GraphicsState transform = picGraphics.Save();
@@ -1013,11 +1012,11 @@ namespace MCXDesign
                             }
                         }
 
-                        int WidthCounter = e.GetTextWidthForFont(e.FriendlyDescription, GraphicItem.DefaultFont);
+                        int TextWidth = e.GetTextWidthForFont(e.FriendlyDescription, GraphicItem.DefaultFont);
 
                         Brush Text = new SolidBrush(Color.Black);
 
-                        label.DrawString(e.FriendlyDescription, GraphicItem.DefaultFont, Text, (float)(e.x + e.width - WidthCounter - 10), (float)e.y);
+                        label.DrawString(e.FriendlyDescription, GraphicItem.DefaultFont, Text, (float)(e.x + e.width - TextWidth - 10), (float)e.y);
                         return;
                     }
                     else
@@ -1075,8 +1074,8 @@ namespace MCXDesign
                         double ratioX = ((double)e.width) / MyItemType.width;
                         double ratioY = ((double)e.height) / MyItemType.height;
                         if (ratioY < ratioX) ratioX = ratioY;// use smallest ratio
-                        e.width = (int)Math.Round((double)(MyItemType.width * ratioX));
-                        e.height = (int)Math.Round((double)(MyItemType.height * ratioX));
+                        e.width = (int)Math.Round(MyItemType.width * ratioX);
+                        e.height = (int)Math.Round(MyItemType.height * ratioX);
                     }
 
                     picGraphics.TranslateTransform(e.x, e.y);
@@ -1136,12 +1135,12 @@ namespace MCXDesign
             // of the items.
             foreach (GraphicItem g in items)
             {
-                GraphicItem ItemType = g.LinkedComponent;
+                GraphicItem ComponentType = g.LinkedComponent;
 
-                if (ItemType != null && g.HotspotsInstance != null)
+                if (ComponentType != null && g.HotspotsInstance != null)
                 {
                     // This is the horizontal offset for the first wire's vertical leg, 15 px
-                    // outside the item. Each sharp connection drawn adds 10 (line 1167), so
+                    // outside the item. Each sharp connection drawn adds 10 (below), so
                     // parallel wires into the same item do not overlap. The offset starts again at
                     // 15 for every item.
                     int numSelfConnections = 15;
@@ -1155,15 +1154,15 @@ namespace MCXDesign
                         GraphicItem SourceComponent = GraphicItem.FindItemByName(hsi.SourceComponent, items);
                         // An empty source name means the wire comes from the containing item
                         // (Root), not a sibling. Only then are the source coordinates left
-                        // unshifted at line 1115.
+                        // unshifted below.
                         if (hsi.SourceComponent == "") // this component
                         {
                             SourceComponent = Root;
                         }
 
-                        if (DestinationHotspot == null && ItemType is Hotspot)
+                        if (DestinationHotspot == null && ComponentType is Hotspot)
                         {
-                            DestinationHotspot = (Hotspot)ItemType;
+                            DestinationHotspot = (Hotspot)ComponentType;
                         }
 
                         if (DestinationHotspot == null)
@@ -1192,7 +1191,7 @@ namespace MCXDesign
                                     int sY = SourceHotspot.HotspotY;
 
                                     // self referencing hotspots on 'root' type defs use the hotspot center
-                                    if ((object)DestinationHotspot == (object)ItemType)
+                                    if (DestinationHotspot == ComponentType)
                                     {
                                         dX = Hotspot.HotspotSize / 2;
                                         dY = dX;
@@ -1204,8 +1203,8 @@ namespace MCXDesign
                                     // 40 / (100/200) = 80.
                                     if (g.ResizeMode >= 2)
                                     {
-                                        dX = (int)(((float)DestinationHotspot.x) / (ItemType.width / (float)g.width));
-                                        dY = (int)(((float)DestinationHotspot.y) / (ItemType.height / (float)g.height));
+                                        dX = (int)(((float)DestinationHotspot.x) / (ComponentType.width / (float)g.width));
+                                        dY = (int)(((float)DestinationHotspot.y) / (ComponentType.height / (float)g.height));
                                     }
                                     if (SourceComponentType != null && SourceComponent.ResizeMode >= 2)
                                     {
