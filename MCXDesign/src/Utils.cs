@@ -601,8 +601,8 @@ namespace MCXDesign
 
             newArray = new T[a1.Length + a2.Length];
 
-            Array.Copy((System.Array)a1, 0, (System.Array)newArray, 0, a1.Length);
-            Array.Copy((System.Array)a2, 0, (System.Array)newArray, a1.Length, a2.Length);
+            Array.Copy(a1, 0, newArray, 0, a1.Length);
+            Array.Copy(a2, 0, newArray, a1.Length, a2.Length);
 
             return newArray;
         }
@@ -768,9 +768,7 @@ namespace MCXDesign
                     reader.XmlResolver = null;
 
                     XmlSerializer serializer = new XmlSerializer(typeof(TWebVersionChecker));
-                    TWebVersionChecker storedSettings = (TWebVersionChecker)serializer.Deserialize(reader);
-
-                    return storedSettings;
+                    return (TWebVersionChecker)serializer.Deserialize(reader);
                 }
                 catch
                 {
@@ -926,7 +924,7 @@ namespace MCXDesign
         }
         #endregion
 
-        #region TestDebug
+        #region Version number
         /// <summary>
         /// Inverse of GetFullVersionFromParts: 3230045 gives "3.23.0045". Zero or negative values
         /// give "0.00.0000".
@@ -1339,10 +1337,9 @@ namespace MCXDesign
         }
 
         /// <summary>
-        /// Matches on MCXName despite the method name. The AO filter is what separates it from the
-        /// AI entries with the same names.
+        /// The AO filter is what separates it from the AI entries with the same MCXName.
         /// </summary>
-        public static string GetAODesignTypeFromShapeType(string sType)
+        public static string GetAODesignTypeFromMCXType(string sType)
         {
             string sResult = string.Empty;
             int index;

@@ -307,7 +307,7 @@ namespace MCXDesign {
 
 						// Analog Output
 						item = new GraphicItem();
-						item.ItemType = Utils.GetAODesignTypeFromShapeType(MCXShapePrj.AnalogOutputInstance.AOConfigList[i].TypeCode);
+						item.ItemType = Utils.GetAODesignTypeFromMCXType(MCXShapePrj.AnalogOutputInstance.AOConfigList[i].TypeCode);
 						item.Name = "AO_" + pinNumber.ToString();
 						if (pinNumber > Utils.GetMcxBoardIONumber(MCXShapePrj.MCXModel, "AO")) {
 							item.Description = "AO " + (pinNumber - Utils.GetMcxBoardIONumber(MCXShapePrj.MCXModel, "AO")).ToString();
