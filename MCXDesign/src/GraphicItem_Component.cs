@@ -15,7 +15,7 @@ namespace MCXDesign
     {
         public GraphicItem InnerLogic = new GraphicItem();
 
-        public int Appearance = 1;
+        public int Appearance = (int)TComponentAppearance.Automatic;
         public string AutoShapeImage = String.Empty;
 
         /// <summary>

@@ -239,10 +239,10 @@ namespace MCXDesign
 					 ViewEditorComponent.InnerLogic.SubGraphic.Add(i);
 				}
 			} else if (IsInEditGroup && this.tabView.SelectedTab == this.tabAppearance &&
-			           ViewEditorComponent.Appearance == 1) {
+			           ViewEditorComponent.Appearance == (int)TComponentAppearance.Automatic) {
 				// Adding an item by hand on the appearance tab turns automatic appearance off, so
 				// AutoShape will not redo the shape on exit.
-				ViewEditorComponent.Appearance = 0;
+				ViewEditorComponent.Appearance = (int)TComponentAppearance.Manual;
 				MessageBox.Show("Appearance flag set to manual", "Component edit");
 			}
 
@@ -261,8 +261,8 @@ namespace MCXDesign
 				 ViewEditorComponent.InnerLogic.RemoveItem(ViewEditorComponent.InnerLogic.FindItemByName(item.Name));
 			  }
 			} else if (IsInEditGroup && this.tabView.SelectedTab == tabAppearance &&
-			           ViewEditorComponent.Appearance == 1) {
-				ViewEditorComponent.Appearance = 0;
+			           ViewEditorComponent.Appearance == (int)TComponentAppearance.Automatic) {
+				ViewEditorComponent.Appearance = (int)TComponentAppearance.Manual;
 				MessageBox.Show("Appearance flag set to manual", "Component edit");
 			}
 
@@ -366,7 +366,7 @@ namespace MCXDesign
 
 			// Appearance 1 is the automatic mode that editing switches to manual (0). Only in that
 			// mode is the component reshaped and relinked on exit.
-			if (ViewEditorComponent.Appearance == 1) {
+			if (ViewEditorComponent.Appearance == (int)TComponentAppearance.Automatic) {
 				Reshape.AutoShape(ViewEditorComponent);
 
 				if (ViewEditor.SelectedItem != null) {
@@ -726,7 +726,7 @@ namespace MCXDesign
 
 				// 0 builds a controller project from the template folder. 1 creates a library from
 				// the empty library file.
-				if(projectType == 0) //create mcxbox project
+				if(projectType == ProjectType.Application) //create mcxbox project
 				{
 					string newProjectPath = newProjectParentPath + "\\" + newProjectName;
 					
@@ -740,11 +740,11 @@ namespace MCXDesign
 					Program.GlobalConfig.LastPrj = newProjectPath + "\\" + CurrentFile.Name;
 				    if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj))
 				    {
-				      Program.GlobalConfig.ProjectType = 1;
+				      Program.GlobalConfig.ProjectType = ProjectType.Library;
 				    }
 				    else
 				    {
-				      Program.GlobalConfig.ProjectType = 0;
+				      Program.GlobalConfig.ProjectType = ProjectType.Application;
 				    }
 				    this.Text = Program.GlobalConfig.LastPrj;
        				// Copy with overwrite followed by delete works as a rename that replaces any
@@ -758,7 +758,7 @@ namespace MCXDesign
        				File.Delete(newProjectPath + "\\MCXApp.mcxs");
        				System.Threading.Thread.Sleep(500);
 				}
-				else if(projectType == 1) //create library project
+				else if(projectType == ProjectType.Library) //create library project
 				{
 					string newProjectPath = newProjectParentPath + "\\" + newProjectName;
 					
@@ -774,11 +774,11 @@ DirectoryInfo d_info = new DirectoryInfo(newProjectPath);
 					Program.GlobalConfig.LastPrj = newProjectPath + "\\" + CurrentFile.Name;
 				    if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj))
 				    {
-				      Program.GlobalConfig.ProjectType = 1;
+				      Program.GlobalConfig.ProjectType = ProjectType.Library;
 				    }
 				    else
 				    {
-				      Program.GlobalConfig.ProjectType = 0;
+				      Program.GlobalConfig.ProjectType = ProjectType.Application;
 				    }
 				    this.Text = Program.GlobalConfig.LastPrj;
        				File.Copy(templateFolder + "\\Template\\EmptyLibrary" + TProjectManager.LibraryFileExt, Program.GlobalConfig.LastPrj, true);

@@ -148,7 +148,7 @@ namespace MCXDesign {
 			// The diagram is only generated for application manager projects that don't yet have a
 			// board in the wiring view. This keeps an existing diagram from being rebuilt on each
 			// call.
-			if (Program.GlobalConfig.ProjectType == (int)ProjectType.ApplicationManager && !IsPresentMcxBoardOnElectricWiring()) {
+			if (Program.GlobalConfig.ProjectType == ProjectType.ApplicationManager && !IsPresentMcxBoardOnElectricWiring()) {
 
 				// The view is emptied before any item is added, so every element of the diagram is
 				// recreated from the current I/O configuration.

@@ -120,11 +120,11 @@ namespace MCXDesign
 
 			if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj) == true)
 			{
-				Program.GlobalConfig.ProjectType = 1;
+				Program.GlobalConfig.ProjectType = ProjectType.Library;
 			}
 			else
 			{
-				Program.GlobalConfig.ProjectType = 0;
+				Program.GlobalConfig.ProjectType = ProjectType.Application;
 			}
 
 
@@ -139,7 +139,7 @@ namespace MCXDesign
 			// Rebuilt from the loaded libraries on every save. A library project (ProjectType 1)
 			// is saved with an empty list.
 			ViewEditor.Project.Project.ProjectLibraries.Clear();
-			if ((Program.GlobalConfig.ProjectType == 0) && (ViewEditor.Project.LibrariesList.Count > 0))
+			if ((Program.GlobalConfig.ProjectType == ProjectType.Application) && (ViewEditor.Project.LibrariesList.Count > 0))
 			{
 				for (int i = 0; i < ViewEditor.Project.LibrariesList.Count; i++)
 				{
@@ -705,7 +705,7 @@ namespace MCXDesign
 		{
 			bool flagSelection = false;
 
-			if (Program.GlobalConfig.ProjectType == 1)
+			if (Program.GlobalConfig.ProjectType == ProjectType.Library)
 			{
 				GraphicItem contextSelected = null;
 				if (ViewEditor.Project.Project.Views.Count > 0)

@@ -174,7 +174,7 @@ namespace MCXDesign
 		private void frmEditor_Load(object sender, EventArgs e)
 		{
 			// ProjectType stays 0 until a loaded file is found to be a library.
-			Program.GlobalConfig.ProjectType = 0;
+			Program.GlobalConfig.ProjectType = ProjectType.Application;
 			Utils.SetMCXInputOutputList();
 
 			tabView.SelectedTab = tabWire;
@@ -340,11 +340,11 @@ namespace MCXDesign
 			// DataType choices.
 			if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj) == true)
 			{
-				Program.GlobalConfig.ProjectType = 1;
+				Program.GlobalConfig.ProjectType = ProjectType.Library;
 			}
 			else
 			{
-				Program.GlobalConfig.ProjectType = 0;
+				Program.GlobalConfig.ProjectType = ProjectType.Application;
 			}
 
 			if (CurrentFile != null)
@@ -360,7 +360,7 @@ namespace MCXDesign
 
 			// backup file (*.mcxb_bk or *.mcxlib_bk) for displaying differences
 			string sBackupFileName = string.Empty;
-			if (Program.GlobalConfig.ProjectType == 1)
+			if (Program.GlobalConfig.ProjectType == ProjectType.Library)
 				sBackupFileName = Path.ChangeExtension(CurrentFile.FullName, ".mcxlib_bk");
 			else
 				sBackupFileName = Path.ChangeExtension(CurrentFile.FullName, ".mcxb_bk");
@@ -568,7 +568,7 @@ namespace MCXDesign
 						// Library projects (ProjectType 1) offer extra data types beyond the four
 						// basic ones.
 						string cChoices = "BOOL;INT;UINT;DINT";
-						if (Program.GlobalConfig.ProjectType == 1)
+						if (Program.GlobalConfig.ProjectType == ProjectType.Library)
 							cChoices += ";STRING;AI_TYPE;DI_TYPE;AO_TYPE;DO_TYPE";
 						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
