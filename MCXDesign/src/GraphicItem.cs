@@ -354,7 +354,7 @@ namespace MCXDesign
             else if (PropName == "LineThickness") { LineThickness = (int)Value; }
             else if (PropName == "Fixed") { Rotation = (int)Value; }
             else if (PropName == "Text") { Text = (string)Value; }
-            else if (PropName == "BackgroundImage") { BackgroundImage = (string)Value; ResizeMode = 0; CurrentImage = null; }
+            else if (PropName == "BackgroundImage") { BackgroundImage = (string)Value; ResizeMode = (int)eResizeMode.Original; CurrentImage = null; }
             else if (PropName == "Decimals") { Tag = (int)Value; }
             else if (PropName == "FontSize") { FontSize = (int)Value; }
             else if (PropName == "NumberOfCharacters") { width = (int)Value; }
@@ -504,7 +504,7 @@ namespace MCXDesign
                 {
                     Image Bmp = Image.FromFile(filename.Replace('\\', Path.DirectorySeparatorChar));
 
-                    if (this.ResizeMode == 0) // no resize
+                    if (this.ResizeMode == (int)eResizeMode.Original) // no resize
                     {
                         width = Bmp.Width;
                         height = Bmp.Height;
@@ -555,7 +555,7 @@ namespace MCXDesign
                         {
                             // A block with a background image and no resize takes its type
                             // definition's size.
-                            if (g.ResizeMode == 0 && g.BackgroundImage != null && g.BackgroundImage != "")
+                            if (g.ResizeMode == (int)eResizeMode.Original && g.BackgroundImage != null && g.BackgroundImage != "")
                             {
                                 // insert block, no need to resize
                                 g.width = Tg.width;
@@ -602,7 +602,7 @@ namespace MCXDesign
                 if (e.ItemType == "Library")
                 {
                     string text = "[ " + ((GraphicItem_Library)e).LibraryFile + " ]";
-                    if (e.ResizeMode == 0)
+                    if (e.ResizeMode == (int)eResizeMode.Original)
                     {
                         e.width = e.GetTextWidth(text) + 2;
                         e.height = e.GetTextHeight(text) + 2;
@@ -700,7 +700,7 @@ namespace MCXDesign
                 }
                 else if (e.ItemType == "Rectangle" || e.ItemType == "RECTANGLE" || e.ItemType == "Text" || e.ItemType == "TEXT" || e.ItemType == "Image" || e.ItemType == "IMAGE")
                 {
-                    if (e.Text != null && e.ResizeMode == 0)
+                    if (e.Text != null && e.ResizeMode == (int)eResizeMode.Original)
                     {
                         e.width = e.GetTextWidth(e.Text) + 2;
                         e.height = e.GetTextHeight(e.Text) + 2;
@@ -738,12 +738,12 @@ namespace MCXDesign
                     {
                         Image img = e.CurrentImage;
                         bool skipDraw = false;
-                        if (e.ResizeMode == 0)
+                        if (e.ResizeMode == (int)eResizeMode.Original)
                         {
                             e.width = img.Width;
                             e.height = img.Height;
                         }
-                        else if (e.ResizeMode == 3) // keep ratio
+                        else if (e.ResizeMode == (int)eResizeMode.AspectRatio) // keep ratio
                         {
                             double ratioX = ((double)e.width) / img.Width;
                             double ratioY = ((double)e.height) / img.Height;
@@ -751,7 +751,7 @@ namespace MCXDesign
                             e.width = (int)Math.Round(img.Width * ratioX);
                             e.height = (int)Math.Round(img.Height * ratioX);
                         }
-                        else if (e.ResizeMode == 1)
+                        else if (e.ResizeMode == (int)eResizeMode.Crop)
                         {
                             picGraphics.DrawImage(img, 
                                 new Rectangle(e.x, e.y, e.width, e.height), 
@@ -856,7 +856,7 @@ namespace MCXDesign
                                 picGraphics.TranslateTransform(e.x, e.y);
                                 picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
-                                if (e.ResizeMode != 0 && e.ResizeMode != 1)
+                                if (e.ResizeMode != (int)eResizeMode.Original && e.ResizeMode != (int)eResizeMode.Crop)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
@@ -916,7 +916,7 @@ namespace MCXDesign
                                 picGraphics.TranslateTransform(e.x, e.y);
                                 picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
-                                if (e.ResizeMode != 0 && e.ResizeMode != 1)
+                                if (e.ResizeMode != (int)eResizeMode.Original && e.ResizeMode != (int)eResizeMode.Crop)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
@@ -943,7 +943,7 @@ namespace MCXDesign
                                 picGraphics.TranslateTransform(e.x, e.y);
                                 picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
-                                if (e.ResizeMode != 0 && e.ResizeMode != 1)
+                                if (e.ResizeMode != (int)eResizeMode.Original && e.ResizeMode != (int)eResizeMode.Crop)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
@@ -970,7 +970,7 @@ namespace MCXDesign
                                 picGraphics.TranslateTransform(e.x, e.y);
                                 picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
 
-                                if (e.ResizeMode != 0 && e.ResizeMode != 1)
+                                if (e.ResizeMode != (int)eResizeMode.Original && e.ResizeMode != (int)eResizeMode.Crop)
                                     picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentHotspot.width), (float)(e.height) / (float)(CurrentHotspot.height));
 
                                 CurrentHotspot.DrawItem(Editor, picGraphics, 2);
@@ -1003,7 +1003,7 @@ namespace MCXDesign
                                     GraphicsState transform = picGraphics.Save();
                                     picGraphics.TranslateTransform(e.x, e.y);
                                     picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
-                                    if (e.ResizeMode != 0 && e.ResizeMode != 1)
+                                    if (e.ResizeMode != (int)eResizeMode.Original && e.ResizeMode != (int)eResizeMode.Crop)
                                         picGraphics.ScaleTransform((float)(e.width) / (float)(CurrentComponent.width), (float)(e.height) / (float)(CurrentComponent.height));
 
                                     CurrentComponent.DrawItem(Editor, picGraphics, 2);
@@ -1064,12 +1064,12 @@ namespace MCXDesign
                     GraphicsState transform2 = picGraphics.Save();
 
                     // resize to component if needed
-                    if (e.ResizeMode == 0)
+                    if (e.ResizeMode == (int)eResizeMode.Original)
                     {
                         e.width = MyItemType.width;
                         e.height = MyItemType.height;
                     }
-                    else if (e.ResizeMode == 3)
+                    else if (e.ResizeMode == (int)eResizeMode.AspectRatio)
                     {
                         double ratioX = ((double)e.width) / MyItemType.width;
                         double ratioY = ((double)e.height) / MyItemType.height;
@@ -1080,7 +1080,7 @@ namespace MCXDesign
 
                     picGraphics.TranslateTransform(e.x, e.y);
                     picGraphics.SetClip(new Rectangle(0, 0, e.width, e.height), CombineMode.Intersect);
-                    if (e.ResizeMode != 0 && e.ResizeMode != 1)
+                    if (e.ResizeMode != (int)eResizeMode.Original && e.ResizeMode != (int)eResizeMode.Crop)
                         picGraphics.ScaleTransform((float)(e.width) / (float)(MyItemType.width), (float)(e.height) / (float)(MyItemType.height));
 
                     // draw loop here

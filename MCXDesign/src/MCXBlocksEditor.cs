@@ -161,7 +161,7 @@ namespace MCXDesign
       View.height = iPageHeight;
       View.fill_color = 0;
       View.border_color = 0;
-      View.ResizeMode = 0;
+      View.ResizeMode = (int)eResizeMode.Original;
       Prj.Views.Add(View);
       Project.ProjectBasePath = "";
       LoadProject(Prj);
@@ -636,7 +636,7 @@ namespace MCXDesign
         {
           // Resizing happens only on an item that is already selected and resizable, with the
           // press inside the square of HotspotSize around its bottom-right corner.
-          if (SelectedItem.ResizeMode != 0 &&
+          if (SelectedItem.ResizeMode != (int)eResizeMode.Original &&
               x >= SelectedItem.x + SelectedItem.width - HotspotSize && x <= SelectedItem.x + SelectedItem.width + HotspotSize &&
               y >= SelectedItem.y + SelectedItem.height - HotspotSize && y <= SelectedItem.y + SelectedItem.height + HotspotSize)
           {

@@ -532,7 +532,7 @@ namespace MCXDesign
                             txtdesc.x = curr_hs_x;
                             txtdesc.y = curr_hs_y;
 
-                            txtdesc.ResizeMode = 1;
+                            txtdesc.ResizeMode = (int)eResizeMode.Crop;
                             txtdesc.fill_color = 0;
                             txtdesc.border_color = Color.Black.ToArgb();
 

@@ -326,7 +326,7 @@ namespace MCXDesign
 			g.y=0;
 			g.width=128;
 			g.height=20;
-			g.ResizeMode=0;
+			g.ResizeMode=(int)eResizeMode.Original;
 			g.LineThickness=1;
 			g.fill_color=Color.FromArgb(255,255-127,255,255-127).ToArgb();
 			g.border_color=Color.Black.ToArgb();

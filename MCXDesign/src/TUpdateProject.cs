@@ -39,7 +39,7 @@ namespace MCXDesign
 
             // Only ResizeMode 0 forces the fixed 205 x 25 size. Other modes keep the stored width
             // and height.
-            if ((Text != null) && (ResizeMode == 0))
+            if ((Text != null) && (ResizeMode == (int)eResizeMode.Original))
             {
                 width = 205;
                 height = 25;
@@ -116,7 +116,7 @@ namespace MCXDesign
                 Text = Description;
             }
 
-            if ((Text != null) && (ResizeMode == 0))
+            if ((Text != null) && (ResizeMode == (int)eResizeMode.Original))
             {
                 width = 205;
                 height = 25;
@@ -182,7 +182,7 @@ namespace MCXDesign
                 Text = Description;
             }
 
-            if ((Text != null) && (ResizeMode == 0))
+            if ((Text != null) && (ResizeMode == (int)eResizeMode.Original))
             {
                 width = 205;
                 height = 25;
@@ -248,7 +248,7 @@ namespace MCXDesign
                 Text = Description;
             }
 
-            if ((Text != null) && (ResizeMode == 0))
+            if ((Text != null) && (ResizeMode == (int)eResizeMode.Original))
             {
                 width = 205;
                 height = 25;
@@ -341,7 +341,7 @@ namespace MCXDesign
                 Text = p.Description;
             }
 
-            if ((Text != null) && (ResizeMode == 0))
+            if ((Text != null) && (ResizeMode == (int)eResizeMode.Original))
             {
                 width = 205;
                 height = 25;

@@ -473,7 +473,7 @@ namespace MCXDesign {
 				item.width = 517;
 				item.height = 594;
 				item.Rotation = 0;
-				item.ResizeMode = 0;
+				item.ResizeMode = (int)eResizeMode.Original;
 				item.LineThickness = 1;
 				item.fill_color = -1;
 				item.border_color = -1;
@@ -597,7 +597,7 @@ namespace MCXDesign {
 						item.width = 517;
 						item.height = 594;
 						item.Rotation = 0;
-						item.ResizeMode = 0;
+						item.ResizeMode = (int)eResizeMode.Original;
 						item.LineThickness = 1;
 						item.fill_color = -1;
 						item.border_color = -1;
