@@ -95,8 +95,7 @@ namespace MCXDesign
             List<byte[,]> lstBitmap = new List<byte[,]>();
             for (int n = 0; n < cText.Length; n++)
             {
-                byte[,] bitmap1 = GetCharBitmap(cText[n], iSubFont);
-                lstBitmap.Add(bitmap1);
+                lstBitmap.Add(GetCharBitmap(cText[n], iSubFont));
             }
 
             // 根據碼數加總  = 14 *碼數

@@ -89,9 +89,7 @@ namespace MCXDesign
                 }
                 if (ItemIdFound)
                 {
-                    MenuElement TempMenuItem = new MenuElement();
-                    TempMenuItem = mnItem;
-                    ActiveMenuList.Add(TempMenuItem);
+                    ActiveMenuList.Add(mnItem);
                 }
             }
             //Add active menu items to the tree...

@@ -143,9 +143,7 @@ namespace MCXDesign
 			{
 				for (int i = 0; i < ViewEditor.Project.LibrariesList.Count; i++)
 				{
-					GraphicItem_Library cLib = new GraphicItem_Library();
-					cLib = ViewEditor.Project.LibrariesList[i];
-					ViewEditor.Project.Project.ProjectLibraries.Add(cLib);
+					ViewEditor.Project.Project.ProjectLibraries.Add(ViewEditor.Project.LibrariesList[i]);
 				}
 			}
 
@@ -597,7 +595,7 @@ namespace MCXDesign
 			}
 
 			// The one editor control moves into whichever tab is selected.
-			ViewEditor.Parent = (Control)tabView.SelectedTab;
+			ViewEditor.Parent = tabView.SelectedTab;
 
 
 			// In an edit group the appearance tab shows the component and the logic tab its inner
@@ -669,7 +667,7 @@ namespace MCXDesign
 
 			for (int i = 0; i < ViewEditor.Library.SubGraphic.Count; i++)
 			{
-				GraphicItem comp = (GraphicItem)ViewEditor.Library.SubGraphic[i];
+				GraphicItem comp = ViewEditor.Library.SubGraphic[i];
 				if ((comp.ComponentImage != null) && (comp.Group != "-"))
 				{
 					ListViewItem item = new ListViewItem(comp.Name);
