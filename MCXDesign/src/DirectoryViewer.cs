@@ -77,7 +77,7 @@ namespace MCXDesign
             }
         }
 
-        private static void LoadDirectoryOnTreeView2(object sender, TreeViewCancelEventArgs e)
+        private static void LoadDirectoryOnTreeNode(object sender, TreeViewCancelEventArgs e)
         {
             TreeNode tnp = e.Node; // Parent node
 
@@ -180,7 +180,7 @@ namespace MCXDesign
             // The root is filled at once, with no sender, using the same handler that later serves
             // BeforeExpand. This runs before the handler is attached, so the Expand call below
             // finds the tag already stripped and does not load the root again.
-            LoadDirectoryOnTreeView2(null, new TreeViewCancelEventArgs(tn, false, TreeViewAction.Expand));
+            LoadDirectoryOnTreeNode(null, new TreeViewCancelEventArgs(tn, false, TreeViewAction.Expand));
 
             tn.Expand();
             
@@ -189,13 +189,13 @@ namespace MCXDesign
                 // Removing the handler before adding it keeps repeated calls on the same TreeView
                 // from attaching it twice, which would make one expand event run the handler more
                 // than once.
-                tvDir.BeforeExpand -= new TreeViewCancelEventHandler(LoadDirectoryOnTreeView2);
+                tvDir.BeforeExpand -= new TreeViewCancelEventHandler(LoadDirectoryOnTreeNode);
             }
             catch
             {                
             }
 
-            tvDir.BeforeExpand += new TreeViewCancelEventHandler(LoadDirectoryOnTreeView2);
+            tvDir.BeforeExpand += new TreeViewCancelEventHandler(LoadDirectoryOnTreeNode);
 
             tvDir.EndUpdate();           
         }

@@ -10,7 +10,7 @@ namespace MCXDesign
     public class GraphicItem_VarRef : GraphicItem
     {
         [XmlIgnore]
-        public object v;
+        public object Resource;
 
         public override void DrawItem(MCXBlocksEditor Editor, Graphics picGraphics, int show_hs)
         {

@@ -134,21 +134,21 @@ namespace MCXDesign
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US", false);
 
             string path = AppDataPath + "crash_report.log";
-            string interPath = "";
+            string reportHeader = "";
 
-            interPath += "Crash report created on " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " by ";
+            reportHeader += "Crash report created on " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " by ";
 
             System.Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
             DateTime dt = new FileInfo(Assembly.GetExecutingAssembly().Location).LastWriteTime;
             // The version is printed as Major.MM.BBBB, so 1.2.345 becomes "1.02.0345". The
             // timestamp is the executable's last write time.
-            interPath += Application.ProductName + " v. " + ver.Major + "." + ver.Minor.ToString("00") + "." + ver.Build.ToString("0000") + " (" + dt.ToString("yyyy-MM-dd HH:mm:ss") + ")\r\n";
-            interPath += "Application path: " + Application.StartupPath + "\r\n";
+            reportHeader += Application.ProductName + " v. " + ver.Major + "." + ver.Minor.ToString("00") + "." + ver.Build.ToString("0000") + " (" + dt.ToString("yyyy-MM-dd HH:mm:ss") + ")\r\n";
+            reportHeader += "Application path: " + Application.StartupPath + "\r\n";
 
             // The folder may not exist yet on a first run, so it is created before writing.
             System.IO.Directory.CreateDirectory(AppDataPath);
             // Only the latest crash is kept, because each report overwrites the previous file.
-            System.IO.File.WriteAllText(path, interPath + ex.ToString());
+            System.IO.File.WriteAllText(path, reportHeader + ex.ToString());
             MessageBox.Show("A crash report have been generated into " + path + "\n\nPlease send this file to support@vendor.example.", "Application crash!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             Utils.StartDocument(new System.Diagnostics.Process { StartInfo = { FileName = Program.AppDataPath } });
             // The program ends after every report, including when the handler is called from

@@ -28,8 +28,8 @@ namespace MCXDesign
 
             int font_spacing = 35;
 
-            int max_output_height = 0;
-            int max_input_height = 0;
+            int margin_v_output = 0;
+            int max_rows = 0;
 
             int margin_v = 0;
 
@@ -67,7 +67,7 @@ namespace MCXDesign
 
             // The measuring pass counts every inner input and output, including ones that are
             // hidden or have no match in hsList. Those still reserve a row, so margin_v and
-            // max_output_height can leave blank space.
+            // margin_v_output can leave blank space.
             using Font descFont = new Font("Verdana", 8, FontStyle.Regular);
             foreach (Hotspot mhs in sortedInner)
             {
@@ -120,10 +120,10 @@ namespace MCXDesign
 
             // The body height follows whichever side has more pins. For example, 3 inputs and 2
             // outputs give 3 rows.
-            max_input_height = max_input;
-            if (max_output > max_input_height)
+            max_rows = max_input;
+            if (max_output > max_rows)
             {
-                max_input_height = max_output;
+                max_rows = max_output;
             }
             
             // Creates Main Image
@@ -133,7 +133,7 @@ namespace MCXDesign
             // the height is 35 + 48 + 5 = 88. The 35 px is the title band above the divider lines
             // at y 28 to 30.
             item.width = Math.Max(max_h_prop, max_w_header) + 20;
-            item.height = font_spacing + (line_h * max_input_height) + 5;
+            item.height = font_spacing + (line_h * max_rows) + 5;
 
             item.border_color = 0;
 
@@ -196,7 +196,7 @@ namespace MCXDesign
             
             // Outputs are centred separately, so a side with fewer pins sits lower. For example,
             // (88 - 35 - 2 * 16) / 2 = 10.
-            max_output_height = (item.height - font_spacing - (max_output * line_h))/2;
+            margin_v_output = (item.height - font_spacing - (max_output * line_h))/2;
 
             item.BackgroundImage = string.Empty;
 
@@ -506,7 +506,7 @@ namespace MCXDesign
                                     // The 11 px pin image ends flush with the right edge of the
                                     // box.
                                     visible_rect_x = item.width - 11;
-                                    visible_rect_y = font_spacing + max_output_height + ((curr_hs_y - 1) * line_h);
+                                    visible_rect_y = font_spacing + margin_v_output + ((curr_hs_y - 1) * line_h);
 
                                     // Create Description
                                     curr_hs_x = 12;

@@ -172,7 +172,7 @@ namespace MCXDesign
 						// A null here means no rule matched, for example an IOFunction whose
 						// parent is none of the four I/O groups.
 						if (refItem != null) {
-							refItem.v = node.Tag;
+							refItem.Resource = node.Tag;
 							refItem.Name = name;
 							refItem.Description = node.Text;
 						} else {
@@ -295,7 +295,7 @@ namespace MCXDesign
 			// position and the undo manager. ExitEditGroup pops them in reverse order, and
 			// IsInEditGroup depends on the count.
 			TEditGroupHistoryInfo i = new TEditGroupHistoryInfo ();
-			i.g = ViewEditor.ProjectView;
+			i.OuterView = ViewEditor.ProjectView;
 			i.EditorComponent = ViewEditorComponent;
 			i.x = group.x;
 			i.y = group.y;
@@ -379,7 +379,7 @@ namespace MCXDesign
 			EditGroupHistory.RemoveAt(EditGroupHistory.Count - 1);
 			ViewEditorComponent.x = info.x;
 			ViewEditorComponent.y = info.y;
-			ViewEditor.LoadGraphic(info.g);
+			ViewEditor.LoadGraphic(info.OuterView);
 			ViewEditor.UndoManager = info.UndoManager;
 
 			ViewEditor.SetViewOffset(saveEnterGroupX,saveEnterGroupY);

@@ -15,7 +15,7 @@ namespace MCXDesign
         /// </summary>
         private class TEditGroupHistoryInfo
         {
-            public GraphicItem g; 
+            public GraphicItem OuterView; 
             public GraphicItem_Component EditorComponent;
             public TUndoManager UndoManager;
             public int x, y;
