@@ -235,10 +235,10 @@ namespace MCXDesign
             // hit.
             string lineRet = "\r\n";
             string resString = string.Empty;
-            string msgString1 = string.Empty;
-            string msgString2 = string.Empty;
-            string msgString3 = string.Empty;
-            string msgString4 = string.Empty;
+            string msgUISheet = string.Empty;
+            string msgLogicAndScreens = string.Empty;
+            string msgWiringSheet = string.Empty;
+            string msgAll = string.Empty;
             List<GraphicItem> gSearch;
             // Each sheet is searched by exact, case-sensitive match on item Name. Views[0] is
             // reported as the logic sheet, Views[2] as wiring and Views[3] as UI, so those indexes
@@ -249,7 +249,7 @@ namespace MCXDesign
             });
             if (gSearch.Count > 0)
             {
-                msgString2 += "USED IN LOGIC SHEET" + lineRet;
+                msgLogicAndScreens += "USED IN LOGIC SHEET" + lineRet;
             }
             List<GraphicItem> gSearchBox;
             gSearchBox = ViewEditor.Project.Project.Views[0].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -271,27 +271,27 @@ namespace MCXDesign
                     });
                     if (gSearchBoxTmp.Count > 0)
                     {
-                        msgString2 += "USED IN LOGIC: BOX " + gSearchBox[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN LOGIC: BOX " + gSearchBox[i].Name + lineRet;
                     }
                 }
             }
-            List<GraphicItem> gSearch2;
-            gSearch2 = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchWiring;
+            gSearchWiring = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 return (item.Name == elementName);
             });
-            if (gSearch2.Count > 0)
+            if (gSearchWiring.Count > 0)
             {
-                msgString3 += "USED IN WIRING SHEET" + lineRet;
+                msgWiringSheet += "USED IN WIRING SHEET" + lineRet;
             }
-            List<GraphicItem> gSearch3;
-            gSearch3 = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchUI;
+            gSearchUI = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 return (item.Name == elementName);
             });
-            if (gSearch3.Count > 0)
+            if (gSearchUI.Count > 0)
             {
-                msgString1 += "USED IN UI SHEET" + lineRet;
+                msgUISheet += "USED IN UI SHEET" + lineRet;
             }
             List<GraphicItem> gSearchScreen;
             gSearchScreen = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -312,14 +312,14 @@ namespace MCXDesign
                     });
                     if (gSearchScreenTmp.Count > 0)
                     {
-                        msgString2 += "USED IN UI: SCREEN " + gSearchScreen[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN UI: SCREEN " + gSearchScreen[i].Name + lineRet;
                     }
                 }
             }
-            // Screen hits were appended to msgString2, so they are listed with the logic hits,
-            // ahead of "USED IN UI SHEET" and the wiring line.
-            msgString4 = msgString2 + msgString1 + msgString3;
-            resString = msgString4;
+            // Screen hits were appended to msgLogicAndScreens, so they are listed with the logic
+            // hits, ahead of "USED IN UI SHEET" and the wiring line.
+            msgAll = msgLogicAndScreens + msgUISheet + msgWiringSheet;
+            resString = msgAll;
             return resString;
         }
 
@@ -327,10 +327,10 @@ namespace MCXDesign
         {
             string lineRet = "\r\n";
             string resString = string.Empty;
-            string msgString1 = string.Empty;
-            string msgString2 = string.Empty;
-            string msgString3 = string.Empty;
-            string msgString4 = string.Empty;
+            string msgUISheet = string.Empty;
+            string msgLogicAndScreens = string.Empty;
+            string msgWiringSheet = string.Empty;
+            string msgAll = string.Empty;
             List<GraphicItem> gSearch;
             // Labels are matched inside Description text, not by Name. Example: label " al1 "
             // becomes "AL1 -", which matches the description "Alarm al1 - high" once it is
@@ -351,7 +351,7 @@ namespace MCXDesign
             });
             if (gSearch.Count > 0)
             {
-                msgString2 += "USED IN LOGIC SHEET" + lineRet;
+                msgLogicAndScreens += "USED IN LOGIC SHEET" + lineRet;
             }
             List<GraphicItem> gSearchBox;
             gSearchBox = ViewEditor.Project.Project.Views[0].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -377,12 +377,12 @@ namespace MCXDesign
                     });
                     if (gSearchBoxTmp.Count > 0)
                     {
-                        msgString2 += "USED IN LOGIC IN BOX " + gSearchBox[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN LOGIC IN BOX " + gSearchBox[i].Name + lineRet;
                     }
                 }
             }
-            List<GraphicItem> gSearch2;
-            gSearch2 = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchWiring;
+            gSearchWiring = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 if (item.Description != null)
                 {
@@ -393,12 +393,12 @@ namespace MCXDesign
                     return false;
                 }
             });
-            if (gSearch2.Count > 0)
+            if (gSearchWiring.Count > 0)
             {
-                msgString3 += "USED IN WIRING SHEET" + lineRet;
+                msgWiringSheet += "USED IN WIRING SHEET" + lineRet;
             }
-            List<GraphicItem> gSearch3;
-            gSearch3 = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchUI;
+            gSearchUI = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 if (item.Description != null)
                 {
@@ -409,9 +409,9 @@ namespace MCXDesign
                     return false;
                 }
             });
-            if (gSearch3.Count > 0)
+            if (gSearchUI.Count > 0)
             {
-                msgString1 += "USED IN UI SHEET" + lineRet;
+                msgUISheet += "USED IN UI SHEET" + lineRet;
             }
             List<GraphicItem> gSearchScreen;
             gSearchScreen = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -437,14 +437,14 @@ namespace MCXDesign
                     });
                     if (gSearchScreenTmp.Count > 0)
                     {
-                        msgString2 += "USED IN UI IN SCREEN " + gSearchScreen[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN UI IN SCREEN " + gSearchScreen[i].Name + lineRet;
                     }
                 }
             }
             // Result order matches FindResourceInProject: logic, boxes and screens first, then the
             // UI sheet, then wiring.
-            msgString4 = msgString2+msgString1+msgString3;
-            resString = msgString4;
+            msgAll = msgLogicAndScreens+msgUISheet+msgWiringSheet;
+            resString = msgAll;
             return resString;
         }
 
