@@ -31,8 +31,8 @@ namespace MCXDesign
             TreeNode t_alarms, t_inputOutput;
             TreeNode t_dippar, t_analin_node, t_digin_node, t_analout_node, t_digout_node;
             TreeNode[] SearchResult;
-            TreeNode t_inputOutput2; //Parametri virtuali
-            TreeNode t_analin_node2, t_digin_node2, t_analout_node2, t_digout_node2;
+            TreeNode t_virtualIO; //Parametri virtuali
+            TreeNode t_virt_analin_node, t_virt_digin_node, t_virt_analout_node, t_virt_digout_node;
             TreeNode t_status;              //Status variables
             TreeNode t_strings;             //Strings table
 
@@ -263,25 +263,25 @@ namespace MCXDesign
             }
 
             //Virtual Input/Output:
-            t_inputOutput2 = new TreeNode("Virtual Functions", 10, 10);
-            tv.Nodes.Add(t_inputOutput2);
+            t_virtualIO = new TreeNode("Virtual Functions", 10, 10);
+            tv.Nodes.Add(t_virtualIO);
 
             //Inputs/Outputs analogici:
-            t_analin_node2 = new TreeNode("Analog Inputs", 11, 11);
+            t_virt_analin_node = new TreeNode("Analog Inputs", 11, 11);
             // These keys repeat the ones under "Inputs/Outputs". Find(key, true) on them returns
             // both nodes.
-            t_analin_node2.Name = "AnalogInputs";
-            t_inputOutput2.Nodes.Add(t_analin_node2);
+            t_virt_analin_node.Name = "AnalogInputs";
+            t_virtualIO.Nodes.Add(t_virt_analin_node);
             //Inputs/Outputs digitali:
-            t_digin_node2 = new TreeNode("Digital Inputs", 12, 12);
-            t_digin_node2.Name = "DigitalInputs";
-            t_inputOutput2.Nodes.Add(t_digin_node2);
-            t_analout_node2 = new TreeNode("Analog Outputs", 13, 13);
-            t_analout_node2.Name = "AnalogOutputs";
-            t_inputOutput2.Nodes.Add(t_analout_node2);
-            t_digout_node2 = new TreeNode("Digital Outputs", 14, 14);
-            t_digout_node2.Name = "DigitalOutputs";
-            t_inputOutput2.Nodes.Add(t_digout_node2);
+            t_virt_digin_node = new TreeNode("Digital Inputs", 12, 12);
+            t_virt_digin_node.Name = "DigitalInputs";
+            t_virtualIO.Nodes.Add(t_virt_digin_node);
+            t_virt_analout_node = new TreeNode("Analog Outputs", 13, 13);
+            t_virt_analout_node.Name = "AnalogOutputs";
+            t_virtualIO.Nodes.Add(t_virt_analout_node);
+            t_virt_digout_node = new TreeNode("Digital Outputs", 14, 14);
+            t_virt_digout_node.Name = "DigitalOutputs";
+            t_virtualIO.Nodes.Add(t_virt_digout_node);
 
             // Starts at 1, so entry 0 of each function list never appears under Virtual Functions.
             for (j = 1; j < mcxData.AnalogInputInstance.AIFunctionList.Count; j++)
@@ -294,7 +294,7 @@ namespace MCXDesign
 
                 t_ai.ToolTipText = mcxData.AnalogInputInstance.AIFunctionList[j].FunctionDefine;   //Tooltip
                 t_ai.Tag = mcxData.AnalogInputInstance.AIFunctionList[j];		//Properties
-                t_analin_node2.Nodes.Add(t_ai);
+                t_virt_analin_node.Nodes.Add(t_ai);
             }
 
             for (j = 1; j < mcxData.DigitalInputInstance.DIFunctionList.Count; j++)
@@ -307,7 +307,7 @@ namespace MCXDesign
 
                 t_di.ToolTipText = mcxData.DigitalInputInstance.DIFunctionList[j].FunctionDefine;   //Tooltip
                 t_di.Tag = mcxData.DigitalInputInstance.DIFunctionList[j];		//Properties
-                t_digin_node2.Nodes.Add(t_di);
+                t_virt_digin_node.Nodes.Add(t_di);
             }
 
             for (j = 1; j < mcxData.AnalogOutputInstance.AOFunctionList.Count; j++)
@@ -320,7 +320,7 @@ namespace MCXDesign
 
                 t_ao.ToolTipText = mcxData.AnalogOutputInstance.AOFunctionList[j].FunctionDefine;   //Tooltip
                 t_ao.Tag = mcxData.AnalogOutputInstance.AOFunctionList[j];	//Properties
-                t_analout_node2.Nodes.Add(t_ao);
+                t_virt_analout_node.Nodes.Add(t_ao);
             }
 
             for (j = 1; j < mcxData.DigitalOutputInstance.DOFunctionList.Count; j++)
@@ -333,7 +333,7 @@ namespace MCXDesign
 
                 t_do.ToolTipText = mcxData.DigitalOutputInstance.DOFunctionList[j].FunctionDefine;  //Tooltip
                 t_do.Tag = mcxData.DigitalOutputInstance.DOFunctionList[j];		//Properties
-                t_digout_node2.Nodes.Add(t_do);
+                t_virt_digout_node.Nodes.Add(t_do);
             }
 
             //Status variables:

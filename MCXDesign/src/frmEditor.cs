@@ -819,22 +819,22 @@ namespace MCXDesign
 					// fill debugger datagrid with values
 					if (hp.Name == "Name" || hp.Name == "Type" || hp.Name == "Description")
 					{
-						DataGridViewRow r1 = new DataGridViewRow();
-						r1.CreateCells(grdDebugger);
-						r1.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
-						r1.DefaultCellStyle.BackColor = Color.Yellow;
-						r1.Cells[1].Value = PropValue;
-						r1.Tag = hp.Name;
-						grdDebugger.Rows.Add(r1);
+						DataGridViewRow debugRow = new DataGridViewRow();
+						debugRow.CreateCells(grdDebugger);
+						debugRow.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
+						debugRow.DefaultCellStyle.BackColor = Color.Yellow;
+						debugRow.Cells[1].Value = PropValue;
+						debugRow.Tag = hp.Name;
+						grdDebugger.Rows.Add(debugRow);
 					}
 					else
 					{
 						if (ViewEditor.ProjectView.Name != "Wire"
 							&& IsValidDebugProperty(hp.Name, ViewEditor.SelectedItem.ItemType))
 						{
-							DataGridViewRow r1 = new DataGridViewRow();
-							r1.CreateCells(grdDebugger);
-							r1.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
+							DataGridViewRow debugRow = new DataGridViewRow();
+							debugRow.CreateCells(grdDebugger);
+							debugRow.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
 							// For these item types, the debugger row is keyed by the item's name
 							// instead of the property name.
 							if (ViewEditor.SelectedItem.ItemType == "MCXParameter"
@@ -842,13 +842,13 @@ namespace MCXDesign
 								|| ViewEditor.SelectedItem.ItemType == "MCXVirtualAI"
 								|| ViewEditor.SelectedItem.ItemType == "Hotspot")
 							{
-								r1.Tag = ViewEditor.SelectedItem.Name;
+								debugRow.Tag = ViewEditor.SelectedItem.Name;
 							}
 							else
 							{
-								r1.Tag = hp.Name;
+								debugRow.Tag = hp.Name;
 							}
-							grdDebugger.Rows.Add(r1);
+							grdDebugger.Rows.Add(debugRow);
 						}
 					}
 				}
