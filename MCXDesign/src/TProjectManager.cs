@@ -75,7 +75,7 @@ namespace MCXDesign
 		
 		// BEGIN LOAD INI DEVICES SETTING
 		public void ReadDevicesIniSettings() {
-			string GrpName=string.Empty, Var=string.Empty, CurType=string.Empty;
+			string GrpName=string.Empty, Var=string.Empty, cValue=string.Empty;
 			MCXShape.DeviceSettings dsItem;
 			
 			// Used only when Devices.ini has no Devices key.
@@ -86,72 +86,72 @@ namespace MCXDesign
 			
 			GrpName="MCXSHAPE";
 			Var="Devices";
-			CurType=ItemFile.Read(GrpName, Var, DeviceInternal);
+			cValue=ItemFile.Read(GrpName, Var, DeviceInternal);
 			
 			// Every code becomes a settings section, upper-cased. Convert.ToInt32 throws on any
 			// non-numeric value below.
-			string[] DeviceInternalArray = CurType.Split(';');
+			string[] DeviceCodes = cValue.Split(';');
 			
 			int x=0;
 			int i;
-			for (x=0; x<DeviceInternalArray.Length; x++) {
+			for (x=0; x<DeviceCodes.Length; x++) {
 				dsItem=new MCXShape.DeviceSettings();
-				dsItem.Code=DeviceInternalArray[x].ToUpper();
+				dsItem.Code=DeviceCodes[x].ToUpper();
 				
 				GrpName=dsItem.Code;
 
 				Var="numai";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.AINumber=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.AINumber=Convert.ToInt32(cValue);
 				Var="numao";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.AONumber=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.AONumber=Convert.ToInt32(cValue);
 				Var="numdi";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.DINumber=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.DINumber=Convert.ToInt32(cValue);
 				Var="numdo";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.DONumber=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.DONumber=Convert.ToInt32(cValue);
 				
 				Var="descr";
-				CurType=ItemFile.Read(GrpName, Var, "");
-				dsItem.Description=CurType.ToUpper();
+				cValue=ItemFile.Read(GrpName, Var, "");
+				dsItem.Description=cValue.ToUpper();
 
 				Var="upload";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.PkFileMaxLength=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.PkFileMaxLength=Convert.ToInt32(cValue);
 
 				// A zero or missing upload size falls back to the rom size.
 				if (dsItem.PkFileMaxLength==0) {
 					Var="rom";
-					CurType=ItemFile.Read(GrpName, Var, "0");
-					dsItem.PkFileMaxLength=Convert.ToInt32(CurType);
+					cValue=ItemFile.Read(GrpName, Var, "0");
+					dsItem.PkFileMaxLength=Convert.ToInt32(cValue);
 				}
 
 				Var="e2p";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.E2Prom=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.E2Prom=Convert.ToInt32(cValue);
 
 				Var="ram";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.AvailableRAM=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.AvailableRAM=Convert.ToInt32(cValue);
 				
 				dsItem.AIAvailableTypeList.Clear();
 				// One allowed-type list per analog input, keyed AI1Type, AI2Type and so on, so
 				// list index 0 is channel 1.
 				for (i=0; i<dsItem.AINumber; i++) {
 					Var="AI"+(i+1).ToString()+"Type";
-					CurType=ItemFile.Read(GrpName, Var, "1;2;3;6;7;8;9;10");
+					cValue=ItemFile.Read(GrpName, Var, "1;2;3;6;7;8;9;10");
 					
-					dsItem.AIAvailableTypeList.Add(CurType);
+					dsItem.AIAvailableTypeList.Add(cValue);
 				}
 				
 				dsItem.AOAvailableTypeList.Clear();
 				for (i=0; i<dsItem.AONumber; i++) {
 					Var="AO"+(i+1).ToString()+"Type";
-					CurType=ItemFile.Read(GrpName, Var, "2;4;5;7;8;20");
+					cValue=ItemFile.Read(GrpName, Var, "2;4;5;7;8;20");
 					
-					dsItem.AOAvailableTypeList.Add(CurType);
+					dsItem.AOAvailableTypeList.Add(cValue);
 				}
 				
 				DevicesIniSettingList.Add(dsItem);
@@ -164,54 +164,54 @@ namespace MCXDesign
 			GrpName=dsItem.Code;
 
 			Var="numai";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.AINumber=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.AINumber=Convert.ToInt32(cValue);
 			Var="numao";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.AONumber=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.AONumber=Convert.ToInt32(cValue);
 			Var="numdi";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.DINumber=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.DINumber=Convert.ToInt32(cValue);
 			Var="numdo";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.DONumber=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.DONumber=Convert.ToInt32(cValue);
 			
 			Var="descr";
-			CurType=ItemFile.Read(GrpName, Var, "");
-			dsItem.Description=CurType.ToUpper();
+			cValue=ItemFile.Read(GrpName, Var, "");
+			dsItem.Description=cValue.ToUpper();
 
 			Var="upload";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.PkFileMaxLength=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.PkFileMaxLength=Convert.ToInt32(cValue);
 
 			if (dsItem.PkFileMaxLength==0) {
 				Var="rom";
-				CurType=ItemFile.Read(GrpName, Var, "0");
-				dsItem.PkFileMaxLength=Convert.ToInt32(CurType);
+				cValue=ItemFile.Read(GrpName, Var, "0");
+				dsItem.PkFileMaxLength=Convert.ToInt32(cValue);
 			}
 
 			Var="e2p";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.E2Prom=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.E2Prom=Convert.ToInt32(cValue);
 
 			Var="ram";
-			CurType=ItemFile.Read(GrpName, Var, "0");
-			dsItem.AvailableRAM=Convert.ToInt32(CurType);
+			cValue=ItemFile.Read(GrpName, Var, "0");
+			dsItem.AvailableRAM=Convert.ToInt32(cValue);
 			
 			dsItem.AIAvailableTypeList.Clear();
 			for (i=0; i<dsItem.AINumber; i++) {
 				Var="AI"+(i+1).ToString()+"Type";
-				CurType=ItemFile.Read(GrpName, Var, "1;2;3;6;7;8;9;10");
+				cValue=ItemFile.Read(GrpName, Var, "1;2;3;6;7;8;9;10");
 				
-				dsItem.AIAvailableTypeList.Add(CurType);
+				dsItem.AIAvailableTypeList.Add(cValue);
 			}
 			
 			dsItem.AOAvailableTypeList.Clear();
 			for (i=0; i<dsItem.AONumber; i++) {
 				Var="AO"+(i+1).ToString()+"Type";
-				CurType=ItemFile.Read(GrpName, Var, "2;4;5;7;8;20");
+				cValue=ItemFile.Read(GrpName, Var, "2;4;5;7;8;20");
 				
-				dsItem.AOAvailableTypeList.Add(CurType);
+				dsItem.AOAvailableTypeList.Add(cValue);
 			}
 			
 			DevicesIniSettingList.Add(dsItem);
