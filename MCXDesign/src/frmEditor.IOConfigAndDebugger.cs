@@ -562,7 +562,7 @@ namespace MCXDesign
         private void GetMainDebugRowNumbers()
         {
             StreamReader streamReader = null;
-            string tmpTxt = string.Empty;
+            string lineText = string.Empty;
             int numRows = 0;
 
             mainDebugRowNumberList.Clear();
@@ -574,20 +574,20 @@ namespace MCXDesign
                 streamReader = new StreamReader(filePath);
                 while (streamReader.Peek() >= 0)
                 {
-                    tmpTxt = streamReader.ReadLine();
-                    tmpTxt = tmpTxt.Trim();
+                    lineText = streamReader.ReadLine();
+                    lineText = lineText.Trim();
                     numRows++;
-                    if (tmpTxt != string.Empty)
+                    if (lineText != string.Empty)
                     {
                         // An entry is any line containing this marker. The text before the marker
                         // becomes the name, and the 1-based line number counts blank lines too. A
                         // line 42 reading "MyApp_Debugger = 0;" gives Name "MyApp" and RowNumber
                         // 42.
-                        int tmpI = tmpTxt.IndexOf("_Debugger = 0;");
-                        if (tmpI >= 0)
+                        int markerPos = lineText.IndexOf("_Debugger = 0;");
+                        if (markerPos >= 0)
                         {
                             T_ClassDebugRowNumber t = new T_ClassDebugRowNumber();
-                            t.Name = tmpTxt.Substring(0, tmpI);
+                            t.Name = lineText.Substring(0, markerPos);
                             t.RowNumber = numRows;
                             mainDebugRowNumberList.Add(t);
                         }
@@ -606,7 +606,7 @@ namespace MCXDesign
         private void GetUIDebugRowNumbers()
         {
             StreamReader streamReader = null;
-            string tmpTxt = string.Empty;
+            string lineText = string.Empty;
             int numRows = 0;
 
             uiDebugRowNumberList.Clear();
@@ -618,18 +618,18 @@ namespace MCXDesign
                 streamReader = new StreamReader(filePath);
                 while (streamReader.Peek() >= 0)
                 {
-                    tmpTxt = streamReader.ReadLine();
-                    tmpTxt = tmpTxt.Trim();
+                    lineText = streamReader.ReadLine();
+                    lineText = lineText.Trim();
                     numRows++;
-                    if (tmpTxt != string.Empty)
+                    if (lineText != string.Empty)
                     {
                         // This uses the same marker rule as the main file but reads the UI source,
                         // which Debugger_SelectedItemChanged uses for screen views.
-                        int tmpI = tmpTxt.IndexOf("_Debugger = 0;");
-                        if (tmpI >= 0)
+                        int markerPos = lineText.IndexOf("_Debugger = 0;");
+                        if (markerPos >= 0)
                         {
                             T_ClassDebugRowNumber t = new T_ClassDebugRowNumber();
-                            t.Name = tmpTxt.Substring(0, tmpI);
+                            t.Name = lineText.Substring(0, markerPos);
                             t.RowNumber = numRows;
                             uiDebugRowNumberList.Add(t);
                         }

@@ -99,7 +99,7 @@ namespace MCXDesign
             TreeNode selNode = tvResourceBrowser.SelectedNode;
             if (selNode.Tag is IOFunction)
             {
-                IOFunction ioTmp = (IOFunction)selNode.Tag;
+                IOFunction selFunction = (IOFunction)selNode.Tag;
                 byte ioType = 0;
                 // ioType stays 0 (analog input) when the parent name matches none of the four
                 // groups. The node is assumed to have a parent.
@@ -107,7 +107,7 @@ namespace MCXDesign
                 else if (selNode.Parent.Name == "AnalogOutputs") ioType = 1;
                 else if (selNode.Parent.Name == "DigitalInputs") ioType = 2;
                 else if (selNode.Parent.Name == "DigitalOutputs") ioType = 3;
-                frmVirtualFunction vFun = new frmVirtualFunction(ioType, ioTmp.FunctionCode, ioTmp.FunctionDefine, ioTmp.FunctionDescription);
+                frmVirtualFunction vFun = new frmVirtualFunction(ioType, selFunction.FunctionCode, selFunction.FunctionDefine, selFunction.FunctionDescription);
                 DialogResult dOk = vFun.ShowDialog();
                 if (dOk == DialogResult.OK)
                 {
@@ -115,10 +115,10 @@ namespace MCXDesign
                     // The lookup uses the define captured before the dialog opened. Only Label and
                     // Description are written back, so FunctionDefine keeps its name and existing
                     // usages still match.
-                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
+                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
                     // If the function is no longer in its list, the dialog result is discarded
                     // without saving.
                     if (foundIndex >= 0)
@@ -157,7 +157,7 @@ namespace MCXDesign
             TreeNode selNode = tvResourceBrowser.SelectedNode;
             if (selNode.Tag is IOFunction)
             {
-                IOFunction ioTmp = (IOFunction)selNode.Tag;
+                IOFunction selFunction = (IOFunction)selNode.Tag;
                 byte ioType = 0;
                 if (selNode.Parent.Name == "AnalogInputs") ioType = 0;
                 else if (selNode.Parent.Name == "AnalogOutputs") ioType = 1;
@@ -170,10 +170,10 @@ namespace MCXDesign
                 if (dOk == DialogResult.OK)
                 {
                     int foundIndex = -1;
-                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
+                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
                     IOFunction newResource = new IOFunction();
                     newResource.FunctionCode = vFun.Label;
                     newResource.FunctionDefine = vFun.VariableName;
