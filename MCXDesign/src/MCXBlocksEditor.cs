@@ -956,8 +956,7 @@ namespace MCXDesign
         return;
 
       UndoManager.AddOperation("Ungroup", "Ungroup items", SelectedItem);
-      List<GraphicItem> LST = Project.UngroupItems(SelectedItem);
-      SelectItems(LST);
+      SelectItems(Project.UngroupItems(SelectedItem));
       Modified = true;
       picView.Refresh();
       if (Changed != null) Changed();
@@ -1757,12 +1756,12 @@ namespace MCXDesign
 
     private void mnuExecutionOrder_Click(object sender, EventArgs e)
     {
-      bool bFlag = true; 
+      bool bAvailable = true; 
 
       // Not offered on the UI view, or when the first selected item is a Brick in any view.
       if(ProjectView.Name=="UI")
       {
-        bFlag = false;
+        bAvailable = false;
       }
       else
       {
@@ -1775,9 +1774,9 @@ namespace MCXDesign
             if (gi != null) break;
           }
         }
-        if (gi != null && gi.ItemType == "Brick") bFlag = false;
+        if (gi != null && gi.ItemType == "Brick") bAvailable = false;
       }
-      if (!bFlag)
+      if (!bAvailable)
       {
         MessageBox.Show("Execution Order is not available in this context!", 
               "Attention please!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

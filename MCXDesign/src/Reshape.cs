@@ -470,15 +470,15 @@ namespace MCXDesign
                 int isTextAt = hsList.FindIndex(currhs => currhs.Name == mhs.Name);
                 if (isTextAt >= 0)
                 {
-                    Hotspot cloneH = hsList[isTextAt];
+                    Hotspot ownHs = hsList[isTextAt];
 
-                    if (cloneH.Visible)
+                    if (ownHs.Visible)
                     {
-                        if ((cloneH.Input) || (cloneH.Output))
+                        if ((ownHs.Input) || (ownHs.Output))
                         {
                             int hs_graph_img_align = 0;
 
-                            if (cloneH.Input)
+                            if (ownHs.Input)
                             {
                                 currInput++;
                                 // curr_hs_y briefly holds the 1-based row number. It is then
@@ -497,7 +497,7 @@ namespace MCXDesign
                             }
                             else
                             {
-                                if (cloneH.Output)
+                                if (ownHs.Output)
                                 {
                                     currOutput++;
                                     curr_hs_y = currOutput;
@@ -522,12 +522,12 @@ namespace MCXDesign
 
                             // The connection point is at the centre of the pin image. This relies
                             // on Hotspot.HotspotSize matching the drawn size.
-                            cloneH.HotspotX = hs_graph_img.x + (Hotspot.HotspotSize / 2);
-                            cloneH.HotspotY = hs_graph_img.y + (Hotspot.HotspotSize / 2);
+                            ownHs.HotspotX = hs_graph_img.x + (Hotspot.HotspotSize / 2);
+                            ownHs.HotspotY = hs_graph_img.y + (Hotspot.HotspotSize / 2);
 
                             txtdesc.ItemType = "Text";
-                            txtdesc.Name = "Text_" + cloneH.Name;
-                            txtdesc.Text = cloneH.FriendlyDescription;
+                            txtdesc.Name = "Text_" + ownHs.Name;
+                            txtdesc.Text = ownHs.FriendlyDescription;
 
                             txtdesc.x = curr_hs_x;
                             txtdesc.y = curr_hs_y;
@@ -546,7 +546,7 @@ namespace MCXDesign
                             txtdesc.TextAlignment = hs_graph_img_align;
 
                             hs_graph_img.ItemType = "Image";
-                            hs_graph_img.Name = "Image_" + cloneH.Name;
+                            hs_graph_img.Name = "Image_" + ownHs.Name;
                             hs_graph_img.width = 11;
                             hs_graph_img.height = 11;
                             hs_graph_img.LineThickness = 1;
@@ -563,7 +563,7 @@ namespace MCXDesign
                             item.SubGraphic.Add(hs_graph_img);
 
                             // Finally Adds the Hotspot
-                            item.SubGraphic.Add(cloneH);
+                            item.SubGraphic.Add(ownHs);
                         }
                     }
                 }
