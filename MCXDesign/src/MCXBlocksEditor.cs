@@ -129,7 +129,7 @@ namespace MCXDesign
     private System.Windows.Forms.ToolStripSeparator toolStripSeparator7;
     private System.Windows.Forms.ToolStripMenuItem mnuInvertPolarity;
 
-    public void TViewManager_Init()
+    public void InitView()
     {
       SelectedItemPen.DashStyle = DashStyle.Dash;
       GridPen.DashStyle = DashStyle.Dot;
@@ -161,7 +161,7 @@ namespace MCXDesign
       View.height = iPageHeight;
       View.fill_color = 0;
       View.border_color = 0;
-      View.ResizeMode = 0;
+      View.ResizeMode = (int)eResizeMode.Original;
       Prj.Views.Add(View);
       Project.ProjectBasePath = "";
       LoadProject(Prj);
@@ -636,7 +636,7 @@ namespace MCXDesign
         {
           // Resizing happens only on an item that is already selected and resizable, with the
           // press inside the square of HotspotSize around its bottom-right corner.
-          if (SelectedItem.ResizeMode != 0 &&
+          if (SelectedItem.ResizeMode != (int)eResizeMode.Original &&
               x >= SelectedItem.x + SelectedItem.width - HotspotSize && x <= SelectedItem.x + SelectedItem.width + HotspotSize &&
               y >= SelectedItem.y + SelectedItem.height - HotspotSize && y <= SelectedItem.y + SelectedItem.height + HotspotSize)
           {
@@ -910,11 +910,11 @@ namespace MCXDesign
             return;
         }
 
-        var callbackLC = item.LinkedComponent;
-        if (callbackLC != null)
+        var linkedComponent = item.LinkedComponent;
+        if (linkedComponent != null)
         {
-            def_w = callbackLC.width;
-            def_h = callbackLC.height;
+            def_w = linkedComponent.width;
+            def_h = linkedComponent.height;
         }
         w = def_w;
         h = def_h;
@@ -956,8 +956,7 @@ namespace MCXDesign
         return;
 
       UndoManager.AddOperation("Ungroup", "Ungroup items", SelectedItem);
-      List<GraphicItem> LST = Project.UngroupItems(SelectedItem);
-      SelectItems(LST);
+      SelectItems(Project.UngroupItems(SelectedItem));
       Modified = true;
       picView.Refresh();
       if (Changed != null) Changed();
@@ -1056,10 +1055,10 @@ namespace MCXDesign
    public MCXBlocksEditor()
    {
       InitializeComponent();
-      TViewManager_Init();
+      InitView();
    }
 
-    private void MCXViewEditor_Load(object sender, EventArgs e)
+    private void MCXBlocksEditor_Load(object sender, EventArgs e)
     {
       MouseWheel += new System.Windows.Forms.MouseEventHandler(this.picView_MouseWheel);
       picView.MouseWheel += new System.Windows.Forms.MouseEventHandler(this.picView_MouseWheel);
@@ -1257,13 +1256,11 @@ namespace MCXDesign
       }
     }
 
-    private void picView_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs ee)
+    private void picView_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs e)
     {
       // A click gives the canvas the keyboard, which a picture box does not take by itself.
       picView.Focus();
-      OnMouseDown(ee);
-
-      var e = ee;
+      OnMouseDown(e);
 
       int x = e.X;
       int y = e.Y;
@@ -1319,16 +1316,15 @@ namespace MCXDesign
     /// While the selected item is rotated, moves are neither tracked nor forwarded. Shift is read
     /// on every move, so ratio locking follows the key during a resize.
     /// </summary>
-    private void picView_MouseMove(System.Object sender, System.Windows.Forms.MouseEventArgs ee)
+    private void picView_MouseMove(System.Object sender, System.Windows.Forms.MouseEventArgs e)
     {
       if (SelectedItem != null && SelectedItem.Rotation != 0)
         return;
 
       KeepRatio = Control.ModifierKeys == Keys.Shift;
 
-      MouseMoveAction(ee.X, ee.Y);
+      MouseMoveAction(e.X, e.Y);
 
-      var e = ee;
       int x = e.X;
       int y = e.Y;
 
@@ -1448,7 +1444,7 @@ namespace MCXDesign
       picView.Refresh();
     }
 
-    private void VScroll_Scroll(System.Object sender, System.Windows.Forms.ScrollEventArgs e)
+    private void ScrollBar_Scroll(System.Object sender, System.Windows.Forms.ScrollEventArgs e)
     {
       SetViewOffset(XScroll.Value, YScroll.Value);
     }
@@ -1477,8 +1473,7 @@ namespace MCXDesign
     /// </summary>
     public void PasteXML(String xml, int dx, int dy)
     {
-      object o = Utils.LoadXMLParamsFromString(xml, new List<GraphicItem>());
-      List<GraphicItem> items = (List<GraphicItem>)o;
+      List<GraphicItem> items = (List<GraphicItem>)Utils.LoadXMLParamsFromString(xml, new List<GraphicItem>());
 
       Project.GetItemsArea(items, out int minX, out int minY, out int Width, out int Height);
       dx = dx - minX;
@@ -1551,9 +1546,7 @@ namespace MCXDesign
       // Text is preferred over a file list when the clipboard holds both.
       if (Clipboard.ContainsText())
       {
-          String cLinkedItem = Clipboard.GetText();
-
-          PasteXML(cLinkedItem, LastMouseX, LastMouseY);
+          PasteXML(Clipboard.GetText(), LastMouseX, LastMouseY);
       }
       else
       if (Clipboard.ContainsFileDropList())
@@ -1763,12 +1756,12 @@ namespace MCXDesign
 
     private void mnuExecutionOrder_Click(object sender, EventArgs e)
     {
-      bool bFlag = true; 
+      bool bAvailable = true; 
 
       // Not offered on the UI view, or when the first selected item is a Brick in any view.
       if(ProjectView.Name=="UI")
       {
-        bFlag = false;
+        bAvailable = false;
       }
       else
       {
@@ -1781,9 +1774,9 @@ namespace MCXDesign
             if (gi != null) break;
           }
         }
-        if (gi != null && gi.ItemType == "Brick") bFlag = false;
+        if (gi != null && gi.ItemType == "Brick") bAvailable = false;
       }
-      if (!bFlag)
+      if (!bAvailable)
       {
         MessageBox.Show("Execution Order is not available in this context!", 
               "Attention please!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -2072,7 +2065,7 @@ namespace MCXDesign
       this.XScroll.Name = "XScroll";
       this.XScroll.Size = new System.Drawing.Size(561, 17);
       this.XScroll.TabIndex = 0;
-      this.XScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.VScroll_Scroll);
+      this.XScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.ScrollBar_Scroll);
       this.XScroll.Enter += new System.EventHandler(this.MCXBlocksEditor_Enter);
       // 
       // YScroll
@@ -2083,7 +2076,7 @@ namespace MCXDesign
       this.YScroll.Name = "YScroll";
       this.YScroll.Size = new System.Drawing.Size(17, 396);
       this.YScroll.TabIndex = 1;
-      this.YScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.VScroll_Scroll);
+      this.YScroll.Scroll += new System.Windows.Forms.ScrollEventHandler(this.ScrollBar_Scroll);
       this.YScroll.Enter += new System.EventHandler(this.MCXBlocksEditor_Enter);
       // 
       // picView
@@ -2124,7 +2117,7 @@ namespace MCXDesign
       this.Controls.Add(this.picView);
       this.Name = "MCXBlocksEditor";
       this.Size = new System.Drawing.Size(561, 413);
-      this.Load += new System.EventHandler(this.MCXViewEditor_Load);
+      this.Load += new System.EventHandler(this.MCXBlocksEditor_Load);
       this.Enter += new System.EventHandler(this.MCXBlocksEditor_Enter);
       this.mnuViewContextMenu.ResumeLayout(false);
       ((System.ComponentModel.ISupportInitialize)(this.picView)).EndInit();

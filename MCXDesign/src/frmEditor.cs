@@ -174,7 +174,7 @@ namespace MCXDesign
 		private void frmEditor_Load(object sender, EventArgs e)
 		{
 			// ProjectType stays 0 until a loaded file is found to be a library.
-			Program.GlobalConfig.ProjectType = 0;
+			Program.GlobalConfig.ProjectType = ProjectType.Application;
 			Utils.SetMCXInputOutputList();
 
 			tabView.SelectedTab = tabWire;
@@ -340,11 +340,11 @@ namespace MCXDesign
 			// DataType choices.
 			if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj) == true)
 			{
-				Program.GlobalConfig.ProjectType = 1;
+				Program.GlobalConfig.ProjectType = ProjectType.Library;
 			}
 			else
 			{
-				Program.GlobalConfig.ProjectType = 0;
+				Program.GlobalConfig.ProjectType = ProjectType.Application;
 			}
 
 			if (CurrentFile != null)
@@ -360,7 +360,7 @@ namespace MCXDesign
 
 			// backup file (*.mcxb_bk or *.mcxlib_bk) for displaying differences
 			string sBackupFileName = string.Empty;
-			if (Program.GlobalConfig.ProjectType == 1)
+			if (Program.GlobalConfig.ProjectType == ProjectType.Library)
 				sBackupFileName = Path.ChangeExtension(CurrentFile.FullName, ".mcxlib_bk");
 			else
 				sBackupFileName = Path.ChangeExtension(CurrentFile.FullName, ".mcxb_bk");
@@ -567,10 +567,10 @@ namespace MCXDesign
 						cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
 						// Library projects (ProjectType 1) offer extra data types beyond the four
 						// basic ones.
-						string cComstats = "BOOL;INT;UINT;DINT";
-						if (Program.GlobalConfig.ProjectType == 1)
-							cComstats += ";STRING;AI_TYPE;DI_TYPE;AO_TYPE;DO_TYPE";
-						string[] Options = cComstats.Split(';');
+						string cChoices = "BOOL;INT;UINT;DINT";
+						if (Program.GlobalConfig.ProjectType == ProjectType.Library)
+							cChoices += ";STRING;AI_TYPE;DI_TYPE;AO_TYPE;DO_TYPE";
+						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
 						{
 							cb.Items.Add(cO);
@@ -590,7 +590,7 @@ namespace MCXDesign
 							ViewEditor.SelectedItem.SetPropertyValue(hp.Name, PropValue);
 						}
 
-						cb.Value = hp.GetEnumString((string)PropValue, cComstats);
+						cb.Value = hp.GetEnumString((string)PropValue, cChoices);
 						r.Cells[3] = cb;
 					}
 
@@ -598,8 +598,8 @@ namespace MCXDesign
 					{
 						DataGridViewComboBoxCell cb = new DataGridViewComboBoxCell();
 						cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
-						string cComstats = "NO;YES";
-						string[] Options = cComstats.Split(';');
+						string cChoices = "NO;YES";
+						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
 						{
 							cb.Items.Add(cO);
@@ -615,7 +615,7 @@ namespace MCXDesign
 						{
 							cValue = "YES";
 						}
-						cb.Value = hp.GetEnumString(cValue, cComstats);
+						cb.Value = hp.GetEnumString(cValue, cChoices);
 						r.Cells[3] = cb;
 					}
 
@@ -624,8 +624,8 @@ namespace MCXDesign
 					{
 						DataGridViewComboBoxCell cb = new DataGridViewComboBoxCell();
 						cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
-						string cComstats = "SMALL;NORMAL;LARGE";
-						string[] Options = cComstats.Split(';');
+						string cChoices = "SMALL;NORMAL;LARGE";
+						string[] Options = cChoices.Split(';');
 						foreach (string cO in Options)
 						{
 							cb.Items.Add(cO);
@@ -652,7 +652,7 @@ namespace MCXDesign
 							cValue = "NORMAL";
 						}
 
-						cb.Value = hp.GetEnumString(cValue, cComstats);
+						cb.Value = hp.GetEnumString(cValue, cChoices);
 						r.Cells[3] = cb;
 					}
 					else if (hp.Name == "NumberOfCharacters")
@@ -819,22 +819,22 @@ namespace MCXDesign
 					// fill debugger datagrid with values
 					if (hp.Name == "Name" || hp.Name == "Type" || hp.Name == "Description")
 					{
-						DataGridViewRow r1 = new DataGridViewRow();
-						r1.CreateCells(grdDebugger);
-						r1.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
-						r1.DefaultCellStyle.BackColor = Color.Yellow;
-						r1.Cells[1].Value = PropValue;
-						r1.Tag = hp.Name;
-						grdDebugger.Rows.Add(r1);
+						DataGridViewRow debugRow = new DataGridViewRow();
+						debugRow.CreateCells(grdDebugger);
+						debugRow.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
+						debugRow.DefaultCellStyle.BackColor = Color.Yellow;
+						debugRow.Cells[1].Value = PropValue;
+						debugRow.Tag = hp.Name;
+						grdDebugger.Rows.Add(debugRow);
 					}
 					else
 					{
 						if (ViewEditor.ProjectView.Name != "Wire"
 							&& IsValidDebugProperty(hp.Name, ViewEditor.SelectedItem.ItemType))
 						{
-							DataGridViewRow r1 = new DataGridViewRow();
-							r1.CreateCells(grdDebugger);
-							r1.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
+							DataGridViewRow debugRow = new DataGridViewRow();
+							debugRow.CreateCells(grdDebugger);
+							debugRow.Cells[0].Value = hp.FriendlyDescription + cInOut + cParent;
 							// For these item types, the debugger row is keyed by the item's name
 							// instead of the property name.
 							if (ViewEditor.SelectedItem.ItemType == "MCXParameter"
@@ -842,13 +842,13 @@ namespace MCXDesign
 								|| ViewEditor.SelectedItem.ItemType == "MCXVirtualAI"
 								|| ViewEditor.SelectedItem.ItemType == "Hotspot")
 							{
-								r1.Tag = ViewEditor.SelectedItem.Name;
+								debugRow.Tag = ViewEditor.SelectedItem.Name;
 							}
 							else
 							{
-								r1.Tag = hp.Name;
+								debugRow.Tag = hp.Name;
 							}
-							grdDebugger.Rows.Add(r1);
+							grdDebugger.Rows.Add(debugRow);
 						}
 					}
 				}

@@ -120,11 +120,11 @@ namespace MCXDesign
 
 			if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj) == true)
 			{
-				Program.GlobalConfig.ProjectType = 1;
+				Program.GlobalConfig.ProjectType = ProjectType.Library;
 			}
 			else
 			{
-				Program.GlobalConfig.ProjectType = 0;
+				Program.GlobalConfig.ProjectType = ProjectType.Application;
 			}
 
 
@@ -139,13 +139,11 @@ namespace MCXDesign
 			// Rebuilt from the loaded libraries on every save. A library project (ProjectType 1)
 			// is saved with an empty list.
 			ViewEditor.Project.Project.ProjectLibraries.Clear();
-			if ((Program.GlobalConfig.ProjectType == 0) && (ViewEditor.Project.LibrariesList.Count > 0))
+			if ((Program.GlobalConfig.ProjectType == ProjectType.Application) && (ViewEditor.Project.LibrariesList.Count > 0))
 			{
 				for (int i = 0; i < ViewEditor.Project.LibrariesList.Count; i++)
 				{
-					GraphicItem_Library cLib = new GraphicItem_Library();
-					cLib = ViewEditor.Project.LibrariesList[i];
-					ViewEditor.Project.Project.ProjectLibraries.Add(cLib);
+					ViewEditor.Project.Project.ProjectLibraries.Add(ViewEditor.Project.LibrariesList[i]);
 				}
 			}
 
@@ -597,7 +595,7 @@ namespace MCXDesign
 			}
 
 			// The one editor control moves into whichever tab is selected.
-			ViewEditor.Parent = (Control)tabView.SelectedTab;
+			ViewEditor.Parent = tabView.SelectedTab;
 
 
 			// In an edit group the appearance tab shows the component and the logic tab its inner
@@ -669,7 +667,7 @@ namespace MCXDesign
 
 			for (int i = 0; i < ViewEditor.Library.SubGraphic.Count; i++)
 			{
-				GraphicItem comp = (GraphicItem)ViewEditor.Library.SubGraphic[i];
+				GraphicItem comp = ViewEditor.Library.SubGraphic[i];
 				if ((comp.ComponentImage != null) && (comp.Group != "-"))
 				{
 					ListViewItem item = new ListViewItem(comp.Name);
@@ -705,7 +703,7 @@ namespace MCXDesign
 		{
 			bool flagSelection = false;
 
-			if (Program.GlobalConfig.ProjectType == 1)
+			if (Program.GlobalConfig.ProjectType == ProjectType.Library)
 			{
 				GraphicItem contextSelected = null;
 				if (ViewEditor.Project.Project.Views.Count > 0)

@@ -172,7 +172,7 @@ namespace MCXDesign
 						// A null here means no rule matched, for example an IOFunction whose
 						// parent is none of the four I/O groups.
 						if (refItem != null) {
-							refItem.v = node.Tag;
+							refItem.Resource = node.Tag;
 							refItem.Name = name;
 							refItem.Description = node.Text;
 						} else {
@@ -211,8 +211,8 @@ namespace MCXDesign
 				}
 				else if(Utils.IsMcxExpansionElement(objectType))
 				{
-					int expansioCount = ViewEditor.ProjectView.SubGraphic.FindIndex(delegate(GraphicItem itemg) { return Utils.IsMcxExpansionElement(itemg.ItemType); });
-					if( expansioCount >= 0)
+					int expansionCount = ViewEditor.ProjectView.SubGraphic.FindIndex(delegate(GraphicItem itemg) { return Utils.IsMcxExpansionElement(itemg.ItemType); });
+					if( expansionCount >= 0)
 					{
 						MessageBox.Show("You can not insert this element: a MCX EXPANSION is already present on the page!", "Attention please!",	MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						e.Effect = DragDropEffects.None;
@@ -239,10 +239,10 @@ namespace MCXDesign
 					 ViewEditorComponent.InnerLogic.SubGraphic.Add(i);
 				}
 			} else if (IsInEditGroup && this.tabView.SelectedTab == this.tabAppearance &&
-			           ViewEditorComponent.Appearance == 1) {
+			           ViewEditorComponent.Appearance == (int)TComponentAppearance.Automatic) {
 				// Adding an item by hand on the appearance tab turns automatic appearance off, so
 				// AutoShape will not redo the shape on exit.
-				ViewEditorComponent.Appearance = 0;
+				ViewEditorComponent.Appearance = (int)TComponentAppearance.Manual;
 				MessageBox.Show("Appearance flag set to manual", "Component edit");
 			}
 
@@ -261,8 +261,8 @@ namespace MCXDesign
 				 ViewEditorComponent.InnerLogic.RemoveItem(ViewEditorComponent.InnerLogic.FindItemByName(item.Name));
 			  }
 			} else if (IsInEditGroup && this.tabView.SelectedTab == tabAppearance &&
-			           ViewEditorComponent.Appearance == 1) {
-				ViewEditorComponent.Appearance = 0;
+			           ViewEditorComponent.Appearance == (int)TComponentAppearance.Automatic) {
+				ViewEditorComponent.Appearance = (int)TComponentAppearance.Manual;
 				MessageBox.Show("Appearance flag set to manual", "Component edit");
 			}
 
@@ -295,7 +295,7 @@ namespace MCXDesign
 			// position and the undo manager. ExitEditGroup pops them in reverse order, and
 			// IsInEditGroup depends on the count.
 			TEditGroupHistoryInfo i = new TEditGroupHistoryInfo ();
-			i.g = ViewEditor.ProjectView;
+			i.OuterView = ViewEditor.ProjectView;
 			i.EditorComponent = ViewEditorComponent;
 			i.x = group.x;
 			i.y = group.y;
@@ -366,7 +366,7 @@ namespace MCXDesign
 
 			// Appearance 1 is the automatic mode that editing switches to manual (0). Only in that
 			// mode is the component reshaped and relinked on exit.
-			if (ViewEditorComponent.Appearance == 1) {
+			if (ViewEditorComponent.Appearance == (int)TComponentAppearance.Automatic) {
 				Reshape.AutoShape(ViewEditorComponent);
 
 				if (ViewEditor.SelectedItem != null) {
@@ -379,7 +379,7 @@ namespace MCXDesign
 			EditGroupHistory.RemoveAt(EditGroupHistory.Count - 1);
 			ViewEditorComponent.x = info.x;
 			ViewEditorComponent.y = info.y;
-			ViewEditor.LoadGraphic(info.g);
+			ViewEditor.LoadGraphic(info.OuterView);
 			ViewEditor.UndoManager = info.UndoManager;
 
 			ViewEditor.SetViewOffset(saveEnterGroupX,saveEnterGroupY);
@@ -469,7 +469,7 @@ namespace MCXDesign
 			// Screen item.
 			if(item.ItemType == null || item.ItemType == string.Empty)
 			{
-				if( IsSpecificatedUIComponent("Screen") ) {
+				if( IsSpecifiedUIComponent("Screen") ) {
 					if (name == "Name") {
 						//read only
 						row.Cells[3].ReadOnly = true;
@@ -498,7 +498,7 @@ namespace MCXDesign
       row.Cells[3].ReadOnly = false;
       
 		}
-		private bool IsSpecificatedUIComponent(string sComponentType)
+		private bool IsSpecifiedUIComponent(string sComponentType)
 		{
 			// The view count is checked first so that Views[3] cannot go out of range.
 			if(this.ViewEditor.Project.Project.Views.Count >= 4) {
@@ -546,10 +546,10 @@ namespace MCXDesign
 				// character, sizes up to 16 give 12, and 16 or more gives 24. For example, 10
 				// characters at size 8 gives 120.
 				float fontScale = 1;
-				object fontSizeStringType = ViewEditor.SelectedItem.GetPropertyValue("FontSize");
-				if((float)fontSizeStringType == 1) fontScale = 8;
-				else if((float)fontSizeStringType > 1 && (float)fontSizeStringType < 16) fontScale = 12;
-				else if((float)fontSizeStringType >= 16) fontScale = 24;
+				object fontSize = ViewEditor.SelectedItem.GetPropertyValue("FontSize");
+				if((float)fontSize == 1) fontScale = 8;
+				else if((float)fontSize > 1 && (float)fontSize < 16) fontScale = 12;
+				else if((float)fontSize >= 16) fontScale = 24;
 				else fontScale = 12;
 				val = (int)( (int)val * fontScale );
 			}
@@ -719,14 +719,14 @@ namespace MCXDesign
 			DialogResult res = newProject.ShowDialog(this);
 			if(res == System.Windows.Forms.DialogResult.OK)
 			{
-				byte projectionType = newProject.NewProjectType;
+				byte projectType = newProject.NewProjectType;
 				string newProjectName = newProject.NewProjectName;
 				string newProjectParentPath = newProject.NewProjectParentPath;
 				string templateFolder = newProject.TemplateFolderPath;
 
 				// 0 builds a controller project from the template folder. 1 creates a library from
 				// the empty library file.
-				if(projectionType == 0) //create mcxbox project
+				if(projectType == ProjectType.Application) //create mcxbox project
 				{
 					string newProjectPath = newProjectParentPath + "\\" + newProjectName;
 					
@@ -740,11 +740,11 @@ namespace MCXDesign
 					Program.GlobalConfig.LastPrj = newProjectPath + "\\" + CurrentFile.Name;
 				    if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj))
 				    {
-				      Program.GlobalConfig.ProjectType = 1;
+				      Program.GlobalConfig.ProjectType = ProjectType.Library;
 				    }
 				    else
 				    {
-				      Program.GlobalConfig.ProjectType = 0;
+				      Program.GlobalConfig.ProjectType = ProjectType.Application;
 				    }
 				    this.Text = Program.GlobalConfig.LastPrj;
        				// Copy with overwrite followed by delete works as a rename that replaces any
@@ -758,7 +758,7 @@ namespace MCXDesign
        				File.Delete(newProjectPath + "\\MCXApp.mcxs");
        				System.Threading.Thread.Sleep(500);
 				}
-				else if(projectionType == 1) //create library project
+				else if(projectType == ProjectType.Library) //create library project
 				{
 					string newProjectPath = newProjectParentPath + "\\" + newProjectName;
 					
@@ -774,11 +774,11 @@ DirectoryInfo d_info = new DirectoryInfo(newProjectPath);
 					Program.GlobalConfig.LastPrj = newProjectPath + "\\" + CurrentFile.Name;
 				    if (Utils.CheckIfProjectIsLibrary(Program.GlobalConfig.LastPrj))
 				    {
-				      Program.GlobalConfig.ProjectType = 1;
+				      Program.GlobalConfig.ProjectType = ProjectType.Library;
 				    }
 				    else
 				    {
-				      Program.GlobalConfig.ProjectType = 0;
+				      Program.GlobalConfig.ProjectType = ProjectType.Application;
 				    }
 				    this.Text = Program.GlobalConfig.LastPrj;
        				File.Copy(templateFolder + "\\Template\\EmptyLibrary" + TProjectManager.LibraryFileExt, Program.GlobalConfig.LastPrj, true);

@@ -99,7 +99,7 @@ namespace MCXDesign
             TreeNode selNode = tvResourceBrowser.SelectedNode;
             if (selNode.Tag is IOFunction)
             {
-                IOFunction ioTmp = (IOFunction)selNode.Tag;
+                IOFunction selFunction = (IOFunction)selNode.Tag;
                 byte ioType = 0;
                 // ioType stays 0 (analog input) when the parent name matches none of the four
                 // groups. The node is assumed to have a parent.
@@ -107,7 +107,7 @@ namespace MCXDesign
                 else if (selNode.Parent.Name == "AnalogOutputs") ioType = 1;
                 else if (selNode.Parent.Name == "DigitalInputs") ioType = 2;
                 else if (selNode.Parent.Name == "DigitalOutputs") ioType = 3;
-                frmVirtualFunction vFun = new frmVirtualFunction(ioType, ioTmp.FunctionCode, ioTmp.FunctionDefine, ioTmp.FunctionDescription);
+                frmVirtualFunction vFun = new frmVirtualFunction(ioType, selFunction.FunctionCode, selFunction.FunctionDefine, selFunction.FunctionDescription);
                 DialogResult dOk = vFun.ShowDialog();
                 if (dOk == DialogResult.OK)
                 {
@@ -115,10 +115,10 @@ namespace MCXDesign
                     // The lookup uses the define captured before the dialog opened. Only Label and
                     // Description are written back, so FunctionDefine keeps its name and existing
                     // usages still match.
-                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
+                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
                     // If the function is no longer in its list, the dialog result is discarded
                     // without saving.
                     if (foundIndex >= 0)
@@ -157,7 +157,7 @@ namespace MCXDesign
             TreeNode selNode = tvResourceBrowser.SelectedNode;
             if (selNode.Tag is IOFunction)
             {
-                IOFunction ioTmp = (IOFunction)selNode.Tag;
+                IOFunction selFunction = (IOFunction)selNode.Tag;
                 byte ioType = 0;
                 if (selNode.Parent.Name == "AnalogInputs") ioType = 0;
                 else if (selNode.Parent.Name == "AnalogOutputs") ioType = 1;
@@ -170,10 +170,10 @@ namespace MCXDesign
                 if (dOk == DialogResult.OK)
                 {
                     int foundIndex = -1;
-                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
-                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == ioTmp.FunctionDefine); });
+                    if (ioType == 0) foundIndex = MCXShapePrj.AnalogInputInstance.AIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 1) foundIndex = MCXShapePrj.AnalogOutputInstance.AOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 2) foundIndex = MCXShapePrj.DigitalInputInstance.DIFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
+                    else if (ioType == 3) foundIndex = MCXShapePrj.DigitalOutputInstance.DOFunctionList.FindIndex(delegate(IOFunction ioItem) { return (ioItem.FunctionDefine == selFunction.FunctionDefine); });
                     IOFunction newResource = new IOFunction();
                     newResource.FunctionCode = vFun.Label;
                     newResource.FunctionDefine = vFun.VariableName;
@@ -235,10 +235,10 @@ namespace MCXDesign
             // hit.
             string lineRet = "\r\n";
             string resString = string.Empty;
-            string msgString1 = string.Empty;
-            string msgString2 = string.Empty;
-            string msgString3 = string.Empty;
-            string msgString4 = string.Empty;
+            string msgUISheet = string.Empty;
+            string msgLogicAndScreens = string.Empty;
+            string msgWiringSheet = string.Empty;
+            string msgAll = string.Empty;
             List<GraphicItem> gSearch;
             // Each sheet is searched by exact, case-sensitive match on item Name. Views[0] is
             // reported as the logic sheet, Views[2] as wiring and Views[3] as UI, so those indexes
@@ -249,7 +249,7 @@ namespace MCXDesign
             });
             if (gSearch.Count > 0)
             {
-                msgString2 += "USED IN LOGIC SHEET" + lineRet;
+                msgLogicAndScreens += "USED IN LOGIC SHEET" + lineRet;
             }
             List<GraphicItem> gSearchBox;
             gSearchBox = ViewEditor.Project.Project.Views[0].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -271,27 +271,27 @@ namespace MCXDesign
                     });
                     if (gSearchBoxTmp.Count > 0)
                     {
-                        msgString2 += "USED IN LOGIC: BOX " + gSearchBox[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN LOGIC: BOX " + gSearchBox[i].Name + lineRet;
                     }
                 }
             }
-            List<GraphicItem> gSearch2;
-            gSearch2 = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchWiring;
+            gSearchWiring = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 return (item.Name == elementName);
             });
-            if (gSearch2.Count > 0)
+            if (gSearchWiring.Count > 0)
             {
-                msgString3 += "USED IN WIRING SHEET" + lineRet;
+                msgWiringSheet += "USED IN WIRING SHEET" + lineRet;
             }
-            List<GraphicItem> gSearch3;
-            gSearch3 = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchUI;
+            gSearchUI = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 return (item.Name == elementName);
             });
-            if (gSearch3.Count > 0)
+            if (gSearchUI.Count > 0)
             {
-                msgString1 += "USED IN UI SHEET" + lineRet;
+                msgUISheet += "USED IN UI SHEET" + lineRet;
             }
             List<GraphicItem> gSearchScreen;
             gSearchScreen = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -312,14 +312,14 @@ namespace MCXDesign
                     });
                     if (gSearchScreenTmp.Count > 0)
                     {
-                        msgString2 += "USED IN UI: SCREEN " + gSearchScreen[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN UI: SCREEN " + gSearchScreen[i].Name + lineRet;
                     }
                 }
             }
-            // Screen hits were appended to msgString2, so they are listed with the logic hits,
-            // ahead of "USED IN UI SHEET" and the wiring line.
-            msgString4 = msgString2 + msgString1 + msgString3;
-            resString = msgString4;
+            // Screen hits were appended to msgLogicAndScreens, so they are listed with the logic
+            // hits, ahead of "USED IN UI SHEET" and the wiring line.
+            msgAll = msgLogicAndScreens + msgUISheet + msgWiringSheet;
+            resString = msgAll;
             return resString;
         }
 
@@ -327,10 +327,10 @@ namespace MCXDesign
         {
             string lineRet = "\r\n";
             string resString = string.Empty;
-            string msgString1 = string.Empty;
-            string msgString2 = string.Empty;
-            string msgString3 = string.Empty;
-            string msgString4 = string.Empty;
+            string msgUISheet = string.Empty;
+            string msgLogicAndScreens = string.Empty;
+            string msgWiringSheet = string.Empty;
+            string msgAll = string.Empty;
             List<GraphicItem> gSearch;
             // Labels are matched inside Description text, not by Name. Example: label " al1 "
             // becomes "AL1 -", which matches the description "Alarm al1 - high" once it is
@@ -351,7 +351,7 @@ namespace MCXDesign
             });
             if (gSearch.Count > 0)
             {
-                msgString2 += "USED IN LOGIC SHEET" + lineRet;
+                msgLogicAndScreens += "USED IN LOGIC SHEET" + lineRet;
             }
             List<GraphicItem> gSearchBox;
             gSearchBox = ViewEditor.Project.Project.Views[0].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -377,12 +377,12 @@ namespace MCXDesign
                     });
                     if (gSearchBoxTmp.Count > 0)
                     {
-                        msgString2 += "USED IN LOGIC IN BOX " + gSearchBox[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN LOGIC IN BOX " + gSearchBox[i].Name + lineRet;
                     }
                 }
             }
-            List<GraphicItem> gSearch2;
-            gSearch2 = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchWiring;
+            gSearchWiring = ViewEditor.Project.Project.Views[2].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 if (item.Description != null)
                 {
@@ -393,12 +393,12 @@ namespace MCXDesign
                     return false;
                 }
             });
-            if (gSearch2.Count > 0)
+            if (gSearchWiring.Count > 0)
             {
-                msgString3 += "USED IN WIRING SHEET" + lineRet;
+                msgWiringSheet += "USED IN WIRING SHEET" + lineRet;
             }
-            List<GraphicItem> gSearch3;
-            gSearch3 = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
+            List<GraphicItem> gSearchUI;
+            gSearchUI = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
             {
                 if (item.Description != null)
                 {
@@ -409,9 +409,9 @@ namespace MCXDesign
                     return false;
                 }
             });
-            if (gSearch3.Count > 0)
+            if (gSearchUI.Count > 0)
             {
-                msgString1 += "USED IN UI SHEET" + lineRet;
+                msgUISheet += "USED IN UI SHEET" + lineRet;
             }
             List<GraphicItem> gSearchScreen;
             gSearchScreen = ViewEditor.Project.Project.Views[3].SubGraphic.FindAll(delegate(GraphicItem item)
@@ -437,14 +437,14 @@ namespace MCXDesign
                     });
                     if (gSearchScreenTmp.Count > 0)
                     {
-                        msgString2 += "USED IN UI IN SCREEN " + gSearchScreen[i].Name + lineRet;
+                        msgLogicAndScreens += "USED IN UI IN SCREEN " + gSearchScreen[i].Name + lineRet;
                     }
                 }
             }
             // Result order matches FindResourceInProject: logic, boxes and screens first, then the
             // UI sheet, then wiring.
-            msgString4 = msgString2+msgString1+msgString3;
-            resString = msgString4;
+            msgAll = msgLogicAndScreens+msgUISheet+msgWiringSheet;
+            resString = msgAll;
             return resString;
         }
 
@@ -493,18 +493,18 @@ namespace MCXDesign
             SearchResourceProcedure(p_VarToSearch, p_LabelToSearch, p_TypeToSearch, true);
         }
 
-        private void SearchResourceProcedure(string var2search, string lable2search, byte type2search, bool searchNext)
+        private void SearchResourceProcedure(string var2search, string label2search, byte type2search, bool searchNext)
         {
             // A repeat search skips the dialog and reuses the stored term and type.
             if (searchNext)
             {
                 p_VarToSearch = var2search;
-                p_LabelToSearch = lable2search;
+                p_LabelToSearch = label2search;
                 p_TypeToSearch = type2search;
             }
             else
             {
-                frmSearchElement frmSearch = new frmSearchElement(var2search, lable2search, type2search);
+                frmSearchElement frmSearch = new frmSearchElement(var2search, label2search, type2search);
                 DialogResult frmResult = frmSearch.ShowDialog();
                 // Cancel leaves the stored search fields unchanged, so a later "next" repeats the
                 // previous search.
@@ -596,15 +596,15 @@ namespace MCXDesign
                 MessageBox.Show("No valid project!", "Attention", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            FolderBrowserDialog folderOk = new FolderBrowserDialog();
-            folderOk.ShowNewFolderButton = true;
+            FolderBrowserDialog folderDialog = new FolderBrowserDialog();
+            folderDialog.ShowNewFolderButton = true;
             // The dialog opens at the last imported library folder. That path is updated before
             // copying, so it is kept even if the copy fails.
-            folderOk.SelectedPath = Program.GlobalConfig.LastImportLibPrjPath;
-            DialogResult dOk = folderOk.ShowDialog();
+            folderDialog.SelectedPath = Program.GlobalConfig.LastImportLibPrjPath;
+            DialogResult dOk = folderDialog.ShowDialog();
             if (dOk == DialogResult.OK)
             {
-                string origFolderPath = folderOk.SelectedPath;
+                string origFolderPath = folderDialog.SelectedPath;
                 Program.GlobalConfig.LastImportLibPrjPath = origFolderPath;
                 DirectoryInfo dirOrig = new DirectoryInfo(origFolderPath);
                 FileInfo mainPrjFI = new FileInfo(Program.GlobalConfig.LastPrj);
